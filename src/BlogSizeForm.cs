@@ -1131,7 +1131,10 @@ namespace ToBlog
 				myEncoderParameters.Param[0] = myEncoderParameter;
 
 				//ファイル保存
-				picture2.Save(outFilePath, myImageCodecInfo, myEncoderParameters);
+				using (FileStream fs = File.Create(outFilePath))
+				{
+					picture2.Save(fs, myImageCodecInfo, myEncoderParameters);
+				}
 
 				string saveListPath = Path.GetDirectoryName(Application.ExecutablePath);
 				saveListPath += "\\SaveList.txt";

@@ -150,9 +150,9 @@ namespace ToBlog{
 
                     // Subtracting 127 removes the offset that Sharpen added. An amount of 100 adds
                     // the full edge response, and 50 adds half of it.
-                    sptr[index1] = ClampToByte(sptr[index1] + (dptr[index2] - 127) * sharpRate);          //B
+                    sptr[index1] = ClampToByte(sptr[index1] + (dptr[index2] - 127) * sharpRate);          //R
                     sptr[index1 - 1] = ClampToByte(sptr[index1 - 1] + (dptr[index2 - 1] - 127) * sharpRate);    //G
-                    sptr[index1 - 2] = ClampToByte(sptr[index1 - 2] + (dptr[index2 - 2] - 127) * sharpRate);    //R
+                    sptr[index1 - 2] = ClampToByte(sptr[index1 - 2] + (dptr[index2 - 2] - 127) * sharpRate);    //B
                 }
             }
             // Both buffers are disposed before the cloned bitmap they refer to.
@@ -202,9 +202,9 @@ namespace ToBlog{
                             if (m > Height - 1 | n > Width - 1) continue;
                             k++;
                             index = sptr.qb(n, m);
-                            r12 += sptr[index];             //B
+                            r12 += sptr[index];             //R
                             g23 += sptr[index - 1];         //G
-                            r32 += sptr[index - 2];         //R
+                            r32 += sptr[index - 2];         //B
                         }
 
                     // k is at least 1, because each block starts inside the image. The average is
@@ -271,9 +271,9 @@ namespace ToBlog{
                             if (m > Height - 1 | n > Width - 1) continue;
                             k++;
                             index = sptr.qb(n, m);
-                            b12 += sptr[index];             //B
+                            b12 += sptr[index];             //R
                             g23 += sptr[index - 1];         //G
-                            r32 += sptr[index - 2];         //R
+                            r32 += sptr[index - 2];         //B
                         }
 
                     b12 /= k;
@@ -407,9 +407,9 @@ namespace ToBlog{
                             if (m > Height - 1 | n > Width - 1) continue;
                             k++;
                             index = sptr.qb(n, m);
-                            r12 += sptr[index];             //B
+                            r12 += sptr[index];             //R
                             g23 += sptr[index - 1];         //G
-                            r32 += sptr[index - 2];         //R
+                            r32 += sptr[index - 2];         //B
                         }
 
                     r12 /= k;

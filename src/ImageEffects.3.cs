@@ -630,12 +630,12 @@ namespace ToBlog
 					point2.Y = height;
 					break;
 
-				case GradientDirection.CrossDown_RightBottom:
+				case GradientDirection.CrossDown_LeftBottom:
 					point1.Y = height;
 					point2.X = width;
 					break;
 
-				case GradientDirection.CrossDown_LeftBottom:
+				case GradientDirection.CrossDown_RightBottom:
 					point1.X = width;
 					point1.Y = height;
 					break;

@@ -206,7 +206,7 @@ namespace ToBlog {
                     DataObject dataObject = new DataObject( DataFormats.FileDrop, data );
                     // Offers both a file path and the bitmap so drop targets can take either a
                     // file or a picture.
-                    dataObject.SetData( DataFormats.Bitmap, Image.FromFile( data[0] ) );
+                    dataObject.SetData( DataFormats.Bitmap, Image.FromStream( File.OpenRead( data[0] ) ) );
 
                     lb.DoDragDrop( dataObject, System.Windows.Forms.DragDropEffects.Copy );
 
@@ -286,7 +286,7 @@ namespace ToBlog {
 
                 try {
                     DataObject dataObject = new DataObject( DataFormats.FileDrop, data );
-                    dataObject.SetData( DataFormats.Bitmap, Image.FromFile( data[0] ) );
+                    dataObject.SetData( DataFormats.Bitmap, Image.FromStream( File.OpenRead( data[0] ) ) );
 
 
                     pb.DoDragDrop( dataObject, System.Windows.Forms.DragDropEffects.Copy );

@@ -1,0 +1,200 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+
+namespace ToBlog
+{
+    /// <summary>
+    /// Locks a whole bitmap for reading and writing in the given format until Dispose.
+    /// Coordinates are (x = column, y = row).
+    /// </summary>
+    public unsafe abstract class LockedBitmap : IDisposable
+    {
+        private readonly Bitmap bitmap;
+        private BitmapData data;
+        protected readonly byte* scan0;
+        protected readonly int stride;
+
+        protected LockedBitmap(Bitmap b, PixelFormat format)
+        {
+            bitmap = b;
+            data = b.LockBits(new Rectangle(0, 0, b.Width, b.Height), ImageLockMode.ReadWrite, format);
+            scan0 = (byte*)data.Scan0;
+            stride = data.Stride;
+        }
+
+        public void Dispose()
+        {
+            if (data != null)
+            {
+                bitmap.UnlockBits(data);
+                data = null;
+            }
+        }
+    }
+
+    /// <summary>
+    /// 24 or 32 bits a pixel, in memory order B, G, R and A. The cursor is the pixel chosen last.
+    /// </summary>
+    public unsafe abstract class ChannelBitmap : LockedBitmap
+    {
+        private readonly int bytesPerPixel;
+        protected int cursor;
+
+        protected ChannelBitmap(Bitmap b, PixelFormat format, int bytesPerPixel) : base(b, format)
+        {
+            this.bytesPerPixel = bytesPerPixel;
+        }
+
+        public byte this[int x, int y, ColorChannel c]
+        {
+            get { return scan0[Offset(x, y, c)]; }
+            set { scan0[Offset(x, y, c)] = value; }
+        }
+
+        private int Offset(int x, int y, ColorChannel c)
+        {
+            int o = y * stride + x * bytesPerPixel;
+            switch (c)
+            {
+                case ColorChannel.Red: return o + 2;
+                case ColorChannel.Green: return o + 1;
+                case ColorChannel.Blue: return o;
+                default: return o + 3;
+            }
+        }
+
+        protected void MoveTo(int x, int y)
+        {
+            cursor = y * stride + x * bytesPerPixel;
+        }
+    }
+
+    /// <summary>
+    /// Format24bppRgb pixels.
+    /// </summary>
+    public unsafe class PixelBuffer : ChannelBitmap
+    {
+        public PixelBuffer(Bitmap b) : base(b, PixelFormat.Format24bppRgb, 3) { }
+
+        /// <summary>
+        /// Index of the pixel's last byte, its R; G and B are the two before it.
+        /// </summary>
+        public int qb(int x, int y)
+        {
+            return y * stride + 3 * x + 2;
+        }
+
+        public byte this[int i]
+        {
+            get { return scan0[i]; }
+            set { scan0[i] = value; }
+        }
+
+        public void qc(int x, int y) { MoveTo(x, y); }
+        public void SetPosition(int x, int y) { MoveTo(x, y); }
+        public void SelectPixel(int x, int y) { MoveTo(x, y); }
+        public void cf3(int x, int y) { MoveTo(x, y); }
+
+        public byte xe
+        {
+            get { return scan0[cursor + 2]; }
+            set { scan0[cursor + 2] = value; }
+        }
+
+        public byte xf
+        {
+            get { return scan0[cursor + 1]; }
+            set { scan0[cursor + 1] = value; }
+        }
+
+        public byte xg
+        {
+            get { return scan0[cursor]; }
+            set { scan0[cursor] = value; }
+        }
+
+        public byte Red { get { return xe; } set { xe = value; } }
+        public byte Green { get { return xf; } set { xf = value; } }
+        public byte Blue { get { return xg; } set { xg = value; } }
+        public byte R { get { return xe; } set { xe = value; } }
+        public byte G { get { return xf; } set { xf = value; } }
+        public byte B { get { return xg; } set { xg = value; } }
+    }
+
+    /// <summary>
+    /// Format32bppArgb pixels.
+    /// </summary>
+    public unsafe class ChannelPixelAccessor : ChannelBitmap
+    {
+        public ChannelPixelAccessor(Bitmap b) : base(b, PixelFormat.Format32bppArgb, 4) { }
+
+        public void tj(int x, int y) { MoveTo(x, y); }
+
+        public byte xp
+        {
+            get { return scan0[cursor + 2]; }
+            set { scan0[cursor + 2] = value; }
+        }
+
+        public byte xq
+        {
+            get { return scan0[cursor + 1]; }
+            set { scan0[cursor + 1] = value; }
+        }
+
+        public byte xr
+        {
+            get { return scan0[cursor]; }
+            set { scan0[cursor] = value; }
+        }
+
+        public byte xs
+        {
+            get { return scan0[cursor + 3]; }
+            set { scan0[cursor + 3] = value; }
+        }
+    }
+
+    /// <summary>
+    /// Format8bppIndexed pixels: the raw palette index.
+    /// </summary>
+    public unsafe class GrayPixelReader : LockedBitmap
+    {
+        public GrayPixelReader(Bitmap b) : base(b, PixelFormat.Format8bppIndexed) { }
+
+        public byte this[int x, int y]
+        {
+            get { return scan0[y * stride + x]; }
+            set { scan0[y * stride + x] = value; }
+        }
+    }
+
+    /// <summary>
+    /// Format1bppIndexed pixels, most significant bit first; true is palette index 1.
+    /// </summary>
+    public unsafe class BitPixelWriter : LockedBitmap
+    {
+        public BitPixelWriter(Bitmap b) : base(b, PixelFormat.Format1bppIndexed) { }
+
+        public bool this[int x, int y]
+        {
+            set
+            {
+                byte mask = (byte)(0x80 >> (x & 7));
+                if (value)
+                    scan0[y * stride + (x >> 3)] |= mask;
+                else
+                    scan0[y * stride + (x >> 3)] &= (byte)~mask;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Sums of R, G and B and a pixel count.
+    /// </summary>
+    public struct ChannelAccumulator
+    {
+        public int uq, ur, us, ut;
+    }
+}
