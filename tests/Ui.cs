@@ -17,6 +17,7 @@ namespace ToBlog.Tests
     static class Ui
     {
         static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        static Exception dialogError;
 
         static Ui()
         {
@@ -33,9 +34,10 @@ namespace ToBlog.Tests
             {
                 work.Add(() =>
                 {
+                    dialogError = null;
                     try { body(); }
                     catch (Exception e) { error = e; }
-                    finally { done.Set(); }
+                    finally { error = dialogError ?? error; done.Set(); }
                 });
                 if (!done.Wait(TimeSpan.FromMinutes(2)))
                     throw new TimeoutException("UI work did not finish");
@@ -45,7 +47,8 @@ namespace ToBlog.Tests
 
         /// <summary>
         /// Calls answer with the next modal form that opens (a dialog or message box), from a
-        /// timer on the UI thread, once. The answer closes it.
+        /// timer on the UI thread, once. The answer closes it; a failed assertion in it closes the
+        /// dialog and fails the test.
         /// </summary>
         public static void OnNextDialog(Action<Form> answer)
         {
@@ -60,7 +63,8 @@ namespace ToBlog.Tests
                     {
                         timer.Stop();
                         timer.Dispose();
-                        answer(f);
+                        try { answer(f); }
+                        catch (Exception ex) { dialogError = ex; f.Close(); }
                         return;
                     }
                 }
