@@ -39,14 +39,15 @@ namespace ToBlog.Tests
                     catch (Exception e) { error = e; }
                     finally { error = dialogError ?? error; done.Set(); }
                 });
-                if (!done.Wait(TimeSpan.FromMinutes(2)))
+                if (!done.Wait(TimeSpan.FromSeconds(30)))
                     throw new TimeoutException("UI work did not finish");
             }
             if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
         }
 
         /// <summary>
-        /// Calls answer with the next modal form that opens (a dialog or message box), from a
+        /// Calls answer with the next modal form that opens (a dialog or message box; the newest
+        /// when one opens over another), from a
         /// timer on the UI thread, once. The answer closes it; a failed assertion in it closes the
         /// dialog and fails the test.
         /// </summary>
@@ -57,17 +58,16 @@ namespace ToBlog.Tests
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
+                Form top = null;
                 foreach (Form f in Application.OpenForms)
                 {
-                    if (f != owner && f.Modal && f.Visible)
-                    {
-                        timer.Stop();
-                        timer.Dispose();
-                        try { answer(f); }
-                        catch (Exception ex) { dialogError = ex; f.Close(); }
-                        return;
-                    }
+                    if (f != owner && f.Modal && f.Visible) top = f;
                 }
+                if (top == null) return;
+                timer.Stop();
+                timer.Dispose();
+                try { answer(top); }
+                catch (Exception ex) { dialogError = ex; top.Close(); }
             };
             timer.Start();
         }
