@@ -405,7 +405,7 @@ namespace ToBlog
         public static bool MultiplyChannels(ref Bitmap b, double vb, double vg, double vr)
         {
             PixelOperation m = new PixelOperation(MultiplyPixel);
-            return ApplyPixelOperation(ref b, m, vb, vg, vr);
+            return ApplyPixelOperation(ref b, m, vr, vg, vb);
         }
 
         ////////////////////////////////////////////////////////////////////////
