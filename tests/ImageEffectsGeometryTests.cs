@@ -1,0 +1,134 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using Xunit;
+
+namespace ToBlog.Tests
+{
+    /// <summary>
+    /// ImageEffects group 3: geometry and resampling.
+    /// </summary>
+    public class ImageEffectsGeometryTests
+    {
+        delegate bool Effect(ref Bitmap b);
+
+        static readonly Color Flat = Color.FromArgb(200, 100, 30);
+
+        static Bitmap Run(Bitmap b, Effect effect)
+        {
+            Assert.True(effect(ref b));
+            return b;
+        }
+
+        static Color Middle(Bitmap b)
+        {
+            return b.GetPixel(b.Width / 2, b.Height / 2);
+        }
+
+        [Fact]
+        public void ResizeAndRotateMoveThePixels()
+        {
+            using (var small = ImageEffects.Resize(Pixels.Halves(), 0.5f, InterpolationMode.NearestNeighbor))
+            {
+                Assert.Equal(new Size(20, 15), small.Size);
+                Pixels.Near(Color.Red, small.GetPixel(5, 7));
+                Pixels.Near(Color.Blue, small.GetPixel(15, 7));
+            }
+            foreach (ResampleMode mode in Enum.GetValues(typeof(ResampleMode)))
+            {
+                var turned = Pixels.Halves();
+                ImageEffects.RotateImage(ref turned, 180, Color.Green, mode);
+                Pixels.Near(Color.Blue, turned.GetPixel(5, 15), 2);
+                Pixels.Near(Color.Red, turned.GetPixel(35, 15), 2);
+                var flat = Pixels.Solid(Flat, 40, 30);
+                ImageEffects.RotateImage(ref flat, 30, Color.Green, mode);
+                Pixels.Near(Flat, Middle(flat), 1);
+            }
+            var quarter = Pixels.Halves();
+            ImageEffects.RotateImage(ref quarter, 90, Color.Green, ResampleMode.Bilinear3);
+            Pixels.Near(Color.Red, quarter.GetPixel(20, 2));
+            Pixels.Near(Color.FromArgb(0, 128, 0), quarter.GetPixel(1, 15));
+
+            using (var upright = ImageEffects.RotateWithBackground(Pixels.Halves(), 90, Color.Green))
+            {
+                Assert.True(upright.Width < upright.Height);
+                Pixels.Near(Color.Red, upright.GetPixel(upright.Width / 2, 5));
+                Pixels.Near(Color.Blue, upright.GetPixel(upright.Width / 2, upright.Height - 5));
+            }
+        }
+
+        [Fact]
+        public void DistortionsKeepAFlatColourAndNoAmountKeepsTheImage()
+        {
+            var effects = new Effect[]
+            {
+                (ref Bitmap b) => ImageEffects.ApplySwirl(ref b, 90, 20, 15, Color.Green),
+                (ref Bitmap b) => ImageEffects.ApplySwirl(ref b, 20.0, 15.0, 10.0),
+                (ref Bitmap b) => ImageEffects.ApplySwirl(ref b, 0.5, 3, 10.0, 20, 15),
+                (ref Bitmap b) => ImageEffects.ApplyTwirl(ref b, 20, 15, 10, Color.Green),
+                (ref Bitmap b) => ImageEffects.ApplyBulge(ref b, 20, 0, 0, Color.Green),
+                (ref Bitmap b) => ImageEffects.ApplyPinch(ref b, 5, 0, 0, Color.Green),
+                (ref Bitmap b) => ImageEffects.ApplyPolarWrap(ref b, Color.Green),
+                (ref Bitmap b) => ImageEffects.ApplyPolarRipple(ref b, 3, 20, 15),
+                (ref Bitmap b) => ImageEffects.ApplyPolarMosaic(ref b, 5, 10, 20, 15),
+                (ref Bitmap b) => ImageEffects.ApplyWave(ref b, WaveAxis.SIN, 3, 0.3),
+                (ref Bitmap b) => ImageEffects.ApplyWave(ref b, WaveAxis.XOR, 3, 0.3),
+                (ref Bitmap b) => ImageEffects.ApplyWave(ref b, WaveAxis.XOY, 3, 0.3),
+                (ref Bitmap b) => ImageEffects.ApplyRotationalWave(ref b, 3, 20, 15),
+                (ref Bitmap b) => ImageEffects.ApplyShiftDisplacement(ref b, 3, ShiftAxis.yoko),
+                (ref Bitmap b) => ImageEffects.ApplyShiftDisplacement(ref b, 3, ShiftAxis.tate),
+                (ref Bitmap b) => ImageEffects.ApplyShiftDisplacement(ref b, 3, ShiftAxis.yotate),
+                (ref Bitmap b) => ImageEffects.ApplyRandomJitter(ref b, 3),
+                (ref Bitmap b) => ImageEffects.ApplyKaleidoscope(ref b, 6, false, 1, Color.Green),
+                (ref Bitmap b) => ImageEffects.ApplyKaleidoscope(ref b, 6, true, 1, Color.Green),
+                (ref Bitmap b) => ImageEffects.MirrorAcrossLine(ref b, 20, 15, 90, Color.Green),
+                (ref Bitmap b) => ImageEffects.ShuffleTiles(ref b, 4),
+                (ref Bitmap b) => ImageEffects.ApplyZoomTrail(ref b, 0.9f, 20, 15),
+                (ref Bitmap b) => ImageEffects.ApplyNestedShrink(ref b, 0.8f, 10, 20, 15),
+                (ref Bitmap b) => ImageEffects.ExpandCanvasWithShift(ref b, 0.5f, ShiftDirection.Horizontal, Color.Green),
+                (ref Bitmap b) => ImageEffects.ExpandCanvasWithShift(ref b, 0.5f, ShiftDirection.Vertical, Color.Green),
+                (ref Bitmap b) => { b = ImageEffects.CreateSpinTile(b, 20, 15, 10, 30); return true; },
+                (ref Bitmap b) => { b = ImageEffects.CreateHexagonMotif(b, 20, 15, 10, 30); return true; },
+                (ref Bitmap b) => { b = ImageEffects.CreatePolygonTile(b, 5, 20, 15, 10, 30); return true; },
+            };
+            for (int i = 0; i < effects.Length; i++)
+            {
+                Color c = Middle(Run(Pixels.Solid(Flat, 40, 30), effects[i]));
+                Assert.True(Math.Abs(c.R - 200) <= 2 && Math.Abs(c.G - 100) <= 2 && Math.Abs(c.B - 30) <= 2, "effect " + i + ": " + c);
+            }
+            var fisheye = Run(Pixels.Solid(Flat, 40, 30), (ref Bitmap b) => ImageEffects.ApplyFisheyeDistortion(ref b));
+            Assert.Equal(PixelFormat.Format32bppArgb, fisheye.PixelFormat);
+            Pixels.Near(Flat, Middle(fisheye));
+
+            var still = Run(Pixels.Halves(), (ref Bitmap b) => ImageEffects.ApplySwirl(ref b, 0.0, 20, 15, Color.Green));
+            Pixels.Near(Color.Red, still.GetPixel(19, 15));
+            Pixels.Near(Color.Blue, still.GetPixel(20, 15));
+            var twisted = Run(Pixels.Halves(), (ref Bitmap b) => ImageEffects.ApplySwirl(ref b, 90, 20, 15, Color.Green));
+            Pixels.Near(Color.Blue, twisted.GetPixel(19, 15));
+
+            // A vertical mirror line through the middle copies the right half onto the left.
+            var mirrored = Run(Pixels.Halves(), (ref Bitmap b) => ImageEffects.MirrorAcrossLine(ref b, 20, 15, 90, Color.Green));
+            Pixels.Near(Color.Blue, mirrored.GetPixel(5, 15));
+        }
+
+        [Fact]
+        public void RotatedTilesPutTheOriginalInTheCornerOfTheirMode()
+        {
+            var corners = new[] { TileOrientation.Balance, TileOrientation.Clockwise, TileOrientation.Reverse, TileOrientation.Anticlockwise };
+            var at = new[] { new Point(2, 2), new Point(42, 2), new Point(2, 32), new Point(42, 32) };
+            for (int i = 0; i < 4; i++)
+            {
+                // libgdiplus 6.1 crashes in RotateFlip on a 24bpp bitmap that a Graphics drew on;
+                // a clone of it is not affected.
+                var b = Pixels.Solid(Color.Blue, 40, 30);
+                using (var g = Graphics.FromImage(b)) g.FillRectangle(Brushes.Red, 0, 0, 10, 10);
+                b = (Bitmap)b.Clone();
+                Assert.True(ImageEffects.CreateRotatedTiles(ref b, corners[i]));
+                Assert.Equal(new Size(80, 60), b.Size);
+                for (int j = 0; j < 4; j++)
+                    Pixels.Near(i == j ? Color.Red : Color.Blue, b.GetPixel(at[j].X, at[j].Y));
+            }
+        }
+    }
+}
