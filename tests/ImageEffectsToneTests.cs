@@ -38,13 +38,13 @@ namespace ToBlog.Tests
             Near(Color.FromArgb(r, g, b), actual, tolerance);
         }
 
-        /// <summary>
-        /// Runs an effect on a copy of a solid image and returns its middle pixel.
-        /// </summary>
-        public static Color Middle(Color c, Func<Bitmap, Bitmap> effect)
+        public static bool Same(Bitmap a, Bitmap b)
         {
-            using (var b = effect(Solid(c)))
-                return b.GetPixel(b.Width / 2, b.Height / 2);
+            if (a.Size != b.Size) return false;
+            for (int y = 0; y < a.Height; y++)
+                for (int x = 0; x < a.Width; x++)
+                    if (a.GetPixel(x, y) != b.GetPixel(x, y)) return false;
+            return true;
         }
     }
 
