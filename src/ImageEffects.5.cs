@@ -287,7 +287,9 @@ namespace ToBlog
             // call.
             b.Dispose();
 
-            b = b3;
+            // A clone, since libgdiplus fails in RotateFlip on a 24bpp bitmap a Graphics drew on.
+            b = (Bitmap)b3.Clone();
+            b3.Dispose();
             // The final rotation orients the ring differently for each direction u.
             if (u)
             {

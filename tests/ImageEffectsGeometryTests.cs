@@ -113,6 +113,24 @@ namespace ToBlog.Tests
         }
 
         [Fact]
+        public void PolarWarpWrapsTheRowsIntoARing()
+        {
+            foreach (bool reversed in new[] { true, false })
+            {
+                var b = Pixels.Solid(Color.Blue, 80, 60);
+                using (var g = Graphics.FromImage(b)) g.FillRectangle(Brushes.Red, 0, 0, 80, 30);
+                Assert.True(ImageEffects.ApplyPolarWarp(ref b, reversed, 60, 10, Color.Green));
+                Assert.Equal(new Size(122, 122), b.Size);
+                Pixels.Near(Color.FromArgb(0, 128, 0), b.GetPixel(61, 61));
+                // The top row goes to the outer edge when reversed, to the inner one otherwise.
+                Pixels.Near(reversed ? Color.Red : Color.Blue, b.GetPixel(61, 6));
+                Pixels.Near(reversed ? Color.Blue : Color.Red, b.GetPixel(61, 46));
+            }
+            var narrow = Pixels.Solid(Color.Blue, 80, 60);
+            Assert.False(ImageEffects.ApplyPolarWarp(ref narrow, true, 39, 10, Color.Green));
+        }
+
+        [Fact]
         public void RotatedTilesPutTheOriginalInTheCornerOfTheirMode()
         {
             var corners = new[] { TileOrientation.Balance, TileOrientation.Clockwise, TileOrientation.Reverse, TileOrientation.Anticlockwise };
