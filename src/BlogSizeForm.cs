@@ -1488,7 +1488,8 @@ namespace ToBlog
 			double gamma = contrast / 100d;
 			ImageEffects.ApplyGamma(ref bmp, gamma);
 			ImageEffects.ApplyErrorDiffusionBlend(ref bmp, 2, levelParam);
-			m_PictureBox1.Image = (Image)bmp.Clone();
+			// A 32bpp copy: Mono's PictureBox shows no 24bpp image on screen.
+			m_PictureBox1.Image = new Bitmap(bmp);
 			m_PictureBox1.Refresh();
 			this.Cursor = Cursors.Default;
 		}
@@ -1720,6 +1721,9 @@ namespace ToBlog
 				this.ToolStripMenuItemKoudo,
 				this.ToolStripMenuItemNamikaku,
 				this.toolStripMenuItemURL});
+			// 9 points, the menu size the bar was laid out for; Mono's menu font is 11 points, which
+			// pushes 鮮明 and URL off the bar.
+			this.menuStrip1.Font = new Font(SystemFonts.MenuFont.FontFamily, 9F);
 			this.menuStrip1.Location = new Point(0, 0);
 			this.menuStrip1.Name = "menuStrip1";
 			this.menuStrip1.Padding = new Padding(0);

@@ -23,6 +23,8 @@ namespace ToBlog.Tests
                     Photos.Click(form, "ToolStripMenuItemFileOpen");
 
                     Assert.Equal(new Size(320, 240), Photos.Shown(form).Size);
+                    // Mono's PictureBox shows no 24bpp image on screen.
+                    Assert.Equal(System.Drawing.Imaging.PixelFormat.Format32bppArgb, Photos.Shown(form).PixelFormat);
                     Assert.Equal("400x300→320x240", Ui.Get<ToolStripStatusLabel>(form, "toolStripStatusLabel1").Text);
                     foreach (var item in new[] { "ToolStripMenuItemRotate", "ToolStripMenuItemResize", "ToolStripMenuItemKoudo", "ToolStripMenuItemNamikaku" })
                         Assert.True(Ui.Get<ToolStripMenuItem>(form, item).Enabled, item);

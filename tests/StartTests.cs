@@ -20,6 +20,10 @@ namespace ToBlog.Tests
                     Assert.Equal(new[] { "ファイル", "保存履歴", "回転", "リサイズ", "明るさ", "鮮明", "URL" },
                         menu.Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray());
                     Assert.NotNull(form.Icon);
+                    // All fit on the bar, also once a photo narrows the window to 370.
+                    form.ClientSize = new System.Drawing.Size(370, 300);
+                    Application.DoEvents();
+                    Assert.All(menu.Items.Cast<ToolStripItem>(), i => Assert.Equal(ToolStripItemPlacement.Main, i.Placement));
                 }
             });
         }
