@@ -39,7 +39,7 @@ namespace ToBlog
     public unsafe abstract class ChannelBitmap : LockedBitmap
     {
         private readonly int bytesPerPixel;
-        protected int cursor;
+        private int cursor;
 
         protected ChannelBitmap(Bitmap b, PixelFormat format, int bytesPerPixel) : base(b, format)
         {
@@ -48,19 +48,27 @@ namespace ToBlog
 
         public byte this[int x, int y, ColorChannel c]
         {
-            get { return scan0[Offset(x, y, c)]; }
-            set { scan0[Offset(x, y, c)] = value; }
+            get { return scan0[y * stride + x * bytesPerPixel + Channel(c)]; }
+            set { scan0[y * stride + x * bytesPerPixel + Channel(c)] = value; }
         }
 
-        private int Offset(int x, int y, ColorChannel c)
+        /// <summary>
+        /// Channel c of the pixel at the cursor.
+        /// </summary>
+        protected byte this[ColorChannel c]
         {
-            int o = y * stride + x * bytesPerPixel;
+            get { return scan0[cursor + Channel(c)]; }
+            set { scan0[cursor + Channel(c)] = value; }
+        }
+
+        private static int Channel(ColorChannel c)
+        {
             switch (c)
             {
-                case ColorChannel.Red: return o + 2;
-                case ColorChannel.Green: return o + 1;
-                case ColorChannel.Blue: return o;
-                default: return o + 3;
+                case ColorChannel.Red: return 2;
+                case ColorChannel.Green: return 1;
+                case ColorChannel.Blue: return 0;
+                default: return 3;
             }
         }
 
@@ -96,24 +104,9 @@ namespace ToBlog
         public void SelectPixel(int x, int y) { MoveTo(x, y); }
         public void cf3(int x, int y) { MoveTo(x, y); }
 
-        public byte xe
-        {
-            get { return scan0[cursor + 2]; }
-            set { scan0[cursor + 2] = value; }
-        }
-
-        public byte xf
-        {
-            get { return scan0[cursor + 1]; }
-            set { scan0[cursor + 1] = value; }
-        }
-
-        public byte xg
-        {
-            get { return scan0[cursor]; }
-            set { scan0[cursor] = value; }
-        }
-
+        public byte xe { get { return this[ColorChannel.Red]; } set { this[ColorChannel.Red] = value; } }
+        public byte xf { get { return this[ColorChannel.Green]; } set { this[ColorChannel.Green] = value; } }
+        public byte xg { get { return this[ColorChannel.Blue]; } set { this[ColorChannel.Blue] = value; } }
         public byte Red { get { return xe; } set { xe = value; } }
         public byte Green { get { return xf; } set { xf = value; } }
         public byte Blue { get { return xg; } set { xg = value; } }
@@ -131,29 +124,10 @@ namespace ToBlog
 
         public void tj(int x, int y) { MoveTo(x, y); }
 
-        public byte xp
-        {
-            get { return scan0[cursor + 2]; }
-            set { scan0[cursor + 2] = value; }
-        }
-
-        public byte xq
-        {
-            get { return scan0[cursor + 1]; }
-            set { scan0[cursor + 1] = value; }
-        }
-
-        public byte xr
-        {
-            get { return scan0[cursor]; }
-            set { scan0[cursor] = value; }
-        }
-
-        public byte xs
-        {
-            get { return scan0[cursor + 3]; }
-            set { scan0[cursor + 3] = value; }
-        }
+        public byte xp { get { return this[ColorChannel.Red]; } set { this[ColorChannel.Red] = value; } }
+        public byte xq { get { return this[ColorChannel.Green]; } set { this[ColorChannel.Green] = value; } }
+        public byte xr { get { return this[ColorChannel.Blue]; } set { this[ColorChannel.Blue] = value; } }
+        public byte xs { get { return this[ColorChannel.Alpha]; } set { this[ColorChannel.Alpha] = value; } }
     }
 
     /// <summary>
