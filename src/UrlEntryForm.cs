@@ -17,6 +17,16 @@ namespace ToBlog
 		private IContainer components;
 		private Label labelName;
 		private Label labelUrl;
+		private TextBox textBoxName1;
+		private TextBox textBoxName2;
+		private TextBox textBoxName3;
+		private TextBox textBoxName4;
+		private TextBox textBoxName5;
+		private TextBox textBoxUrl1;
+		private TextBox textBoxUrl2;
+		private TextBox textBoxUrl3;
+		private TextBox textBoxUrl4;
+		private TextBox textBoxUrl5;
 		private TextBox[] textBoxNames;
 		private TextBox[] textBoxUrls;
 		private Button buttonSave;
@@ -25,6 +35,8 @@ namespace ToBlog
 		public UrlEntryForm()
 		{
 			InitializeComponent();
+			textBoxNames = new TextBox[] { textBoxName1, textBoxName2, textBoxName3, textBoxName4, textBoxName5 };
+			textBoxUrls = new TextBox[] { textBoxUrl1, textBoxUrl2, textBoxUrl3, textBoxUrl4, textBoxUrl5 };
 			ReadList();
 		}
 
@@ -75,13 +87,16 @@ namespace ToBlog
 			this.components = new Container();
 			this.labelName = new Label();
 			this.labelUrl = new Label();
-			this.textBoxNames = new TextBox[5];
-			this.textBoxUrls = new TextBox[5];
-			for (int i = 0; i < 5; i++)
-			{
-				this.textBoxNames[i] = new TextBox();
-				this.textBoxUrls[i] = new TextBox();
-			}
+			this.textBoxName1 = new TextBox();
+			this.textBoxName2 = new TextBox();
+			this.textBoxName3 = new TextBox();
+			this.textBoxName4 = new TextBox();
+			this.textBoxName5 = new TextBox();
+			this.textBoxUrl1 = new TextBox();
+			this.textBoxUrl2 = new TextBox();
+			this.textBoxUrl3 = new TextBox();
+			this.textBoxUrl4 = new TextBox();
+			this.textBoxUrl5 = new TextBox();
 			this.buttonSave = new Button();
 			this.buttonCancel = new Button();
 			this.SuspendLayout();
@@ -100,19 +115,75 @@ namespace ToBlog
 			this.labelUrl.Name = "labelUrl";
 			this.labelUrl.Text = "URL";
 			//
-			// textBoxNames, textBoxUrls
+			// textBoxName1
 			//
-			for (int i = 0; i < 5; i++)
-			{
-				this.textBoxNames[i].Location = new Point(8, 26 + i * 26);
-				this.textBoxNames[i].Name = "textBoxName" + (i + 1);
-				this.textBoxNames[i].Size = new Size(120, 19);
-				this.textBoxNames[i].TabIndex = i * 2;
-				this.textBoxUrls[i].Location = new Point(136, 26 + i * 26);
-				this.textBoxUrls[i].Name = "textBoxUrl" + (i + 1);
-				this.textBoxUrls[i].Size = new Size(300, 19);
-				this.textBoxUrls[i].TabIndex = i * 2 + 1;
-			}
+			this.textBoxName1.Location = new Point(8, 26);
+			this.textBoxName1.Name = "textBoxName1";
+			this.textBoxName1.Size = new Size(120, 19);
+			this.textBoxName1.TabIndex = 0;
+			//
+			// textBoxUrl1
+			//
+			this.textBoxUrl1.Location = new Point(136, 26);
+			this.textBoxUrl1.Name = "textBoxUrl1";
+			this.textBoxUrl1.Size = new Size(300, 19);
+			this.textBoxUrl1.TabIndex = 1;
+			//
+			// textBoxName2
+			//
+			this.textBoxName2.Location = new Point(8, 52);
+			this.textBoxName2.Name = "textBoxName2";
+			this.textBoxName2.Size = new Size(120, 19);
+			this.textBoxName2.TabIndex = 2;
+			//
+			// textBoxUrl2
+			//
+			this.textBoxUrl2.Location = new Point(136, 52);
+			this.textBoxUrl2.Name = "textBoxUrl2";
+			this.textBoxUrl2.Size = new Size(300, 19);
+			this.textBoxUrl2.TabIndex = 3;
+			//
+			// textBoxName3
+			//
+			this.textBoxName3.Location = new Point(8, 78);
+			this.textBoxName3.Name = "textBoxName3";
+			this.textBoxName3.Size = new Size(120, 19);
+			this.textBoxName3.TabIndex = 4;
+			//
+			// textBoxUrl3
+			//
+			this.textBoxUrl3.Location = new Point(136, 78);
+			this.textBoxUrl3.Name = "textBoxUrl3";
+			this.textBoxUrl3.Size = new Size(300, 19);
+			this.textBoxUrl3.TabIndex = 5;
+			//
+			// textBoxName4
+			//
+			this.textBoxName4.Location = new Point(8, 104);
+			this.textBoxName4.Name = "textBoxName4";
+			this.textBoxName4.Size = new Size(120, 19);
+			this.textBoxName4.TabIndex = 6;
+			//
+			// textBoxUrl4
+			//
+			this.textBoxUrl4.Location = new Point(136, 104);
+			this.textBoxUrl4.Name = "textBoxUrl4";
+			this.textBoxUrl4.Size = new Size(300, 19);
+			this.textBoxUrl4.TabIndex = 7;
+			//
+			// textBoxName5
+			//
+			this.textBoxName5.Location = new Point(8, 130);
+			this.textBoxName5.Name = "textBoxName5";
+			this.textBoxName5.Size = new Size(120, 19);
+			this.textBoxName5.TabIndex = 8;
+			//
+			// textBoxUrl5
+			//
+			this.textBoxUrl5.Location = new Point(136, 130);
+			this.textBoxUrl5.Name = "textBoxUrl5";
+			this.textBoxUrl5.Size = new Size(300, 19);
+			this.textBoxUrl5.TabIndex = 9;
 			//
 			// buttonSave
 			//
@@ -142,8 +213,16 @@ namespace ToBlog
 			this.ClientSize = new Size(444, 191);
 			this.Controls.Add(this.labelName);
 			this.Controls.Add(this.labelUrl);
-			this.Controls.AddRange(this.textBoxNames);
-			this.Controls.AddRange(this.textBoxUrls);
+			this.Controls.Add(this.textBoxName1);
+			this.Controls.Add(this.textBoxUrl1);
+			this.Controls.Add(this.textBoxName2);
+			this.Controls.Add(this.textBoxUrl2);
+			this.Controls.Add(this.textBoxName3);
+			this.Controls.Add(this.textBoxUrl3);
+			this.Controls.Add(this.textBoxName4);
+			this.Controls.Add(this.textBoxUrl4);
+			this.Controls.Add(this.textBoxName5);
+			this.Controls.Add(this.textBoxUrl5);
 			this.Controls.Add(this.buttonSave);
 			this.Controls.Add(this.buttonCancel);
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
