@@ -11,7 +11,7 @@ namespace ToBlog.Tests
     /// </summary>
     public class ImageEffectsCompositeTests
     {
-        static readonly Color Flat = Color.FromArgb(200, 100, 30);
+        static readonly Color Flat = Pixels.Flat;
 
         static int Alpha(Bitmap b, int x, int y)
         {

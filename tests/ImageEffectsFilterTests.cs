@@ -11,24 +11,16 @@ namespace ToBlog.Tests
     /// </summary>
     public class ImageEffectsFilterTests
     {
-        delegate bool Effect(ref Bitmap b);
-
-        static readonly Color Flat = Color.FromArgb(200, 100, 30);
-
-        static Bitmap Run(Bitmap b, Effect effect)
-        {
-            Assert.True(effect(ref b));
-            return b;
-        }
+        static readonly Color Flat = Pixels.Flat;
 
         static Color FlatResult(Effect effect, PixelFormat f = PixelFormat.Format24bppRgb)
         {
-            return Run(Pixels.Solid(Flat, 24, 24, f), effect).GetPixel(12, 12);
+            return Pixels.Run(Pixels.Solid(Flat, 24, 24, f), effect).GetPixel(12, 12);
         }
 
         static Bitmap EdgeResult(Effect effect, PixelFormat f = PixelFormat.Format24bppRgb)
         {
-            return Run(Pixels.Halves(24, 24, f), effect);
+            return Pixels.Run(Pixels.Halves(24, 24, f), effect);
         }
 
         [Fact]

@@ -11,15 +11,7 @@ namespace ToBlog.Tests
     /// </summary>
     public class ImageEffectsGeometryTests
     {
-        delegate bool Effect(ref Bitmap b);
-
-        static readonly Color Flat = Color.FromArgb(200, 100, 30);
-
-        static Bitmap Run(Bitmap b, Effect effect)
-        {
-            Assert.True(effect(ref b));
-            return b;
-        }
+        static readonly Color Flat = Pixels.Flat;
 
         static Color Middle(Bitmap b)
         {
@@ -94,21 +86,21 @@ namespace ToBlog.Tests
             };
             for (int i = 0; i < effects.Length; i++)
             {
-                Color c = Middle(Run(Pixels.Solid(Flat, 40, 30), effects[i]));
+                Color c = Middle(Pixels.Run(Pixels.Solid(Flat, 40, 30), effects[i]));
                 Assert.True(Math.Abs(c.R - 200) <= 2 && Math.Abs(c.G - 100) <= 2 && Math.Abs(c.B - 30) <= 2, "effect " + i + ": " + c);
             }
-            var fisheye = Run(Pixels.Solid(Flat, 40, 30), (ref Bitmap b) => ImageEffects.ApplyFisheyeDistortion(ref b));
+            var fisheye = Pixels.Run(Pixels.Solid(Flat, 40, 30), (ref Bitmap b) => ImageEffects.ApplyFisheyeDistortion(ref b));
             Assert.Equal(PixelFormat.Format32bppArgb, fisheye.PixelFormat);
             Pixels.Near(Flat, Middle(fisheye));
 
-            var still = Run(Pixels.Halves(), (ref Bitmap b) => ImageEffects.ApplySwirl(ref b, 0.0, 20, 15, Color.Green));
+            var still = Pixels.Run(Pixels.Halves(), (ref Bitmap b) => ImageEffects.ApplySwirl(ref b, 0.0, 20, 15, Color.Green));
             Pixels.Near(Color.Red, still.GetPixel(19, 15));
             Pixels.Near(Color.Blue, still.GetPixel(20, 15));
-            var twisted = Run(Pixels.Halves(), (ref Bitmap b) => ImageEffects.ApplySwirl(ref b, 90, 20, 15, Color.Green));
+            var twisted = Pixels.Run(Pixels.Halves(), (ref Bitmap b) => ImageEffects.ApplySwirl(ref b, 90, 20, 15, Color.Green));
             Pixels.Near(Color.Blue, twisted.GetPixel(19, 15));
 
             // A vertical mirror line through the middle copies the right half onto the left.
-            var mirrored = Run(Pixels.Halves(), (ref Bitmap b) => ImageEffects.MirrorAcrossLine(ref b, 20, 15, 90, Color.Green));
+            var mirrored = Pixels.Run(Pixels.Halves(), (ref Bitmap b) => ImageEffects.MirrorAcrossLine(ref b, 20, 15, 90, Color.Green));
             Pixels.Near(Color.Blue, mirrored.GetPixel(5, 15));
         }
 

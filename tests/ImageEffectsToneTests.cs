@@ -17,14 +17,6 @@ namespace ToBlog.Tests
             return b.GetPixel(3, 3);
         }
 
-        delegate bool RefEffect(ref Bitmap b);
-
-        static Bitmap Run(Bitmap b, RefEffect effect)
-        {
-            Assert.True(effect(ref b));
-            return b;
-        }
-
         [Fact]
         public void PointOperationsWorkOnEachChannel()
         {
@@ -95,14 +87,14 @@ namespace ToBlog.Tests
         [Fact]
         public void IndexedGrayAndItsPalettes()
         {
-            var b = Run(Pixels.Solid(Color.FromArgb(100, 150, 200)), ImageEffects.ConvertToIndexedGray);
+            var b = Pixels.Run(Pixels.Solid(Color.FromArgb(100, 150, 200)), ImageEffects.ConvertToIndexedGray);
             Assert.Equal(PixelFormat.Format8bppIndexed, b.PixelFormat);
             Pixels.Near(140, 140, 140, b.GetPixel(1, 1));
-            Run(b, ImageEffects.InvertGrayscale);
+            Pixels.Run(b, ImageEffects.InvertGrayscale);
             Pixels.Near(115, 115, 115, b.GetPixel(1, 1));
             Assert.True(ImageEffects.ApplyGradientPalette(b, Color.FromArgb(0, 0, 255), Color.FromArgb(255, 0, 0)));
             Pixels.Near(115, 0, 140, b.GetPixel(1, 1));
-            Run(b, ImageEffects.GrayscalePalette);
+            Pixels.Run(b, ImageEffects.GrayscalePalette);
             Pixels.Near(50, 50, 50, b.GetPixel(1, 1));
             Assert.True(ImageEffects.MakeGrayPalette(b));
             Assert.Equal(Color.FromArgb(255, 7, 7, 7), b.Palette.Entries[7]);
@@ -113,7 +105,7 @@ namespace ToBlog.Tests
 
             var stretched = Pixels.Solid(Color.FromArgb(100, 100, 100), 20, 20);
             using (var gr = Graphics.FromImage(stretched)) gr.FillRectangle(new SolidBrush(Color.FromArgb(150, 150, 150)), 0, 0, 10, 20);
-            var gray = Run(stretched, ImageEffects.ConvertToIndexedGray);
+            var gray = Pixels.Run(stretched, ImageEffects.ConvertToIndexedGray);
             Assert.True(ImageEffects.StretchGrayContrast(ref gray));
             Assert.True(gray.GetPixel(15, 5).R < 100 && gray.GetPixel(5, 5).R > 150, gray.GetPixel(15, 5) + " " + gray.GetPixel(5, 5));
 

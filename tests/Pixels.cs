@@ -4,11 +4,24 @@ using System.Drawing.Imaging;
 
 namespace ToBlog.Tests
 {
+    delegate bool Effect(ref Bitmap b);
+
     /// <summary>
     /// Images for the ImageEffects tests, and colour comparisons.
     /// </summary>
     static class Pixels
     {
+        public static readonly Color Flat = Color.FromArgb(200, 100, 30);
+
+        /// <summary>
+        /// Runs an effect that must succeed and returns the bitmap it leaves.
+        /// </summary>
+        public static Bitmap Run(Bitmap b, Effect effect)
+        {
+            Xunit.Assert.True(effect(ref b));
+            return b;
+        }
+
         public static Bitmap Solid(Color c, int w = 24, int h = 24, PixelFormat f = PixelFormat.Format24bppRgb)
         {
             var b = new Bitmap(w, h, f);
