@@ -138,7 +138,7 @@ namespace ToBlog
                 while ((oneRead = sr.ReadLine()) != null)
                 {
                     string[] sA = oneRead.Split(new char[] { '\t' });
-					if (!sA[0].Trim().Equals(""))
+					if (sA.Length > 1 && !sA[0].Trim().Equals(""))
 					{
 						switch (i)
 						{
@@ -313,9 +313,9 @@ namespace ToBlog
 				return;
 			}
 
-			using (FileStream fs = File.OpenRead(sourceFilePath))
+			try
 			{
-				try
+				using (FileStream fs = File.OpenRead(sourceFilePath))
 				{
 					// The decoded image is disposed at the end of this block. Only picture1, made
 					// by Resize, outlives it.
@@ -327,6 +327,9 @@ namespace ToBlog
 						// 画像の向きを呼び戻す for JPEG [n]
 						switch (nOrientation1)
 						{
+							case 3:
+								source.RotateFlip(RotateFlipType.Rotate180FlipNone);
+								break;
 							case 4:
 								source.RotateFlip(RotateFlipType.Rotate180FlipX);
 								break;
@@ -451,11 +454,11 @@ namespace ToBlog
 						ToolStripMenuItemNamikaku.Enabled = true;
 					}
 				}
-				catch
-				{
-					MessageBox.Show("画像が不正なため読み込むことができませんでした。", "BlogSize");
-					return;
-				}
+			}
+			catch
+			{
+				MessageBox.Show("画像が不正なため読み込むことができませんでした。", "BlogSize");
+				return;
 			}
 		}
 
@@ -975,9 +978,10 @@ namespace ToBlog
 
 			string outFilePath = "";
 
-			// A click without dragging leaves start equal to end on both axes. That counts as no
-			// selection, and the whole image is saved.
-			if (squareMinX == squareMaxX && squareMinY == squareMaxY)
+			// A click without dragging, or a drag along one axis only, leaves start equal to end on
+			// at least one axis. That frames no area and counts as no selection, and the whole image
+			// is saved.
+			if (squareMinX == squareMaxX || squareMinY == squareMaxY)
 			{
 				picture2 = new Bitmap(m_PictureBox1.Image.Width, m_PictureBox1.Image.Height);
 
@@ -1178,6 +1182,7 @@ namespace ToBlog
 
 				MessageBox.Show("\"" + outFilePath + "\"\nを保存しました。", "BlogSize");
 			}
+			picture2.Dispose();
 		}
 
 		//リサイズ
@@ -1305,7 +1310,7 @@ namespace ToBlog
 			string path = "";
 
 			//レジストリキーを取得する
-			Microsoft.Win32.RegistryKey cr = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(pathInRegistry);
+			using (Microsoft.Win32.RegistryKey cr = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(pathInRegistry))
 			if (cr != null)
 			{
 				//"既定値"で設定されている値を取得する
@@ -1488,8 +1493,13 @@ namespace ToBlog
 			double gamma = contrast / 100d;
 			ImageEffects.ApplyGamma(ref bmp, gamma);
 			ImageEffects.ApplyErrorDiffusionBlend(ref bmp, 2, levelParam);
-			// A 32bpp copy: Mono's PictureBox shows no 24bpp image on screen.
-			m_PictureBox1.Image = new Bitmap(bmp);
+			// A 32bpp copy: Mono's PictureBox shows no 24bpp image on screen. The working bitmap
+			// and the image shown before are released.
+			using (Image shown = m_PictureBox1.Image)
+			{
+				m_PictureBox1.Image = new Bitmap(bmp);
+			}
+			bmp.Dispose();
 			m_PictureBox1.Refresh();
 			this.Cursor = Cursors.Default;
 		}

@@ -43,6 +43,7 @@ namespace ToBlog {
         /// </summary>
         void Re_List() {
             //一旦リストアイテムを削除
+            foreach (ImageItem item in lb.Items) item.Thumbnail.Dispose();
             lb.Items.Clear();
 
             //saveリストがあるかチェック
@@ -74,11 +75,12 @@ namespace ToBlog {
 
             sr.Close();
 
-            // Close only queues the form to close; execution continues, the loop below writes
-            // nothing and the list stays empty.
+            // Close only queues the form to close; execution continues with the file emptied, the
+            // loop below writes nothing and the list stays empty.
             if ( list.ToArray().Length == 0 ) {
                 MessageBox.Show("保存履歴がありません。", "BlogSize");
                 Close();
+                File.WriteAllText( path, "", Encoding.GetEncoding( 932 ) );
             }
 
             //ファイルの更新
@@ -99,9 +101,14 @@ namespace ToBlog {
                 using (FileStream file = File.OpenRead( n )) {
 
 
-                    // Validation is off to load faster; a non-image file throws here and aborts
-                    // the whole rebuild.
-                    System.Drawing.Image image = System.Drawing.Image.FromStream(file, false, false);
+                    // Validation is off to load faster; a non-image file throws here and its entry
+                    // is skipped.
+                    System.Drawing.Image image;
+                    try {
+                        image = System.Drawing.Image.FromStream(file, false, false);
+                    } catch (ArgumentException) {
+                        continue;
+                    }
                     try {
 
                         float p1 = 0.0f;
@@ -258,13 +265,15 @@ namespace ToBlog {
                                 p2 = (float)pb.Height / (float)image.Height;
 
 
-                                Image sbitmap2 = ImageEffects.Resize((Bitmap)image, Math.Min(p1, p2), InterpolationMode.HighQualityBicubic);
+                                using (Image sbitmap2 = ImageEffects.Resize((Bitmap)image, Math.Min(p1, p2), InterpolationMode.HighQualityBicubic)) {
 
-                                e.Graphics.DrawImage(sbitmap2, new Point((pb.Width - sbitmap2.Width) / 2, (pb.Height - sbitmap2.Height) / 2));
+                                    e.Graphics.DrawImage(sbitmap2, new Point((pb.Width - sbitmap2.Width) / 2, (pb.Height - sbitmap2.Height) / 2));
+                                }
 
                             } else {
-                                Image sbitmap2 = ImageEffects.Resize((Bitmap)image, 1.0f, InterpolationMode.HighQualityBicubic);
-                                e.Graphics.DrawImage(sbitmap2, new Point((pb.Width - sbitmap2.Width) / 2, (pb.Height - sbitmap2.Height) / 2));
+                                using (Image sbitmap2 = ImageEffects.Resize((Bitmap)image, 1.0f, InterpolationMode.HighQualityBicubic)) {
+                                    e.Graphics.DrawImage(sbitmap2, new Point((pb.Width - sbitmap2.Width) / 2, (pb.Height - sbitmap2.Height) / 2));
+                                }
                             }
 
                         }

@@ -22,8 +22,10 @@ namespace ToBlog {
             Rectangle r = ClientRectangle;
             RectangleF rectangle =
               new RectangleF(r.X, ClientRectangle.Y, ClientRectangle.Width, ClientRectangle.Height);
-            e.Graphics.DrawString(GuideString(e.Graphics, Text),
-              Font, new SolidBrush(ForeColor), rectangle);
+            using (Brush brush = new SolidBrush(ForeColor)) {
+                e.Graphics.DrawString(GuideString(e.Graphics, Text),
+                  Font, brush, rectangle);
+            }
         }
 
         private string GuideString(Graphics g, string fullpath) {
@@ -42,13 +44,13 @@ namespace ToBlog {
         /// <summary>
         /// First replaces the middle segment with "..."; later calls remove a neighbour of it while
         /// keeping the first and last segments. For example, C:\a\b\c\f.png becomes
-        /// C:\a\...\c\f.png.
+        /// C:\a\...\c\f.png. A path of one or two segments has no middle and is kept whole.
         /// </summary>
         private string MakeShort(string path) {
             string p1 = path;
             List<string> dirs = new List<string>(p1.Split('\\'));
             int center = dirs.Count / 2;
-            if (dirs[center] != "...") {
+            if (dirs.Count > 2 && dirs[center] != "...") {
                 dirs[center] = "...";
             } else if (dirs.Count % 2 == 0 && center > 1) {
                 dirs.RemoveAt(center - 1);

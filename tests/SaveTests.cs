@@ -67,6 +67,13 @@ namespace ToBlog.Tests
                         Assert.True(left.R > 200 && left.B < 60, left.ToString());
                         Assert.True(right.B > 200 && right.R < 60, right.ToString());
                     }
+
+                    // A drag along one axis frames no area, so the whole picture is saved.
+                    Ui.Call(pb, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 100, 20, 0));
+                    Ui.Call(pb, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 100, 70, 0));
+                    Save(form, "ToolStripMenuItemSaveSameFolder");
+                    using (var b = Load(saved))
+                        Assert.Equal(new Size(320, 240), b.Size);
                 }
             });
         }
@@ -138,7 +145,9 @@ namespace ToBlog.Tests
         {
             string photo = Photos.Make(dir, "a.jpg", 400, 300);
             string gone = Path.Combine(dir, "gone.jpg");
-            string[] history = { photo, gone, Photos.Make(dir, "b.jpg", 30, 20) };
+            string bad = Path.Combine(dir, "bad.jpg");
+            File.WriteAllText(bad, "not a picture");
+            string[] history = { photo, gone, bad, Photos.Make(dir, "b.jpg", 30, 20) };
             File.WriteAllLines(historyPath, history, Encoding.GetEncoding(932));
             Ui.Run(() =>
             {
@@ -150,7 +159,7 @@ namespace ToBlog.Tests
                         Assert.Equal(2, lb.Items.Count);
                         lb.SelectedIndex = 1;
                         var label = Ui.Get<PathLabel>(list, "pathLabel1");
-                        Assert.Equal(history[2], label.Text);
+                        Assert.Equal(history[3], label.Text);
                         lb.SelectedIndex = 0;
                         Assert.Equal(photo, label.Text);
 
@@ -178,7 +187,7 @@ namespace ToBlog.Tests
                     });
                 }
             });
-            Assert.Equal(new[] { photo, history[2] }, History());
+            Assert.Equal(new[] { photo, bad, history[3] }, History());
         }
 
         [Fact]
