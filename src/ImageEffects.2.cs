@@ -757,6 +757,7 @@ namespace ToBlog{
 
 
             gp.Dispose();
+            pen.Dispose();
             return true;
         }
 

@@ -656,6 +656,7 @@ namespace ToBlog
 			g = Graphics.FromImage(b); // 24bppRgb Image
 			g.FillRectangle(brush, r);
 			g.Dispose();
+			brush.Dispose();
 
 			PixelBuffer ob2 = new PixelBuffer(b);
 

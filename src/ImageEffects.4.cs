@@ -344,6 +344,7 @@ namespace ToBlog
 
             bit.Dispose();
             g.Dispose();
+            DisposeAll(bmp, pen);
             ConvertToIndexedGray(ref b);
             ApplyGradientPalette(b, black, white);
 
@@ -607,7 +608,7 @@ namespace ToBlog
             for (i = 0; i < width - 1 + waveLength; i += waveLength)
             {
                 ou = !ou;
-                for (j = 0; j < height - 1; j++)
+                for (j = 0; j < height; j++)
                 {
                     int r, gr, bl, number, temp;
                     r = gr = bl = number = 0;
@@ -658,7 +659,7 @@ namespace ToBlog
                     }
                 }
             }
-            DisposeAll(new IDisposable[] { bmp, g, bu });
+            DisposeAll(new IDisposable[] { bmp, g, bu, pen });
             return true;
         }
 

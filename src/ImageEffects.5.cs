@@ -162,6 +162,7 @@ namespace ToBlog
             g.Dispose();
 
             TextureBrush b02 = new TextureBrush(b3);
+            b3.Dispose();
             return b02;
         }
 
@@ -1183,6 +1184,7 @@ namespace ToBlog
             b2.Dispose();
             g.Dispose();
             b1.Dispose();
+            p.Dispose();
             return true;
         }
     }

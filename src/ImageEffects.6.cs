@@ -11,7 +11,8 @@ namespace ToBlog
         /// Draws ever smaller copies of the image, each scaled by Scale^n about the point (F0x,
         /// F0y), so that point stays fixed while the copies trail towards it. The method returns
         /// false and leaves b unchanged when the format is not 24bpp RGB, when the point lies
-        /// outside the image, or when Scale is outside 0..1.
+        /// outside the image, or when Scale is below 0 or reaches 1, since a scale of 1 never
+        /// shrinks the copies.
         /// </summary>
         public static bool ApplyZoomTrail(ref Bitmap b, float Scale, float F0x, float F0y) {
             if (b.PixelFormat != System.Drawing.Imaging.PixelFormat.Format24bppRgb) {
@@ -23,7 +24,7 @@ namespace ToBlog
             if (F0x < 0 | F0x > Wide | F0y < 0 | F0y > Height) {
                 return false;
             }
-            if (Scale > 1 | Scale < 0) {
+            if (Scale >= 1 | Scale < 0) {
                 return false;
             }
             // Every pass draws from this snapshot and not from b. Copies of already-drawn trails
@@ -68,7 +69,7 @@ namespace ToBlog
             if (F0x < 0 | F0x > Wide | F0y < 0 | F0y > Height) {
                 return false;
             }
-            if (Scale > 1 | Scale < 0) {
+            if (Scale >= 1 | Scale < 0) {
                 return false;
             }
             Bitmap b0 = b.Clone() as Bitmap;
@@ -668,8 +669,8 @@ namespace ToBlog
             for (int i = 0; i < TreeN; i++) {
                 // Offsets are rounded to whole pixels. For example, at 180 degrees with TreeN 3,
                 // the x offsets are -1, -2 and -3.
-                x0[i] = (int)(cosx * (i + 1) + 0.5);
-                y0[i] = (int)(sinx * (i + 1) + 0.5);
+                x0[i] = (int)Math.Floor(cosx * (i + 1) + 0.5);
+                y0[i] = (int)Math.Floor(sinx * (i + 1) + 0.5);
             }
             Bitmap b0 = b.Clone() as Bitmap;
             // Reading from the clone keeps already-blurred pixels out of later averages.
@@ -793,8 +794,8 @@ namespace ToBlog
             System.Random r0 = new Random();
             int y0, y1;
             PixelBuffer p = new PixelBuffer(b);
-            for (int y = 0; y < height - 1; y += maxN) {
-                for (int x = 0; x < wide - 1; x += maxN) {
+            for (int y = 0; y < height; y += maxN) {
+                for (int x = 0; x < wide; x += maxN) {
                     //取出当前区域
                     x0 = 0;
                     for (int yy = y; yy < y + maxN; yy++) {

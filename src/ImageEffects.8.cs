@@ -151,7 +151,7 @@ namespace ToBlog
                 // Bars are scaled so the tallest is 140 pixels, reaching from the baseline at y =
                 // 150 up to y = 10. For example, a bin with half the maximum count draws 70
                 // pixels.
-                histogram[i] = histogram[i] * 140 / max;
+                histogram[i] = (int)((long)histogram[i] * 140 / max);
             }
             g = new Bitmap(275, 160, PixelFormat.Format24bppRgb);
             Graphics gp = Graphics.FromImage(g);
@@ -202,6 +202,7 @@ namespace ToBlog
 
 
             gp.Dispose();
+            pen.Dispose();
             return true;
         }
 
@@ -402,10 +403,12 @@ namespace ToBlog
 
             double L = 1;
             // N is the number of pixels cut off at each end. For example, 1000 x 800 pixels with
-            // the default 1.5% gives N = 12000.
+            // the default 1.5% gives N = 12000. N stays below half of all pixels, so both running
+            // counts below pass it and the two ends never cross.
             int N = (int)(width * height * 0.015);//默认0.015*W*H
             if (param.Length != 0)
                 N = (int)(width * height * param[0] / 100);//根据第一个数调整N
+            N = Math.Min(N, (width * height - 1) / 2);
 
 
             int H;

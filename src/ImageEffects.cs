@@ -121,7 +121,7 @@ namespace ToBlog
             for (int k = 0; k < 256; k++)
             {
                 // Bars are scaled so the tallest reaches 140 pixels above the baseline at y = 150.
-                hist[k] = (hist[k]) * 140 / max;
+                hist[k] = (int)((long)hist[k] * 140 / max);
             }
             re = new Bitmap(275, 160, PixelFormat.Format24bppRgb);
             Graphics g = Graphics.FromImage(re);
@@ -151,6 +151,7 @@ namespace ToBlog
                 else g.DrawLine(p1, 10 + 5 * k, 150, 10 + 5 * k, 152);
             }
             g.Dispose(); //重要
+            p1.Dispose();
 
             return true;
         }
@@ -772,8 +773,10 @@ namespace ToBlog
             int w = b.Width;
             int h = b.Height;
             // Sizes are truncated, so 101 pixels at ratio 0.5 gives 50. The pixel format follows
-            // the source.
-            Bitmap re = new Bitmap((int)(w * ratio), (int)(h * ratio), b.PixelFormat);
+            // the source, except that an indexed one, which Graphics cannot draw on, gives 32-bit
+            // ARGB.
+            PixelFormat pf = (b.PixelFormat & PixelFormat.Indexed) != 0 ? PixelFormat.Format32bppArgb : b.PixelFormat;
+            Bitmap re = new Bitmap((int)(w * ratio), (int)(h * ratio), pf);
             Graphics t = Graphics.FromImage(re);
             t.InterpolationMode = cl;
             t.DrawImage(b, new RectangleF(0, 0, (w * ratio), (h * ratio)));
@@ -891,8 +894,9 @@ namespace ToBlog
             int w = b.Width + 2;
             int h = b.Height + 2;
             PixelFormat pf;
-            // Transparent background forces 32-bit ARGB so the corners can stay transparent.
-            if (c == Color.Transparent) { pf = PixelFormat.Format32bppArgb; }
+            // Transparent background forces 32-bit ARGB so the corners can stay transparent, and
+            // so does an indexed source, which Graphics cannot draw on.
+            if (c == Color.Transparent || (b.PixelFormat & PixelFormat.Indexed) != 0) { pf = PixelFormat.Format32bppArgb; }
             else { pf = b.PixelFormat; }
             Bitmap tmp = new Bitmap(w, h, pf);
             Graphics g = Graphics.FromImage(tmp);
@@ -918,6 +922,7 @@ namespace ToBlog
             g.DrawImageUnscaled(tmp, 0, 0);
             g.Dispose();
             tmp.Dispose();
+            DisposeAll(gp, mx);
             return re;
         }
 
@@ -957,7 +962,7 @@ namespace ToBlog
             {
                 // The same 140-pixel scaling as the colour histogram is used, measured from the
                 // tallest bin.
-                hist[i] = hist[i] * 140 / mx;
+                hist[i] = (int)((long)hist[i] * 140 / mx);
             }
             g = new Bitmap(275, 180, PixelFormat.Format24bppRgb);
             Graphics t = Graphics.FromImage(g);
@@ -991,6 +996,7 @@ namespace ToBlog
                 t.DrawLine(pn, 10 + i, 175, 10 + i, 158);
             }
             t.Dispose();
+            pn.Dispose();
             return true;
         }
 

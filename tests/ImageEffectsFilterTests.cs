@@ -56,7 +56,8 @@ namespace ToBlog.Tests
             Pixels.Near(Flat, FlatResult(motion, PixelFormat.Format32bppArgb));
             Pixels.Near(Flat, FlatResult(zoom));
             Pixels.Near(Flat, FlatResult(spin));
-            Pixels.Near(127, 0, 127, EdgeResult(directional).GetPixel(12, 12), 1);
+            // The samples start one pixel back: the blue pixel and three red ones.
+            Pixels.Near(191, 0, 63, EdgeResult(directional).GetPixel(12, 12), 1);
             Pixels.Near(153, 0, 102, EdgeResult(motion, PixelFormat.Format32bppArgb).GetPixel(12, 12), 1);
             Pixels.Near(127, 0, 127, EdgeResult(zoom).GetPixel(11, 12), 1);
             Pixels.Near(Color.Red, EdgeResult(spin).GetPixel(11, 12));

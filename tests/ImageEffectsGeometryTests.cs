@@ -48,6 +48,13 @@ namespace ToBlog.Tests
                 Pixels.Near(Color.Red, upright.GetPixel(upright.Width / 2, 5));
                 Pixels.Near(Color.Blue, upright.GetPixel(upright.Width / 2, upright.Height - 5));
             }
+
+            // Graphics cannot draw on an indexed image.
+            var gray = Pixels.Run(Pixels.Halves(), ImageEffects.ConvertToIndexedGray);
+            using (var small = ImageEffects.Resize(gray, 0.5f, InterpolationMode.NearestNeighbor))
+                Assert.Equal(new Size(20, 15), small.Size);
+            using (var upright = ImageEffects.RotateWithBackground(gray, 90, Color.Green))
+                Assert.True(upright.Width < upright.Height);
         }
 
         [Fact]
@@ -89,6 +96,15 @@ namespace ToBlog.Tests
                 Color c = Middle(Pixels.Run(Pixels.Solid(Flat, 40, 30), effects[i]));
                 Assert.True(Math.Abs(c.R - 200) <= 2 && Math.Abs(c.G - 100) <= 2 && Math.Abs(c.B - 30) <= 2, "effect " + i + ": " + c);
             }
+            // A scale of 1 never shrinks the copies, so it is refused.
+            var endless = System.Threading.Tasks.Task.Run(() =>
+            {
+                var b = Pixels.Solid(Flat, 40, 30);
+                return ImageEffects.ApplyZoomTrail(ref b, 1, 20, 15) || ImageEffects.ApplyNestedShrink(ref b, 1, 10, 20, 15);
+            });
+            Assert.True(endless.Wait(TimeSpan.FromSeconds(10)), "a scale of 1 returns");
+            Assert.False(endless.Result);
+
             var fisheye = Pixels.Run(Pixels.Solid(Flat, 40, 30), (ref Bitmap b) => ImageEffects.ApplyFisheyeDistortion(ref b));
             Assert.Equal(PixelFormat.Format32bppArgb, fisheye.PixelFormat);
             Pixels.Near(Flat, Middle(fisheye));

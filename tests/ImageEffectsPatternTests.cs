@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Linq;
 using Xunit;
 
 namespace ToBlog.Tests
@@ -210,6 +211,14 @@ namespace ToBlog.Tests
                     Assert.True(Pixels.Same(flat, make(Pixels.Solid(Color.FromArgb(128, 128, 128)))));
                     Assert.False(Pixels.Same(flat, halves));
                 }
+            }
+            // 16 million pixels in one bin: the tallest bar still reaches 140 pixels, up to y = 10.
+            using (var large = Pixels.Solid(Color.Gray, 4000, 4000))
+            {
+                Assert.True(ImageEffects.CreateHistogram(large, out histogram));
+                Assert.NotEqual(Color.AntiqueWhite.ToArgb(), histogram.GetPixel(10, 20).ToArgb());
+                Assert.True(ImageEffects.RenderGrayHistogram(large, out histogram));
+                Assert.Contains(Enumerable.Range(10, 256), x => histogram.GetPixel(x, 20).ToArgb() != Color.AntiqueWhite.ToArgb());
             }
             var gray = Pixels.Halves();
             Assert.True(ImageEffects.ConvertToIndexedGray(ref gray));

@@ -114,6 +114,12 @@ namespace ToBlog.Tests
             Assert.True(ImageEffects.StretchContrast(ref colour));
             Color dark = colour.GetPixel(15, 5), light = colour.GetPixel(5, 5);
             Assert.True(dark.G < 100 && light.G > 140 && light.R > light.B, dark + " " + light);
+
+            // At 100 the two cuts would overlap; the darker half goes black and the lighter white.
+            var cut = Pixels.Solid(Color.FromArgb(180, 180, 180), 20, 20);
+            using (var gr = Graphics.FromImage(cut)) gr.FillRectangle(new SolidBrush(Color.FromArgb(60, 60, 60)), 0, 0, 10, 20);
+            Assert.True(ImageEffects.StretchContrast(ref cut, 100));
+            Assert.True(cut.GetPixel(5, 5).R < 20 && cut.GetPixel(15, 5).R > 200, cut.GetPixel(5, 5) + " " + cut.GetPixel(15, 5));
         }
 
         [Fact]

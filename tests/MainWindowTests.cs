@@ -82,6 +82,10 @@ namespace ToBlog.Tests
             string dir = Photos.NewFolder();
             string first = Photos.Make(dir, "a.jpg", 400, 300);
             string second = Photos.Make(dir, "b.jpg", 300, 600);
+            string gif = Path.Combine(dir, "c.gif");
+            using (var b = new Bitmap(400, 300))
+            using (var fs = File.Create(gif))
+                b.Save(fs, System.Drawing.Imaging.ImageFormat.Gif);
             Ui.Run(() =>
             {
                 using (var form = Photos.Open(first))
@@ -100,6 +104,10 @@ namespace ToBlog.Tests
                     var text = new DragEventArgs(new DataObject(DataFormats.Text, "x"), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
                     Ui.Call(form, "OnDragEnter", text);
                     Assert.Equal(DragDropEffects.None, text.Effect);
+
+                    // A GIF decodes to an indexed image.
+                    Photos.Drop(form, gif);
+                    Assert.Equal(new Size(320, 240), Photos.Shown(form).Size);
                 }
             });
         }
