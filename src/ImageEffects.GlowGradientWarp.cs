@@ -364,8 +364,8 @@ namespace ToBlog
 					alpha = Math.Sin(pi * y / bh2) * Math.Sin(pi * x / bw2);
 
 					// New pixel
-					ob.SetPosition(x + px, y + py);
-					ob2.SetPosition(x, y);
+					ob.SelectPixel(x + px, y + py);
+					ob2.SelectPixel(x, y);
 
 					// This is a synthesizing image (ob2) and a specified image overlay
 					ob.Red = (byte)((1 - alpha) * ob.Red + alpha * ob2.Red);
@@ -1013,7 +1013,7 @@ namespace ToBlog
 								continue;
 
 
-							ob.SetPosition((int)afterX, (int)afterY);
+							ob.SelectPixel((int)afterX, (int)afterY);
 							red += ob.Red;
 							green += ob.Green;
 							blue += ob.Blue;
@@ -1021,7 +1021,7 @@ namespace ToBlog
 
 						}
 
-						ob2.SetPosition(xx, yy);
+						ob2.SelectPixel(xx, yy);
 
 						ob2.Red = (byte)(red / ave);
 						ob2.Green = (byte)(green / ave);
@@ -1099,7 +1099,7 @@ namespace ToBlog
 								continue;
 
 
-							ob.SetPosition((int)afterX, (int)afterY);
+							ob.SelectPixel((int)afterX, (int)afterY);
 							red += ob.Red;
 							green += ob.Green;
 							blue += ob.Blue;
@@ -1107,7 +1107,7 @@ namespace ToBlog
 
 						}
 
-						ob2.SetPosition(xx, yy);
+						ob2.SelectPixel(xx, yy);
 
 						ob2.Red = (byte)(red / ave);
 						ob2.Green = (byte)(green / ave);

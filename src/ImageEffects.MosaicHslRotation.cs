@@ -145,8 +145,8 @@ namespace ToBlog{
             {
                 for (int j = 0; j < Width; j++)
                 {
-                    index1 = sptr.qb(j, i);
-                    index2 = dptr.qb(j, i);
+                    index1 = sptr.RedIndex(j, i);
+                    index2 = dptr.RedIndex(j, i);
 
                     // Subtracting 127 removes the offset that Sharpen added. An amount of 100 adds
                     // the full edge response, and 50 adds half of it.
@@ -201,7 +201,7 @@ namespace ToBlog{
                             // pixels inside the image are counted.
                             if (m > Height - 1 | n > Width - 1) continue;
                             k++;
-                            index = sptr.qb(n, m);
+                            index = sptr.RedIndex(n, m);
                             r12 += sptr[index];             //R
                             g23 += sptr[index - 1];         //G
                             r32 += sptr[index - 2];         //B
@@ -216,7 +216,7 @@ namespace ToBlog{
                         for (int n = x; n < x + step; n++)
                         {
                             if (m > Height - 1 | n > Width - 1) continue;
-                            index = sptr.qb(n, m);
+                            index = sptr.RedIndex(n, m);
                             sptr[index] = (byte)r12;
                             sptr[index - 1] = (byte)g23;
                             sptr[index - 2] = (byte)r32;
@@ -270,7 +270,7 @@ namespace ToBlog{
                         {
                             if (m > Height - 1 | n > Width - 1) continue;
                             k++;
-                            index = sptr.qb(n, m);
+                            index = sptr.RedIndex(n, m);
                             b12 += sptr[index];             //R
                             g23 += sptr[index - 1];         //G
                             r32 += sptr[index - 2];         //B
@@ -310,7 +310,7 @@ namespace ToBlog{
                         {
                             if (m > Height - 1 | n > Width - 1) continue;
 
-                            index = sptr.qb(n, m);
+                            index = sptr.RedIndex(n, m);
                             sptr[index] = bb;
                             sptr[index - 1] = gg;
                             sptr[index - 2] = rr;
@@ -406,7 +406,7 @@ namespace ToBlog{
                         {
                             if (m > Height - 1 | n > Width - 1) continue;
                             k++;
-                            index = sptr.qb(n, m);
+                            index = sptr.RedIndex(n, m);
                             r12 += sptr[index];             //R
                             g23 += sptr[index - 1];         //G
                             r32 += sptr[index - 2];         //B
@@ -436,7 +436,7 @@ namespace ToBlog{
                         for (n = j; n < j + step; n++)
                         {
                             if (m > Height - 1 | n > Width - 1) continue;
-                            index = sptr.qb(n, m);
+                            index = sptr.RedIndex(n, m);
                             sptr[index] = bb;
                             sptr[index - 1] = gg;
                             sptr[index - 2] = rr;
@@ -662,7 +662,7 @@ namespace ToBlog{
             for (j = 0; j < Height; j++)
                 for (k = 0; k < Width; k++)
                 {
-                    index = sptr.qb(k, j);         //画素位置の取得 
+                    index = sptr.RedIndex(k, j);         //画素位置の取得 
                     db[sptr[index]]++;
                     dg[sptr[index - 1]]++;
                     dr[sptr[index - 2]]++;
@@ -806,8 +806,8 @@ namespace ToBlog{
             {
                 for (int x = 0; x < Width; x++)
                 {
-                    int sIndex = sptr.qb(x, y);
-                    int eIndex = eptr.qb(x, y);
+                    int sIndex = sptr.RedIndex(x, y);
+                    int eIndex = eptr.RedIndex(x, y);
 
                     //3成分それぞれに、エッジの強さを加える
                     for (int c = 0; c < 3; c++)
@@ -862,7 +862,7 @@ namespace ToBlog{
                             if (m > Height - 1 | n > Width - 1) continue;
                             if (m > bottom | n > right) continue;
                             k++;
-                            index = sptr.qb(n, m);
+                            index = sptr.RedIndex(n, m);
                             sumB += sptr[index];
                             sumG += sptr[index - 1];
                             sumR += sptr[index - 2];
@@ -879,7 +879,7 @@ namespace ToBlog{
                         {
                             if (m > Height - 1 | n > Width - 1) continue;
                             if (m > bottom | n > right) continue;
-                            index = sptr.qb(n, m);
+                            index = sptr.RedIndex(n, m);
                             sptr[index] = (byte)sumB;
                             sptr[index - 1] = (byte)sumG;
                             sptr[index - 2] = (byte)sumR;
@@ -934,10 +934,10 @@ namespace ToBlog{
                             // example, a corner with radius 1 has 4 samples and uses index 2.
                             if (l < 0 | l > Width - 1) continue;
                             if (k < 0 | k > Height - 1) continue;
-                            sptrTmp.qc(l, k);
-                            valueB[s] = sptrTmp.xe;
-                            valueG[s] = sptrTmp.xf;
-                            valueR[s] = sptrTmp.xg;
+                            sptrTmp.SelectPixel(l, k);
+                            valueB[s] = sptrTmp.Red;
+                            valueG[s] = sptrTmp.Green;
+                            valueR[s] = sptrTmp.Blue;
                             s++;
                         }
                     // Each channel is sorted on its own, so the output can combine medians taken
@@ -948,10 +948,10 @@ namespace ToBlog{
                     if (s == lavel) s = median;
                     else s /= 2;
 
-                    sptr.qc(j, i);
-                    sptr.xe = valueB[s];
-                    sptr.xf = valueG[s];
-                    sptr.xg = valueR[s];
+                    sptr.SelectPixel(j, i);
+                    sptr.Red = valueB[s];
+                    sptr.Green = valueG[s];
+                    sptr.Blue = valueR[s];
                 }
 
             sptrTmp.Dispose();
@@ -1114,11 +1114,11 @@ namespace ToBlog{
             // the border shift.
             int x = (int)(tx + 0.5);
             int y = (int)(ty + 0.5);
-            dstptr.qc(j, i);
-            srcptr.qc(x, y);
-            dstptr.xe = srcptr.xe;
-            dstptr.xf = srcptr.xf;
-            dstptr.xg = srcptr.xg;
+            dstptr.SelectPixel(j, i);
+            srcptr.SelectPixel(x, y);
+            dstptr.Red = srcptr.Red;
+            dstptr.Green = srcptr.Green;
+            dstptr.Blue = srcptr.Blue;
         }
         //バイリニア
         public static void SampleBilinear(PixelBuffer dstptr, PixelBuffer srcptr, int j, int i, double tx, double ty)

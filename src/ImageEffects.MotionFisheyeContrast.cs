@@ -47,7 +47,7 @@ namespace ToBlog
             }
 
             int rx, ry;
-            int tx, ty, mspd;
+            int tx, ty, redSum;
             // The blur reads from this copy and writes into b, so pixels already blurred are never
             // sampled again. The copy is disposed once the loop ends.
             Bitmap ib = b.Clone() as Bitmap;
@@ -57,18 +57,19 @@ namespace ToBlog
                 for (int i = 0; i < height; i++)
                     for (int j = 0; j < width; j++)
                     {
-                        ur.tj(j, i);
+                        ur.SelectPixel(j, i);
 
-                        tx = ur.xs;
+                        tx = ur.Alpha;
                         // The centre pixel is counted here, so ty is the number of pixels in the
                         // average, in the range 1 to g + 1. Offsets falling outside the image are
                         // skipped and do not add to it.
                         ty = 1;
-                        // Each colour sum is weighted by xs and then divided by the summed xs in
-                        // tx. This keeps pixels with a small xs from darkening the result.
-                        mspd = ur.xp * ur.xs;
-                        int nspd = ur.xq * ur.xs;
-                        int cmned = ur.xr * ur.xs;
+                        // Each colour sum is weighted by alpha and then divided by the summed
+                        // alpha in tx. This keeps pixels with a small alpha from darkening the
+                        // result.
+                        redSum = ur.Red * ur.Alpha;
+                        int greenSum = ur.Green * ur.Alpha;
+                        int blueSum = ur.Blue * ur.Alpha;
 
                         for (int k = 1; k <= g; k++)
                         {
@@ -76,22 +77,22 @@ namespace ToBlog
                             ry = i + dy[k - 1];
                             if (!(rx < 0 || rx > width - 1 || ry < 0 || ry > height - 1))
                             {
-                                ur.tj(rx, ry);
-                                tx += ur.xs;
-                                mspd += ur.xp * ur.xs;
-                                nspd += ur.xq * ur.xs;
-                                cmned += ur.xr * ur.xs;
+                                ur.SelectPixel(rx, ry);
+                                tx += ur.Alpha;
+                                redSum += ur.Red * ur.Alpha;
+                                greenSum += ur.Green * ur.Alpha;
+                                blueSum += ur.Blue * ur.Alpha;
                                 ty++;
                             }
                         }
 
-                        wr.tj(j, i);
-                        // The xs average is a plain mean over the ty pixels in range; integer
+                        wr.SelectPixel(j, i);
+                        // The alpha average is a plain mean over the ty pixels in range; integer
                         // division drops the fraction.
-                        wr.xs = (byte)(tx / ty);
-                        wr.xp = ClampToByte((double)mspd / tx);
-                        wr.xq = ClampToByte((double)nspd / tx);
-                        wr.xr = ClampToByte((double)cmned / tx);
+                        wr.Alpha = (byte)(tx / ty);
+                        wr.Red = ClampToByte((double)redSum / tx);
+                        wr.Green = ClampToByte((double)greenSum / tx);
+                        wr.Blue = ClampToByte((double)blueSum / tx);
                     }
             }
             #endregion 
@@ -129,10 +130,10 @@ namespace ToBlog
                 for (int i = 0; i < height; i++)
                     for (int j = 0; j < width; j++)
                     {
-                        wr.qc(j, i);
-                        bgr = wr.xe;
-                        bgg = wr.xf;
-                        bgb = wr.xg;
+                        wr.SelectPixel(j, i);
+                        bgr = wr.Red;
+                        bgg = wr.Green;
+                        bgb = wr.Blue;
                         RgbToHsl(bgr, bgg, bgb, out H, out S, out I);
 
                         // Bins are indexed by S, which must fall in 0 to 255.
@@ -329,24 +330,24 @@ namespace ToBlog
                     else
                         wy = -(dy - 1) * (dy - 2) * (dy - 2);
 
-                    ur.tj(x, y);
-                    alpha += ur.xs * wx * wy;
-                    // Colour is summed weighted by xs so the division by alpha below gives a
+                    ur.SelectPixel(x, y);
+                    alpha += ur.Alpha * wx * wy;
+                    // Colour is summed weighted by alpha so the division by alpha below gives a
                     // weighted average colour.
-                    red += ur.xp * ur.xs * wx * wy;
-                    green += ur.xq * ur.xs * wx * wy;
-                    blue += ur.xr * ur.xs * wx * wy;
+                    red += ur.Red * ur.Alpha * wx * wy;
+                    green += ur.Green * ur.Alpha * wx * wy;
+                    blue += ur.Blue * ur.Alpha * wx * wy;
                 }
 
             wr[i, j, ColorChannel.Alpha] = ClampToByte(alpha);
-            // When the weighted xs sum is zero, the colour channels are left unchanged, which also
+            // When the weighted alpha sum is zero, the colour channels are left unchanged, which also
             // avoids a division by zero.
             if (alpha != 0)
             {
-                wr.tj(i, j);
-                wr.xp = ClampToByte(red / alpha);
-                wr.xq = ClampToByte(green / alpha);
-                wr.xr = ClampToByte(blue / alpha);
+                wr.SelectPixel(i, j);
+                wr.Red = ClampToByte(red / alpha);
+                wr.Green = ClampToByte(green / alpha);
+                wr.Blue = ClampToByte(blue / alpha);
             }
         }
 
@@ -427,8 +428,8 @@ namespace ToBlog
                 for (int i = 0; i < height; i++)
                     for (int j = 0; j < width; j++)
                     {
-                        wr.qc(j, i);
-                        RgbToHsl(wr.xe, wr.xf, wr.xg, out H, out S, out I);
+                        wr.SelectPixel(j, i);
+                        RgbToHsl(wr.Red, wr.Green, wr.Blue, out H, out S, out I);
                         histogram[I]++;
                     }
             }
@@ -476,15 +477,15 @@ namespace ToBlog
                 for (int i = 0; i < height; i++)
                     for (int j = 0; j < width; j++)
                     {
-                        wr.qc(j, i);
-                        RgbToHsl(wr.xe, wr.xf, wr.xg, out H, out S, out I);
+                        wr.SelectPixel(j, i);
+                        RgbToHsl(wr.Red, wr.Green, wr.Blue, out H, out S, out I);
 
                         I = histogram[I];
 
                         HslToRgb(H, S, I, out r, out g, out bt);
-                        wr.xe = r;
-                        wr.xf = g;
-                        wr.xg = bt;
+                        wr.Red = r;
+                        wr.Green = g;
+                        wr.Blue = bt;
                     }
             }
             #endregion
@@ -521,7 +522,7 @@ namespace ToBlog
                 for (int i1 = 0; i1 < height; i1++)
                     for (int j = 0; j < width; j++)
                     {
-                        l1 = wr.qb(j, i1);
+                        l1 = wr.RedIndex(j, i1);
 
                         // The three bytes are read from the returned position and the two before
                         // it.
@@ -529,7 +530,7 @@ namespace ToBlog
                         g = wr[l1 - 1];
                         r = wr[l1 - 2];
 
-                        l = ump.qb(j, i1);
+                        l = ump.RedIndex(j, i1);
 
                         ump[l] = ClampToByte(i % 256d);
                         ump[l - 1] = ClampToByte(g % 256d);

@@ -483,11 +483,11 @@ namespace ToBlog
             {
                 for (n = 0; n < w; n++)
                 {
-                    C1.qc(n, m);
+                    C1.SelectPixel(n, m);
 
-                    r1 = C1.xe;
-                    g1 = C1.xf;
-                    b1 = C1.xg;
+                    r1 = C1.Red;
+                    g1 = C1.Green;
+                    b1 = C1.Blue;
 
                     x[0] = n + 1;
                     y[0] = m - 1;
@@ -504,8 +504,8 @@ namespace ToBlog
                     {
                         if (r.Contains(x[n1], y[n1])) // Razlike v barvah
                         {
-                            C1.qc(x[n1], y[n1]);
-                            d[n1] = (C1.xe - r1) * (C1.xe - r1) + (C1.xf - g1) * (C1.xf - g1) + (C1.xg - b1) * (C1.xg - b1);
+                            C1.SelectPixel(x[n1], y[n1]);
+                            d[n1] = (C1.Red - r1) * (C1.Red - r1) + (C1.Green - g1) * (C1.Green - g1) + (C1.Blue - b1) * (C1.Blue - b1);
                         }
                         else
                         {
@@ -642,30 +642,30 @@ namespace ToBlog
                             {
                                 for (j = y1[k3]; j <= y2[k3]; j++)
                                 {
-                                    b3.qc(j3, j);
-                                    if (b3.xe > k2)
+                                    b3.SelectPixel(j3, j);
+                                    if (b3.Red > k2)
                                     {
-                                        k2 = b3.xe;
+                                        k2 = b3.Red;
                                     }
-                                    if (b3.xe < k1)
+                                    if (b3.Red < k1)
                                     {
-                                        k1 = b3.xe;
+                                        k1 = b3.Red;
                                     }
-                                    if (b3.xf > k4)
+                                    if (b3.Green > k4)
                                     {
-                                        k4 = b3.xf;
+                                        k4 = b3.Green;
                                     }
-                                    if (b3.xf < j1)
+                                    if (b3.Green < j1)
                                     {
-                                        j1 = b3.xf;
+                                        j1 = b3.Green;
                                     }
-                                    if (b3.xg > k5)
+                                    if (b3.Blue > k5)
                                     {
-                                        k5 = b3.xg;
+                                        k5 = b3.Blue;
                                     }
-                                    if (b3.xg < j2)
+                                    if (b3.Blue < j2)
                                     {
-                                        j2 = b3.xg;
+                                        j2 = b3.Blue;
                                     }
                                 }
                             }
@@ -693,24 +693,24 @@ namespace ToBlog
                     {
                         for (j1 = y1[k2]; j1 <= y2[k2]; j1++)
                         {
-                            b3.qc(k1, j1);
-                            c1 = c1 + b3.xe;
-                            c2 = c2 + b3.xf;
-                            c3 = c3 + b3.xg;
+                            b3.SelectPixel(k1, j1);
+                            c1 = c1 + b3.Red;
+                            c2 = c2 + b3.Green;
+                            c3 = c3 + b3.Blue;
                         }
                     }
-                    b4.qc(j0, i);
+                    b4.SelectPixel(j0, i);
 
                     // Each channel is blended separately using that channel's own range in the
                     // chosen quadrant. Its weight never drops below 0.6.
                     b1 = Math.Max(0.6, (255.0 - d1[k2]) / 255);
-                    b4.xe = ClampToByte(b1 * (c1 / d) + (1 - b1) * b4.xe);
+                    b4.Red = ClampToByte(b1 * (c1 / d) + (1 - b1) * b4.Red);
 
                     b1 = Math.Max(0.6, (255.0 - d2[k2]) / 255);
-                    b4.xf = ClampToByte(b1 * (c2 / d) + (1 - b1) * b4.xf);
+                    b4.Green = ClampToByte(b1 * (c2 / d) + (1 - b1) * b4.Green);
 
                     b1 = Math.Max(0.6, (255.0 - d3[k2]) / 255);
-                    b4.xg = ClampToByte(b1 * (c3 / d) + (1 - b1) * b4.xg);
+                    b4.Blue = ClampToByte(b1 * (c3 / d) + (1 - b1) * b4.Blue);
 
                 }
             }
@@ -917,11 +917,11 @@ namespace ToBlog
                     // representative pixel, so each cell gathers the sum and count of its members.
                     if (r3.Contains(f, j))
                     {
-                        A1.qc(n, m);
-                        C3[f, j].uq = C3[f, j].uq + A1.xe;
-                        C3[f, j].ur = C3[f, j].ur + A1.xf;
-                        C3[f, j].us = C3[f, j].us + A1.xg;
-                        C3[f, j].ut = C3[f, j].ut + 1;
+                        A1.SelectPixel(n, m);
+                        C3[f, j].RedSum = C3[f, j].RedSum + A1.Red;
+                        C3[f, j].GreenSum = C3[f, j].GreenSum + A1.Green;
+                        C3[f, j].BlueSum = C3[f, j].BlueSum + A1.Blue;
+                        C3[f, j].Count = C3[f, j].Count + 1;
                     }
                 }
             }
@@ -935,12 +935,12 @@ namespace ToBlog
                     // Second pass: the cell average is written into the clone at the
                     // representative pixel only. Pixels that no cell maps to keep their original
                     // colour.
-                    if (C3[k, i].ut != 0)
+                    if (C3[k, i].Count != 0)
                     {
-                        A1.qc(k, i);
-                        A1.xe = (byte)(C3[k, i].uq / C3[k, i].ut);
-                        A1.xf = (byte)(C3[k, i].ur / C3[k, i].ut);
-                        A1.xg = (byte)(C3[k, i].us / C3[k, i].ut);
+                        A1.SelectPixel(k, i);
+                        A1.Red = (byte)(C3[k, i].RedSum / C3[k, i].Count);
+                        A1.Green = (byte)(C3[k, i].GreenSum / C3[k, i].Count);
+                        A1.Blue = (byte)(C3[k, i].BlueSum / C3[k, i].Count);
                     }
                 }
             }
@@ -961,11 +961,11 @@ namespace ToBlog
                     j = (int)(r2 * Math.Sin(b1) + y);
                     if (r3.Contains(f, j))
                     {
-                        f1.qc(d, l);
-                        A1.qc(f, j);
-                        f1.xe = A1.xe;
-                        f1.xf = A1.xf;
-                        f1.xg = A1.xg;
+                        f1.SelectPixel(d, l);
+                        A1.SelectPixel(f, j);
+                        f1.Red = A1.Red;
+                        f1.Green = A1.Green;
+                        f1.Blue = A1.Blue;
                     }
                 }
             }
@@ -1142,10 +1142,10 @@ namespace ToBlog
                             {
                                 if (!(j3 < 0 | j3 > w - 1))
                                 {
-                                    b2.qc(j3, d1);
-                                    c3 = c3 + b2.xe;
-                                    c2 = c2 + b2.xf;
-                                    c = c + b2.xg;
+                                    b2.SelectPixel(j3, d1);
+                                    c3 = c3 + b2.Red;
+                                    c2 = c2 + b2.Green;
+                                    c = c + b2.Blue;
                                     c1 = c1 + 1;
                                 }
                             }

@@ -232,62 +232,62 @@ namespace ToBlog
                             // 0/255 seeds are always replaced.
                             if (!(nx < 0 || nx > width - 1) && !(ny < 0 || ny > height - 1))
                             {
-                                src.qc(nx, ny);
+                                src.SelectPixel(nx, ny);
                                 switch (mode)
                                 {
                                     case MorphologyMode.Dilate:
                                         {
-                                            maxR = Math.Max(maxR, src.xe);
-                                            maxG = Math.Max(maxG, src.xf);
-                                            maxB = Math.Max(maxB, src.xg);
+                                            maxR = Math.Max(maxR, src.Red);
+                                            maxG = Math.Max(maxG, src.Green);
+                                            maxB = Math.Max(maxB, src.Blue);
                                             break;
                                         }
                                     case MorphologyMode.Average:
                                         {
-                                            maxR = Math.Max(maxR, src.xe);
-                                            maxG = Math.Max(maxG, src.xf);
-                                            maxB = Math.Max(maxB, src.xg);
+                                            maxR = Math.Max(maxR, src.Red);
+                                            maxG = Math.Max(maxG, src.Green);
+                                            maxB = Math.Max(maxB, src.Blue);
 
-                                            minR = Math.Min(minR, src.xe);
-                                            minG = Math.Min(minG, src.xf);
-                                            minB = Math.Min(minB, src.xg);
+                                            minR = Math.Min(minR, src.Red);
+                                            minG = Math.Min(minG, src.Green);
+                                            minB = Math.Min(minB, src.Blue);
                                             break;
                                         }
                                     case MorphologyMode.Erode:
                                         {
-                                            minR = Math.Min(minR, src.xe);
-                                            minG = Math.Min(minG, src.xf);
-                                            minB = Math.Min(minB, src.xg);
+                                            minR = Math.Min(minR, src.Red);
+                                            minG = Math.Min(minG, src.Green);
+                                            minB = Math.Min(minB, src.Blue);
                                             break;
                                         }
                                 }
                             }
                         }
                     }
-                    dst.qc(x, y); //書き込み先にセット
+                    dst.SelectPixel(x, y); //書き込み先にセット
                     switch (mode)
                     {
                         case MorphologyMode.Dilate:
                             {
-                                dst.xe = maxR;
-                                dst.xf = maxG;
-                                dst.xg = maxB;
+                                dst.Red = maxR;
+                                dst.Green = maxG;
+                                dst.Blue = maxB;
                                 break;
                             }
                         case MorphologyMode.Average:
                             {
                                 // Average is the midpoint of the window's min and max, not a true
                                 // mean.
-                                dst.xe = ClampToByte((maxR + minR) / 2);
-                                dst.xf = ClampToByte((maxG + minG) / 2);
-                                dst.xg = ClampToByte((maxB + minB) / 2);
+                                dst.Red = ClampToByte((maxR + minR) / 2);
+                                dst.Green = ClampToByte((maxG + minG) / 2);
+                                dst.Blue = ClampToByte((maxB + minB) / 2);
                                 break;
                             }
                         case MorphologyMode.Erode:
                             {
-                                dst.xe = minR;
-                                dst.xf = minG;
-                                dst.xg = minB;
+                                dst.Red = minR;
+                                dst.Green = minG;
+                                dst.Blue = minB;
                                 break;
                             }
                     }
@@ -489,12 +489,12 @@ namespace ToBlog
                     // falls outside keep their original value, because dst is b itself.
                     if (srcX > 0 && srcX < width && srcY > 0 && srcY < height)
                     {
-                        dst.qc(x, y);
-                        src.qc(srcX, srcY);
+                        dst.SelectPixel(x, y);
+                        src.SelectPixel(srcX, srcY);
 
-                        dst.xe = src.xe;
-                        dst.xf = src.xf;
-                        dst.xg = src.xg;
+                        dst.Red = src.Red;
+                        dst.Green = src.Green;
+                        dst.Blue = src.Blue;
                     }
 
                 }
@@ -559,12 +559,12 @@ namespace ToBlog
 
                     if (srcX > 0 && srcX < width && srcY > 0 && srcY < height)
                     {
-                        dst.qc(x, y);
-                        src.qc(srcX, srcY);
+                        dst.SelectPixel(x, y);
+                        src.SelectPixel(srcX, srcY);
 
-                        dst.xe = src.xe;
-                        dst.xf = src.xf;
-                        dst.xg = src.xg;
+                        dst.Red = src.Red;
+                        dst.Green = src.Green;
+                        dst.Blue = src.Blue;
                     }
 
                 }
@@ -779,13 +779,13 @@ namespace ToBlog
             for (int i = 0; i < layers.Length; i++)
             {
                 // Layers narrower than 1 pixel are skipped and don't move the offset.
-                if (layers[i].vn >= 1) //幅
+                if (layers[i].Width >= 1) //幅
                 {
                     // Fully transparent layers still move the offset inward, so they act as gaps
                     // between frames.
-                    if (layers[i].vo == 0) //不透明度が0
+                    if (layers[i].Opacity == 0) //不透明度が0
                     {
-                        offset += layers[i].vn;
+                        offset += layers[i].Width;
                     }
                     else
                     {
@@ -793,11 +793,11 @@ namespace ToBlog
                         // by its width on every side. The offset builds up, so later layers sit
                         // inside earlier ones.
                         region = new Region(new Rectangle(offset, offset, width - offset * 2, height - offset * 2));
-                        region.Exclude(new Rectangle(offset + layers[i].vn, offset + layers[i].vn, width - offset * 2 - layers[i].vn * 2, height - offset * 2 - layers[i].vn * 2));
-                        offset += layers[i].vn;
-                        // vo is a percentage 0..100 scaled to an alpha of 0..255, for example 50 →
+                        region.Exclude(new Rectangle(offset + layers[i].Width, offset + layers[i].Width, width - offset * 2 - layers[i].Width * 2, height - offset * 2 - layers[i].Width * 2));
+                        offset += layers[i].Width;
+                        // Opacity is a percentage 0..100 scaled to an alpha of 0..255, for example 50 →
                         // 127.
-                        brush.Color = Color.FromArgb(layers[i].vo * 255 / 100, color);
+                        brush.Color = Color.FromArgb(layers[i].Opacity * 255 / 100, color);
                         g.FillRegion(brush, region);
                         region.Dispose();
                     }
@@ -1027,13 +1027,13 @@ namespace ToBlog
                     {
                         for (int x = 0; x < width; x++)
                         {
-                            src.qc(x, y);
-                            dst.qc(x, y);
+                            src.SelectPixel(x, y);
+                            dst.SelectPixel(x, y);
                             // Each channel sum is clamped, so values over 255 saturate instead of
                             // wrapping.
-                            dst.xe = ClampToByte(dst.xe + src.xe);
-                            dst.xf = ClampToByte(dst.xf + src.xf);
-                            dst.xg = ClampToByte(dst.xg + src.xg);
+                            dst.Red = ClampToByte(dst.Red + src.Red);
+                            dst.Green = ClampToByte(dst.Green + src.Green);
+                            dst.Blue = ClampToByte(dst.Blue + src.Blue);
                         }
                     }
                     break;
@@ -1042,9 +1042,9 @@ namespace ToBlog
                     {
                         for (int x = 0; x < width; x++)
                         {
-                            src.qc(x, y);
-                            dst.qc(x, y);
-                            dst.xe = ClampToByte(dst.xe + src.xe);
+                            src.SelectPixel(x, y);
+                            dst.SelectPixel(x, y);
+                            dst.Red = ClampToByte(dst.Red + src.Red);
                         }
                     }
                     break;
@@ -1053,9 +1053,9 @@ namespace ToBlog
                     {
                         for (int x = 0; x < width; x++)
                         {
-                            src.qc(x, y);
-                            dst.qc(x, y);
-                            dst.xf = ClampToByte(dst.xf + src.xf);
+                            src.SelectPixel(x, y);
+                            dst.SelectPixel(x, y);
+                            dst.Green = ClampToByte(dst.Green + src.Green);
                         }
                     }
                     break;
@@ -1064,9 +1064,9 @@ namespace ToBlog
                     {
                         for (int x = 0; x < width; x++)
                         {
-                            src.qc(x, y);
-                            dst.qc(x, y);
-                            dst.xg = ClampToByte(dst.xg + src.xg);
+                            src.SelectPixel(x, y);
+                            dst.SelectPixel(x, y);
+                            dst.Blue = ClampToByte(dst.Blue + src.Blue);
                         }
                     }
                     break;
@@ -1125,11 +1125,11 @@ namespace ToBlog
                         {
                             // Destination coordinates are moved back by left/top to index g. The
                             // loop only covers the overlap, so g's indices stay in range.
-                            src.qc(x - left, y - top);
-                            dst.qc(x, y);
-                            dst.xe = ClampToByte(dst.xe + src.xe);
-                            dst.xf = ClampToByte(dst.xf + src.xf);
-                            dst.xg = ClampToByte(dst.xg + src.xg);
+                            src.SelectPixel(x - left, y - top);
+                            dst.SelectPixel(x, y);
+                            dst.Red = ClampToByte(dst.Red + src.Red);
+                            dst.Green = ClampToByte(dst.Green + src.Green);
+                            dst.Blue = ClampToByte(dst.Blue + src.Blue);
                         }
                     }
                     break;
@@ -1138,9 +1138,9 @@ namespace ToBlog
                     {
                         for (int x = startX; x < endX; x++)
                         {
-                            src.qc(x - left, y - top);
-                            dst.qc(x, y);
-                            dst.xe = ClampToByte(dst.xe + src.xe);
+                            src.SelectPixel(x - left, y - top);
+                            dst.SelectPixel(x, y);
+                            dst.Red = ClampToByte(dst.Red + src.Red);
                         }
                     }
                     break;
@@ -1149,9 +1149,9 @@ namespace ToBlog
                     {
                         for (int x = startX; x < endX; x++)
                         {
-                            src.qc(x - left, y - top);
-                            dst.qc(x, y);
-                            dst.xf = ClampToByte(dst.xf + src.xf);
+                            src.SelectPixel(x - left, y - top);
+                            dst.SelectPixel(x, y);
+                            dst.Green = ClampToByte(dst.Green + src.Green);
                         }
                     }
                     break;
@@ -1160,9 +1160,9 @@ namespace ToBlog
                     {
                         for (int x = startX; x < endX; x++)
                         {
-                            src.qc(x - left, y - top);
-                            dst.qc(x, y);
-                            dst.xg = ClampToByte(dst.xg + src.xg);
+                            src.SelectPixel(x - left, y - top);
+                            dst.SelectPixel(x, y);
+                            dst.Blue = ClampToByte(dst.Blue + src.Blue);
                         }
                     }
                     break;
@@ -1243,11 +1243,11 @@ namespace ToBlog
                         {
                             if (!(ny < 0 || ny > height - 1) && !(nx < 0 || nx > width - 1))
                             {
-                                src.qc(nx, ny);
+                                src.SelectPixel(nx, ny);
 
-                                sumR += _pow[(int)src.xe] * mask[nx - x + radius, ny - y + radius];
-                                sumG += _pow[(int)src.xf] * mask[nx - x + radius, ny - y + radius];
-                                sumB += _pow[(int)src.xg] * mask[nx - x + radius, ny - y + radius];
+                                sumR += _pow[(int)src.Red] * mask[nx - x + radius, ny - y + radius];
+                                sumG += _pow[(int)src.Green] * mask[nx - x + radius, ny - y + radius];
+                                sumB += _pow[(int)src.Blue] * mask[nx - x + radius, ny - y + radius];
 
                                 // count is the number of disc pixels that fall inside the image.
                                 // The centre pixel always counts, so count is at least 1 and the
@@ -1256,11 +1256,11 @@ namespace ToBlog
                             }
                         }
                     }
-                    dst.qc(x, y);
+                    dst.SelectPixel(x, y);
 
-                    dst.xe = ClampToByte(Math.Log(sumR / count, logBase));
-                    dst.xf = ClampToByte(Math.Log(sumG / count, logBase));
-                    dst.xg = ClampToByte(Math.Log(sumB / count, logBase));
+                    dst.Red = ClampToByte(Math.Log(sumR / count, logBase));
+                    dst.Green = ClampToByte(Math.Log(sumG / count, logBase));
+                    dst.Blue = ClampToByte(Math.Log(sumB / count, logBase));
                 }
             }
 
@@ -1375,30 +1375,30 @@ namespace ToBlog
                         {
                             if (!(nx < 0 || nx > width - 1) && !(ny < 0 || ny > height - 1))
                             {
-                                src.tj(nx, ny);
+                                src.SelectPixel(nx, ny);
 
-                                alpha += src.xs;
+                                alpha += src.Alpha;
                                 // The colour sums are weighted by alpha, so fully transparent
                                 // neighbours add nothing to the colour. This keeps their hidden
                                 // RGB from bleeding into visible edges.
-                                sum1 += src.xp * src.xs;
-                                sum2 += src.xq * src.xs;
-                                sum3 += src.xr * src.xs;
+                                sum1 += src.Red * src.Alpha;
+                                sum2 += src.Green * src.Alpha;
+                                sum3 += src.Blue * src.Alpha;
 
                                 count++;
                             }
                         }
                     }
-                    dst.tj(x, y);
+                    dst.SelectPixel(x, y);
                     // count is never 0 because the centre pixel always lies inside the image; the
                     // new alpha is the plain mean of the window.
-                    dst.xs = (byte)(alpha / count);
+                    dst.Alpha = (byte)(alpha / count);
                     // When every pixel in the window has alpha 0, alpha is 0 here and the quotient
                     // is NaN or infinite, so the colour depends entirely on how ClampToByte
                     // handles those values.
-                    dst.xp = ClampToByte((double)sum1 / alpha);
-                    dst.xq = ClampToByte((double)sum2 / alpha);
-                    dst.xr = ClampToByte((double)sum3 / alpha);
+                    dst.Red = ClampToByte((double)sum1 / alpha);
+                    dst.Green = ClampToByte((double)sum2 / alpha);
+                    dst.Blue = ClampToByte((double)sum3 / alpha);
                 }
             }
 

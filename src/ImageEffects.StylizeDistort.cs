@@ -346,12 +346,12 @@ namespace ToBlog
             // The last row and the last column are left unchanged.
             for (int j = 0; j < heght - 1; j++) {
                 for (int i = 0; i < wide - 1; i++) {
-                    pp0.cf3(i, j);//均值
-                    p.cf3(i, j);//原始
+                    pp0.SelectPixel(i, j);//均值
+                    p.SelectPixel(i, j);//原始
                     //Unsharp Mask
-                    p.B = ClampToByte(p.B + alphaD * (p.B - pp0.B));
-                    p.G = ClampToByte(p.G + alphaD * (p.G - pp0.G));
-                    p.R = ClampToByte(p.R + alphaD * (p.R - pp0.R));
+                    p.Blue = ClampToByte(p.Blue + alphaD * (p.Blue - pp0.Blue));
+                    p.Green = ClampToByte(p.Green + alphaD * (p.Green - pp0.Green));
+                    p.Red = ClampToByte(p.Red + alphaD * (p.Red - pp0.Red));
                 }
             }
             DisposeAll(p, pp0, b0);
@@ -679,8 +679,8 @@ namespace ToBlog
             int xx, yy, x1;
             for (yy = 0; yy < H; yy++) {
                 for (xx = 0; xx < W; xx++) {
-                    p0.cf3(xx, yy);
-                    int B0 = p0.B, G0 = p0.G, R0 = p0.R;
+                    p0.SelectPixel(xx, yy);
+                    int B0 = p0.Blue, G0 = p0.Green, R0 = p0.Red;
                     // Counts the pixel itself plus the samples that fall inside the image. The
                     // divisor is therefore never 0.
                     x1 = 1;
@@ -689,16 +689,16 @@ namespace ToBlog
                         if (x11 < 0 | x11 > W - 1 | y11 < 0 | y11 > H - 1) {
                             continue;
                         }
-                        p0.cf3(x11, y11);
-                        B0 += p0.B;
-                        G0 += p0.G;
-                        R0 += p0.R;
+                        p0.SelectPixel(x11, y11);
+                        B0 += p0.Blue;
+                        G0 += p0.Green;
+                        R0 += p0.Red;
                         x1++;
                     }
-                    p.cf3(xx, yy);
-                    p.B = (byte)(B0 / x1);
-                    p.G = (byte)(G0 / x1);
-                    p.R = (byte)(R0 / x1);
+                    p.SelectPixel(xx, yy);
+                    p.Blue = (byte)(B0 / x1);
+                    p.Green = (byte)(G0 / x1);
+                    p.Red = (byte)(R0 / x1);
                 }
             }
             DisposeAll(p, p0, b0);
@@ -803,10 +803,10 @@ namespace ToBlog
                             if (xx > wide - 1 | yy > height - 1) {
                                 continue;
                             }
-                            p.cf3(xx, yy);
-                            b1[x0] = p.B;
-                            g1[x0] = p.G;
-                            r1[x0] = p.R;
+                            p.SelectPixel(xx, yy);
+                            b1[x0] = p.Blue;
+                            g1[x0] = p.Green;
+                            r1[x0] = p.Red;
                             x0++;
                         }
                     }
@@ -831,10 +831,10 @@ namespace ToBlog
                             if (xx > wide - 1 | yy > height - 1) {
                                 continue;
                             }
-                            p.cf3(xx, yy);
-                            p.B = b1[index[x0]];
-                            p.G = g1[index[x0]];
-                            p.R = r1[index[x0]];
+                            p.SelectPixel(xx, yy);
+                            p.Blue = b1[index[x0]];
+                            p.Green = g1[index[x0]];
+                            p.Red = r1[index[x0]];
                             x0++;
                         }
                     }

@@ -102,7 +102,7 @@ namespace ToBlog
             {
                 for (j = 0; j < w; j++)
                 {
-                    x = o.qb(j, i);
+                    x = o.RedIndex(j, i);
                     z = (int)(o[x] * 0.299 + o[x - 1] * 0.587 + o[x - 2] * 0.114);
                     hist[z]++;
                 }
@@ -196,7 +196,7 @@ namespace ToBlog
             {
                 for (int j = 0; j < w; j++)
                 {
-                    x = o.qb(j, i);
+                    x = o.RedIndex(j, i);
                     p[j, i] = (byte)(o[x] * 0.299 + o[x - 1] * 0.587 + o[x - 2] * 0.114);
                 }
             }
@@ -227,7 +227,7 @@ namespace ToBlog
             {
                 for (int j = 0; j < w; j++)
                 {
-                    x = o.qb(j, i);
+                    x = o.RedIndex(j, i);
                     b1 = o[x];
                     g1 = o[x - 1];
                     r1 = o[x - 2];
@@ -288,7 +288,7 @@ namespace ToBlog
             {
                 for (int j = 0; j < w; j++)
                 {
-                    x = o.qb(j, i);
+                    x = o.RedIndex(j, i);
                     // A pixel is set only when its weighted sum is strictly above va. A value
                     // equal to va stays unset.
                     p[j, i] = o[x] * 0.299 + o[x - 1] * 0.587 + o[x - 2] * 0.114 > va;
@@ -318,7 +318,7 @@ namespace ToBlog
             {
                 for (int j = 0; j < w; j++)
                 {
-                    x = o.qb(j, i);
+                    x = o.RedIndex(j, i);
                     // Only an exact match on all three bytes is marked, with no tolerance.
                     p[j, i] = o[x] == VR && o[x - 1] == VG && o[x - 2] == VB;
                 }
@@ -346,7 +346,7 @@ namespace ToBlog
             {
                 for (int j = 0; j < w; j++)
                 {
-                    x = Os.qb(j, i);
+                    x = Os.RedIndex(j, i);
                     c = Os[x] * 0.299 + Os[x - 1] * 0.587 + Os[x - 2] * 0.114 > va;
                     // Values at or below the threshold take colour TC, and everything above
                     // becomes white.
@@ -527,14 +527,14 @@ namespace ToBlog
                                 // y held the kernel height until here and is reused as an offset
                                 // from now on, so the kernel height is not available after this
                                 // point.
-                                y = tmpptr.qb(sy, ty);
+                                y = tmpptr.RedIndex(sy, ty);
                                 r += tmpptr[y] * m[X, Y];
                                 Q += tmpptr[y - 1] * m[X, Y];
                                 o1 += tmpptr[y - 2] * m[X, Y];
                             }
                         }
                     }
-                    p1 = bptr.qb(O1, O2);
+                    p1 = bptr.RedIndex(O1, O2);
                     // Each sum is divided by q, then v is added. With q = 1 and v = 127, a kernel
                     // whose weights add to zero maps flat areas to mid-grey 127.
                     bptr[p1] = ClampToByte((r) / q + v);
@@ -634,7 +634,7 @@ namespace ToBlog
             {
                 for (j = 0; j < w; j++)
                 {
-                    x = o.qb(j, i);
+                    x = o.RedIndex(j, i);
                     p[j, i] = (byte)(o[x] * 0.299 + o[x - 1] * 0.587 + o[x - 2] * 0.114);
                 }
             }
@@ -688,7 +688,7 @@ namespace ToBlog
             {
                 for (j = 0; j < w; j++, p++)
                 {
-                    o = Os.qb(j, i);
+                    o = Os.RedIndex(j, i);
                     // The three bytes are packed into one 24-bit int, for example 0x12, 0x34, 0x56
                     // gives 0x123456, so equal colours compare equal as integers.
                     c[p] = (Os[o] << 8 | Os[o - 1]) << 8 | Os[o - 2];
@@ -828,10 +828,10 @@ namespace ToBlog
                             // Only pixels inside the image count, so the window is clipped at the
                             // borders rather than padded.
                             if (ty < 0 || ty > h - 1 || tx < 0 || tx > w - 1) { continue; }
-                            tmpptr.qc(tx, ty);
-                            B[tmpptr.xe >> 4]++;
-                            G[tmpptr.xf >> 4]++;
-                            R[tmpptr.xg >> 4]++;
+                            tmpptr.SelectPixel(tx, ty);
+                            B[tmpptr.Red >> 4]++;
+                            G[tmpptr.Green >> 4]++;
+                            R[tmpptr.Blue >> 4]++;
                         }
                     }
                     for (i = 0; i <= 15; i++)
@@ -850,30 +850,30 @@ namespace ToBlog
                         for (tx = O2 - va; tx <= O2 + va; tx++)
                         {
                             if (ty < 0 || ty > h - 1 || tx < 0 || tx > w - 1) { continue; }
-                            tmpptr.qc(tx, ty);
-                            if (tmpptr.xe >> 4 == TR)
+                            tmpptr.SelectPixel(tx, ty);
+                            if (tmpptr.Red >> 4 == TR)
                             {
-                                MR += tmpptr.xe;
+                                MR += tmpptr.Red;
                                 S++;
                             }
-                            if (tmpptr.xf >> 4 == TG)
+                            if (tmpptr.Green >> 4 == TG)
                             {
-                                MG += tmpptr.xf;
+                                MG += tmpptr.Green;
                                 SG++;
                             }
-                            if (tmpptr.xg >> 4 == TB)
+                            if (tmpptr.Blue >> 4 == TB)
                             {
-                                MB += tmpptr.xg;
+                                MB += tmpptr.Blue;
                                 SB++;
                             }
                         }
                     }
-                    bptr.qc(O2, O1);
+                    bptr.SelectPixel(O2, O1);
                     // The chosen bin holds at least one pixel, because the centre pixel is always
                     // in the window. S, SG and SB are therefore never zero here.
-                    bptr.xe = (byte)(MR / S);
-                    bptr.xf = (byte)(MG / SG);
-                    bptr.xg = (byte)(MB / SB);
+                    bptr.Red = (byte)(MR / S);
+                    bptr.Green = (byte)(MG / SG);
+                    bptr.Blue = (byte)(MB / SB);
                 }
             }
             DisposeAll(bptr, tmpptr, tmp);
@@ -1042,7 +1042,7 @@ namespace ToBlog
                         // Taps outside the row are left out rather than clamped, and the
                         // normalising sum shrinks to match.
                         if (r < 0 | r > w - 1) { continue; }
-                        x = bptr.qb(r, O1);
+                        x = bptr.RedIndex(r, O1);
                         sp = Gauss[Math.Abs(r - O2)];
                         sb += bptr[x] * sp;
                         sg += bptr[x - 1] * sp;
@@ -1052,7 +1052,7 @@ namespace ToBlog
                         // dropped and edge taps are skipped.
                         p += sp;
                     }
-                    x = tmpptr.qb(O2, O1);
+                    x = tmpptr.RedIndex(O2, O1);
                     tmpptr[x] = ClampToByte(sb / p);
                     tmpptr[x - 1] = ClampToByte(sg / p);
                     tmpptr[x - 2] = ClampToByte(sr / p);
@@ -1068,14 +1068,14 @@ namespace ToBlog
                     for (r = O1 - size; r <= O1 + size; r++)
                     {
                         if (r < 0 | r > h - 1) { continue; }
-                        x = tmpptr.qb(O2, r);
+                        x = tmpptr.RedIndex(O2, r);
                         sp = Gauss[Math.Abs(r - O1)];
                         sb += tmpptr[x] * sp;
                         sg += tmpptr[x - 1] * sp;
                         sr += tmpptr[x - 2] * sp;
                         o += sp;
                     }
-                    x = bptr.qb(O2, O1);
+                    x = bptr.RedIndex(O2, O1);
                     bptr[x] = ClampToByte(sb / o);
                     bptr[x - 1] = ClampToByte(sg / o);
                     bptr[x - 2] = ClampToByte(sr / o);

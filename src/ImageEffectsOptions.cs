@@ -147,7 +147,7 @@ namespace ToBlog
     /// </summary>
     public class BorderLayer
     {
-        public int vn;
-        public int vo;
+        public int Width;
+        public int Opacity;
     }
 }

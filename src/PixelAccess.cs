@@ -72,10 +72,14 @@ namespace ToBlog
             }
         }
 
-        protected void MoveTo(int x, int y)
+        public void SelectPixel(int x, int y)
         {
             cursor = y * stride + x * bytesPerPixel;
         }
+
+        public byte Red { get { return this[ColorChannel.Red]; } set { this[ColorChannel.Red] = value; } }
+        public byte Green { get { return this[ColorChannel.Green]; } set { this[ColorChannel.Green] = value; } }
+        public byte Blue { get { return this[ColorChannel.Blue]; } set { this[ColorChannel.Blue] = value; } }
     }
 
     /// <summary>
@@ -88,7 +92,7 @@ namespace ToBlog
         /// <summary>
         /// Index of the pixel's last byte, its R; G and B are the two before it.
         /// </summary>
-        public int qb(int x, int y)
+        public int RedIndex(int x, int y)
         {
             return y * stride + 3 * x + 2;
         }
@@ -98,21 +102,6 @@ namespace ToBlog
             get { return scan0[i]; }
             set { scan0[i] = value; }
         }
-
-        public void qc(int x, int y) { MoveTo(x, y); }
-        public void SetPosition(int x, int y) { MoveTo(x, y); }
-        public void SelectPixel(int x, int y) { MoveTo(x, y); }
-        public void cf3(int x, int y) { MoveTo(x, y); }
-
-        public byte xe { get { return this[ColorChannel.Red]; } set { this[ColorChannel.Red] = value; } }
-        public byte xf { get { return this[ColorChannel.Green]; } set { this[ColorChannel.Green] = value; } }
-        public byte xg { get { return this[ColorChannel.Blue]; } set { this[ColorChannel.Blue] = value; } }
-        public byte Red { get { return xe; } set { xe = value; } }
-        public byte Green { get { return xf; } set { xf = value; } }
-        public byte Blue { get { return xg; } set { xg = value; } }
-        public byte R { get { return xe; } set { xe = value; } }
-        public byte G { get { return xf; } set { xf = value; } }
-        public byte B { get { return xg; } set { xg = value; } }
     }
 
     /// <summary>
@@ -122,12 +111,7 @@ namespace ToBlog
     {
         public ChannelPixelAccessor(Bitmap b) : base(b, PixelFormat.Format32bppArgb, 4) { }
 
-        public void tj(int x, int y) { MoveTo(x, y); }
-
-        public byte xp { get { return this[ColorChannel.Red]; } set { this[ColorChannel.Red] = value; } }
-        public byte xq { get { return this[ColorChannel.Green]; } set { this[ColorChannel.Green] = value; } }
-        public byte xr { get { return this[ColorChannel.Blue]; } set { this[ColorChannel.Blue] = value; } }
-        public byte xs { get { return this[ColorChannel.Alpha]; } set { this[ColorChannel.Alpha] = value; } }
+        public byte Alpha { get { return this[ColorChannel.Alpha]; } set { this[ColorChannel.Alpha] = value; } }
     }
 
     /// <summary>
@@ -169,6 +153,6 @@ namespace ToBlog
     /// </summary>
     public struct ChannelAccumulator
     {
-        public int uq, ur, us, ut;
+        public int RedSum, GreenSum, BlueSum, Count;
     }
 }

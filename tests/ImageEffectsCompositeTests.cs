@@ -116,7 +116,7 @@ namespace ToBlog.Tests
 
             var framed = Pixels.Solid(Flat, 40, 30);
             Assert.True(ImageEffects.DrawBorderFrames(ref framed, Color.Black,
-                new BorderLayer { vn = 2, vo = 100 }, new BorderLayer { vn = 2, vo = 0 }, new BorderLayer { vn = 2, vo = 50 }));
+                new BorderLayer { Width = 2, Opacity = 100 }, new BorderLayer { Width = 2, Opacity = 0 }, new BorderLayer { Width = 2, Opacity = 50 }));
             Pixels.Near(Color.Black, framed.GetPixel(1, 15));
             Pixels.Near(Flat, framed.GetPixel(3, 15));
             Pixels.Near(100, 50, 15, framed.GetPixel(5, 15), 1);
@@ -148,18 +148,15 @@ namespace ToBlog.Tests
         {
             Func<Bitmap, Bitmap>[] roundTrips =
             {
-                b => { Assert.True(ImageEffects.CopyPixelChannels(ref b)); return b; },                    // qb and this[i]
+                b => { Assert.True(ImageEffects.CopyPixelChannels(ref b)); return b; },                    // RedIndex and this[i]
                 b => { ImageEffects.RotateImage(ref b, 0, Color.Green, ResampleMode.Bilinear3); return b; }, // this[x, y, c]
-                b => { Assert.True(ImageEffects.ApplyColorKuwahara(ref b, 2)); return b; },                // qc, xe/xf/xg
-                b => { Assert.True(ImageEffects.ApplySpinBlur(ref b, 3, 0, 0)); return b; },               // SetPosition
-                b => { Assert.True(ImageEffects.MeanKuwaharaFilter(ref b, 2)); return b; },                // SelectPixel
-                b => { Assert.True(ImageEffects.ApplyErrorDiffusionBlend(ref b, 2, 50)); return b; },     // cf3, R/G/B
-                b => { Assert.True(ImageEffects.ApplyMotionBlur(ref b, 3, 30)); return b; },               // tj, xp..xs
+                b => { Assert.True(ImageEffects.ApplyColorKuwahara(ref b, 2)); return b; },                // SelectPixel, Red/Green/Blue
+                b => { Assert.True(ImageEffects.ApplyMotionBlur(ref b, 3, 30)); return b; },               // 32bpp SelectPixel, Red..Alpha
                 b => { Assert.True(ImageEffects.SetOpacity(ref b, 100)); return b; },                      // 32bpp this[x, y, c]
             };
             for (int i = 0; i < roundTrips.Length; i++)
             {
-                var format = i == 6 ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb;
+                var format = i == 3 ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb;
                 using (var b = roundTrips[i](Pixels.Solid(Color.Red, 24, 24, format)))
                 {
                     Color c = b.GetPixel(12, 12);
