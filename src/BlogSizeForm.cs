@@ -27,7 +27,7 @@ namespace ToBlog
 		/// <summary>
 		/// Sharpness value, 0 to 100 from its dialog.
 		/// </summary>
-		private int levelParam;
+		private int sharpness;
 		/// <summary>
 		/// Number of clockwise quarter turns, always 0 to 3.
 		/// </summary>
@@ -38,13 +38,13 @@ namespace ToBlog
 		private int frameColorIndex;
 		private string sourceFilePath;
 		/// <summary>
-		/// squareMin is where the left button went down and squareMax where the drag is now or
-		/// ended. They are not sorted, so "Min" may be the larger value.
+		/// selectionStart is where the left button went down and selectionEnd where the drag is now
+		/// or ended. They are not sorted, so the start may be the larger value.
 		/// </summary>
-		private int squareMinX;
-		private int squareMinY;
-		private int squareMaxX;
-		private int squareMaxY;
+		private int selectionStartX;
+		private int selectionStartY;
+		private int selectionEndX;
+		private int selectionEndY;
 		/// <summary>
 		/// True only while a left-button drag is in progress; it blocks a second press from
 		/// restarting the selection.
@@ -96,7 +96,7 @@ namespace ToBlog
 		private ToolStripSeparator toolStripURLSep;
 		private ToolStripMenuItem ToolStripMenuItemURLSetting;
 		private ToolTip m_toolTip;
-		private ToolStripMenuItem ToolStripMenuItemNamikaku;
+		private ToolStripMenuItem ToolStripMenuItemSharpness;
 		private ToolStripMenuItem ToolStripMenuItemHistory;
 
 		/// <summary>
@@ -192,9 +192,10 @@ namespace ToBlog
 		}
 
 		/// <summary>
-		/// Brightness value: divided by 100 it gives the gamma used in mod; the default is 127.
+		/// Brightness value: divided by 100 it gives the gamma used in ShowAdjusted; the default is
+		/// 127.
 		/// </summary>
-		private int contrast = 127;
+		private int brightness = 127;
 		/// <summary>
 		/// Size step 1 to 100, mapped to the target square side in ApplyZoom.
 		/// </summary>
@@ -230,7 +231,7 @@ namespace ToBlog
 			toolStripStatusLabel1.Text = "";
 		
 			//マウスホイールイベントを定義
-			this.MouseWheel += new MouseEventHandler(this.Form1_MouseWheel);
+			this.MouseWheel += new MouseEventHandler(this.BlogSizeForm_MouseWheel);
 			//マウスイベントの割り当て
 			m_PictureBox1.MouseDown += new MouseEventHandler(this.PictureBoxMouseDown);
 			m_PictureBox1.MouseMove += new MouseEventHandler(this.PictureBoxMouseMove);
@@ -251,7 +252,7 @@ namespace ToBlog
 		}
 
 		//マウスホイールイベント
-		private void Form1_MouseWheel(object sender, MouseEventArgs e)
+		private void BlogSizeForm_MouseWheel(object sender, MouseEventArgs e)
 		{
 			zoom += e.Delta / MOUSE_WHEEL;
 
@@ -283,10 +284,10 @@ namespace ToBlog
 			}
 			else
 			{
-				contrast = 127;
+				brightness = 127;
 				zoom = 31;
 				hsize = 120 + (zoom - 1) * 4;
-				levelParam = 0;
+				sharpness = 0;
 				wsize = hsize;
 
 				openFileDialog1.Filter =
@@ -359,7 +360,7 @@ namespace ToBlog
 								break;
 						}
 
-						float zoom2 = 0.0f;
+						float scale = 0.0f;
 
 						// Scale only when the image reaches the target square on at least one
 						// axis. Portrait and square images are fitted by width and landscape ones
@@ -372,38 +373,38 @@ namespace ToBlog
 							{
 								if (wsize < source.Width)
 								{
-									zoom2 = wsize / (float)source.Width;
+									scale = wsize / (float)source.Width;
 								}
 								else
 								{
-									zoom2 = 1.0f;
+									scale = 1.0f;
 								}
 							}
 							else
 							{
 								if (hsize <= source.Height)
 								{
-									zoom2 = hsize / (float)source.Height;
+									scale = hsize / (float)source.Height;
 								}
 								else
 								{
-									zoom2 = 1.0f;
+									scale = 1.0f;
 								}
 							}
 
-							picture1 = ImageEffects.Resize((Bitmap)source, zoom2, InterpolationMode.HighQualityBicubic);
+							picture1 = ImageEffects.Resize((Bitmap)source, scale, InterpolationMode.HighQualityBicubic);
 						}
 						else
 						{
-							zoom2 = 1.0f;
-							picture1 = ImageEffects.Resize((Bitmap)source, zoom2, InterpolationMode.HighQualityBicubic);
+							scale = 1.0f;
+							picture1 = ImageEffects.Resize((Bitmap)source, scale, InterpolationMode.HighQualityBicubic);
 						}
 						// The status bar shows the source size after rotation and the displayed
 						// size, e.g. 4000x3000→320x240.
 						toolStripStatusLabel1.Text = source.Width.ToString() + "x" + source.Height.ToString() + "→" +
 						picture1.Width.ToString() + "x" + picture1.Height.ToString();
 
-						zoom2 = 1.0f;
+						scale = 1.0f;
 
 						// The form is kept at least 370 wide and the picture is centred in it. A
 						// 240-wide picture gives 256, which is raised to 370, and a left edge of
@@ -423,15 +424,15 @@ namespace ToBlog
 						// Brightness and sharpness are reapplied to the freshly scaled picture1,
 						// so the displayed image always reflects the current settings after any
 						// reopen.
-						mod();
+						ShowAdjusted();
 
 						this.ClientSize = new System.Drawing.Size(ww, picture1.Height + menuStrip1.Height + statusStrip1.Height + 16);
 						// The old selection is cleared because its coordinates belong to the
 						// previous image size.
-						squareMinX = 0;
-						squareMinY = 0;
-						squareMaxX = 0;
-						squareMaxY = 0;
+						selectionStartX = 0;
+						selectionStartY = 0;
+						selectionEndX = 0;
+						selectionEndY = 0;
 						cutFlag = false;
 
 						this.Activate();
@@ -451,7 +452,7 @@ namespace ToBlog
 						ToolStripMenuItemKoudo.Enabled = true;
 						ToolStripMenuItemRotate.Enabled = true;
 						ToolStripMenuItemResize.Enabled = true;
-						ToolStripMenuItemNamikaku.Enabled = true;
+						ToolStripMenuItemSharpness.Enabled = true;
 					}
 				}
 			}
@@ -471,35 +472,35 @@ namespace ToBlog
 		{
 			if (m_PictureBox1.Image != null)
 			{
-				int cw = Math.Abs(squareMaxX - squareMinX);
-				int ch = Math.Abs(squareMaxY - squareMinY);
+				int cw = Math.Abs(selectionEndX - selectionStartX);
+				int ch = Math.Abs(selectionEndY - selectionStartY);
 
-				int cl = squareMinX;
-				int ct = squareMinY;
+				int cl = selectionStartX;
+				int ct = selectionStartY;
 
 				// Equal x or equal y means a zero-width or zero-height selection, which is
 				// skipped. That is why the four branches below need only strict comparisons.
-				if (squareMinX != squareMaxX && squareMinY != squareMaxY)
+				if (selectionStartX != selectionEndX && selectionStartY != selectionEndY)
 				{
-					if (squareMinX > squareMaxX && squareMinY > squareMaxY)	//ok
+					if (selectionStartX > selectionEndX && selectionStartY > selectionEndY)	//ok
 					{
-						cl = squareMaxX;
-						ct = squareMaxY;
+						cl = selectionEndX;
+						ct = selectionEndY;
 					}
-					else if (squareMinX > squareMaxX && squareMinY < squareMaxY)	//ok
+					else if (selectionStartX > selectionEndX && selectionStartY < selectionEndY)	//ok
 					{
-						cl = squareMaxX;
-						ct = squareMinY;
+						cl = selectionEndX;
+						ct = selectionStartY;
 					}
-					else if (squareMinX < squareMaxX && squareMinY > squareMaxY)	//ok
+					else if (selectionStartX < selectionEndX && selectionStartY > selectionEndY)	//ok
 					{
-						cl = squareMinX;
-						ct = squareMaxY;
+						cl = selectionStartX;
+						ct = selectionEndY;
 					}
-					else if (squareMinX < squareMaxX && squareMinY < squareMaxY)	//ok
+					else if (selectionStartX < selectionEndX && selectionStartY < selectionEndY)	//ok
 					{
-						cl = squareMinX;
-						ct = squareMinY;
+						cl = selectionStartX;
+						ct = selectionStartY;
 					}
 
 					using (SolidBrush myBrush = new SolidBrush(m_FrameColor))
@@ -567,33 +568,33 @@ namespace ToBlog
 					// the picture still gives a crop inside the image.
 					if (mouseEvent.X >= 0 && mouseEvent.X <= m_PictureBox1.Width - 1)
 					{
-						squareMaxX = mouseEvent.X;
+						selectionEndX = mouseEvent.X;
 					}
 					else
 					{
 						if (mouseEvent.X < 0)
 						{
-							squareMaxX = 0;
+							selectionEndX = 0;
 						}
 						if (mouseEvent.X > m_PictureBox1.Width - 1)
 						{
-							squareMaxX = m_PictureBox1.Width - 1;
+							selectionEndX = m_PictureBox1.Width - 1;
 						}
 					}
 
 					if (mouseEvent.Y >= 0 && mouseEvent.Y <= m_PictureBox1.Height - 1)
 					{
-						squareMaxY = mouseEvent.Y;
+						selectionEndY = mouseEvent.Y;
 					}
 					else
 					{
 						if (mouseEvent.Y < 0)
 						{
-							squareMaxY = 0;
+							selectionEndY = 0;
 						}
 						if (mouseEvent.Y > m_PictureBox1.Height - 1)
 						{
-							squareMaxY = m_PictureBox1.Height - 1;
+							selectionEndY = m_PictureBox1.Height - 1;
 						}
 					}
 
@@ -612,33 +613,33 @@ namespace ToBlog
 					// while dragging.
 					if (mouseEvent.X >= 0 && mouseEvent.X <= m_PictureBox1.Width - 1)
 					{
-						squareMaxX = mouseEvent.X;
+						selectionEndX = mouseEvent.X;
 					}
 					else
 					{
 						if (mouseEvent.X < 0)
 						{
-							squareMaxX = 0;
+							selectionEndX = 0;
 						}
 						if (mouseEvent.X > m_PictureBox1.Width - 1)
 						{
-							squareMaxX = m_PictureBox1.Width - 1;
+							selectionEndX = m_PictureBox1.Width - 1;
 						}
 					}
 
 					if (mouseEvent.Y >= 0 && mouseEvent.Y <= m_PictureBox1.Height - 1)
 					{
-						squareMaxY = mouseEvent.Y;
+						selectionEndY = mouseEvent.Y;
 					}
 					else
 					{
 						if (mouseEvent.Y < 0)
 						{
-							squareMaxY = 0;
+							selectionEndY = 0;
 						}
 						if (mouseEvent.Y > m_PictureBox1.Height - 1)
 						{
-							squareMaxY = m_PictureBox1.Height - 1;
+							selectionEndY = m_PictureBox1.Height - 1;
 						}
 					}
 					m_PictureBox1.Refresh();
@@ -655,10 +656,10 @@ namespace ToBlog
 				if (mouseEvent.Button == MouseButtons.Left)
 				{
 					cutFlag = true;
-					squareMinX = mouseEvent.X;
-					squareMinY = mouseEvent.Y;
-					squareMaxX = mouseEvent.X;
-					squareMaxY = mouseEvent.Y;
+					selectionStartX = mouseEvent.X;
+					selectionStartY = mouseEvent.Y;
+					selectionEndX = mouseEvent.X;
+					selectionEndY = mouseEvent.Y;
 					m_PictureBox1.Refresh();
 				}
 			}
@@ -714,10 +715,10 @@ namespace ToBlog
 			wsize = hsize;
 
 			//濃淡変更をリセット
-			levelParam = 0;
+			sharpness = 0;
 
 			//コントラスト
-			contrast = 127;
+			brightness = 127;
 
 			MyOpen(null);
 		}
@@ -730,11 +731,11 @@ namespace ToBlog
 			if (tmp.Length > 0)
 			{
 				rotation = 0;
-				levelParam = 0;
+				sharpness = 0;
 				zoom = 31;
 				hsize = 120 + (zoom - 1) * 4;
 				wsize = hsize;
-				contrast = 127;
+				brightness = 127;
 
 				MyOpen(tmp[0]);
 			}
@@ -755,25 +756,25 @@ namespace ToBlog
 		}
 
 		//同一フォルダに保存
-		private void ToolStripMenuItemFileSaveIn1Folder_Click(object sender, EventArgs e)
+		private void ToolStripMenuItemSaveSameFolder_Click(object sender, EventArgs e)
 		{
 			SaveFile("同一フォルダ");
 		}
 
 		//同一フォルダのBlogフォルダに保存
-		private void ToolStripMenuItemFileSaveIn1FolderBlog_Click(object sender, EventArgs e)
+		private void ToolStripMenuItemSaveSameFolderBlog_Click(object sender, EventArgs e)
 		{
 			SaveFile("同一フォルダBLOG");
 		}
 
 		//マイピクチャ
-		private void ToolStripMenuItemFileSaveMyPic_Click(object sender, EventArgs e)
+		private void ToolStripMenuItemSaveMyPicture_Click(object sender, EventArgs e)
 		{
 			SaveFile("マイピクチャー");
 		}
 
 		//回転順回転
-		private void ToolStripMenuItemRotate2_Click(object sender, EventArgs e)
+		private void ToolStripMenuItemRotateRight_Click(object sender, EventArgs e)
 		{
 			// Right turn: advances rotation one clockwise step and wraps 3 back to 0, then
 			// rebuilds from the file.
@@ -797,7 +798,7 @@ namespace ToBlog
 		}
 
 		//回転逆回転
-		private void ToolStripMenuItemRotate1_Click(object sender, EventArgs e)
+		private void ToolStripMenuItemRotateLeft_Click(object sender, EventArgs e)
 		{
 			// Left turn: steps rotation back and wraps 0 to 3.
 			if (rotation == 0)
@@ -829,7 +830,7 @@ namespace ToBlog
 		}
 
 		//任意の場所に保存　//任意フォルダ
-		private void ToolStripMenuItemAnothorSave_Click(object sender, EventArgs e)
+		private void ToolStripMenuItemAnotherSave_Click(object sender, EventArgs e)
 		{
 			SaveFile("任意フォルダ");
 		}
@@ -906,21 +907,21 @@ namespace ToBlog
 					}
 				}
 				// Changed updates the image live while the slider moves. On cancel the saved value
-				// is restored and mod runs again to undo that preview; on OK the value is already
-				// shown.
-				int myGamma = contrast;
-				pp.Brightness = contrast;
+				// is restored and ShowAdjusted runs again to undo that preview; on OK the value is
+				// already shown.
+				int savedValue = brightness;
+				pp.Value = brightness;
 				pp.DefaultValue = 127;
 				pp.ShowDialog();
 				if (pp.IsConfirmed)
 				{
 					//OKボタンが押された場合
-					contrast = pp.Brightness;
+					brightness = pp.Value;
 				}
 				else
 				{
-					contrast = myGamma;
-					mod();
+					brightness = savedValue;
+					ShowAdjusted();
 					//Cancelボタンが押されるかウィンドウがとじら
 				}
 				// Detached so the disposed dialog holds no reference to this form.
@@ -930,20 +931,20 @@ namespace ToBlog
 
 		private void pp_BrightnessChanged(object sender, EventArgs e)
 		{
-			contrast = ((BrightnessForm)sender).Brightness;
-			mod();
+			brightness = ((BrightnessForm)sender).Value;
+			ShowAdjusted();
 		}
 
 		private void pp_ZoomChanged(object sender, EventArgs e)
 		{
-			zoom = ((BrightnessForm)sender).Brightness;
+			zoom = ((BrightnessForm)sender).Value;
 			ApplyZoom();
 		}
 
 		private void pp_SharpnessChanged(object sender, EventArgs e)
 		{
-			levelParam = ((BrightnessForm)sender).Brightness;
-			mod();
+			sharpness = ((BrightnessForm)sender).Value;
+			ShowAdjusted();
 		}
 
 		//拡大
@@ -981,7 +982,7 @@ namespace ToBlog
 			// A click without dragging, or a drag along one axis only, leaves start equal to end on
 			// at least one axis. That frames no area and counts as no selection, and the whole image
 			// is saved.
-			if (squareMinX == squareMaxX || squareMinY == squareMaxY)
+			if (selectionStartX == selectionEndX || selectionStartY == selectionEndY)
 			{
 				picture2 = new Bitmap(m_PictureBox1.Image.Width, m_PictureBox1.Image.Height);
 
@@ -998,33 +999,33 @@ namespace ToBlog
 
 				// The start and end points can lie in any corner, so the crop's top-left is the
 				// smaller x and smaller y of the two.
-				if (squareMinX > squareMaxX && squareMinY > squareMaxY)	//ok
+				if (selectionStartX > selectionEndX && selectionStartY > selectionEndY)	//ok
 				{
-					cl = squareMaxX;
-					ct = squareMaxY;
+					cl = selectionEndX;
+					ct = selectionEndY;
 				}
-				else if (squareMinX > squareMaxX && squareMinY < squareMaxY)	//ok
+				else if (selectionStartX > selectionEndX && selectionStartY < selectionEndY)	//ok
 				{
-					cl = squareMaxX;
-					ct = squareMinY;
+					cl = selectionEndX;
+					ct = selectionStartY;
 				}
-				else if (squareMinX < squareMaxX && squareMinY > squareMaxY)	//ok
+				else if (selectionStartX < selectionEndX && selectionStartY > selectionEndY)	//ok
 				{
-					cl = squareMinX;
-					ct = squareMaxY;
+					cl = selectionStartX;
+					ct = selectionEndY;
 				}
-				else if (squareMinX < squareMaxX && squareMinY < squareMaxY)	//ok
+				else if (selectionStartX < selectionEndX && selectionStartY < selectionEndY)	//ok
 				{
-					cl = squareMinX;
-					ct = squareMinY;
+					cl = selectionStartX;
+					ct = selectionStartY;
 				}
 
-				picture2 = new Bitmap(Math.Abs(squareMaxX - squareMinX), Math.Abs(squareMaxY - squareMinY));
+				picture2 = new Bitmap(Math.Abs(selectionEndX - selectionStartX), Math.Abs(selectionEndY - selectionStartY));
 
 				using (Graphics pg = Graphics.FromImage(picture2))
 				{
 					pg.DrawImage(m_PictureBox1.Image, 0, 0,
-					new Rectangle(cl, ct, Math.Abs(squareMaxX - squareMinX), Math.Abs(squareMaxY - squareMinY)), GraphicsUnit.Pixel);
+					new Rectangle(cl, ct, Math.Abs(selectionEndX - selectionStartX), Math.Abs(selectionEndY - selectionStartY)), GraphicsUnit.Pixel);
 				}
 			}
 
@@ -1227,18 +1228,18 @@ namespace ToBlog
 				}
 				// Same live preview as for brightness, but a size change reopens the file through
 				// ApplyZoom, and so does the restore on cancel.
-				int myGamma = zoom;
-				pp.Brightness = zoom;
+				int savedValue = zoom;
+				pp.Value = zoom;
 				pp.DefaultValue = 31;
 				pp.ShowDialog();
 				if (pp.IsConfirmed)
 				{
 					//OKボタンが押された場合
-					zoom = pp.Brightness;
+					zoom = pp.Value;
 				}
 				else
 				{
-					zoom = myGamma;
+					zoom = savedValue;
 					ApplyZoom();
 					//Cancelボタンが押されるかウィンドウがとじら
 				}
@@ -1247,7 +1248,7 @@ namespace ToBlog
 		}
 
 		//選択枠色設定
-		private void ToolStripMenuItemFrameYellow_Click(object sender, EventArgs e)
+		private void ToolStripMenuItemFrameColor_Click(object sender, EventArgs e)
 		{
 			ToolStripMenuItemFrameBlack.Checked = false;
 			ToolStripMenuItemFrameWhite.Checked = false;
@@ -1419,7 +1420,7 @@ namespace ToBlog
 		}
 
 		//鮮明度設定(0から100まで)
-		private void ToolStripMenuItemNamikaku_Click(object sender, EventArgs e)
+		private void ToolStripMenuItemSharpness_Click(object sender, EventArgs e)
 		{
 			using (BrightnessForm pp = new BrightnessForm())
 			{
@@ -1460,19 +1461,19 @@ namespace ToBlog
 				}
 				// Same live-preview and restore-on-cancel pattern as for brightness, for sharpness
 				// from 0 to 100.
-				int myGamma = levelParam;
-				pp.Brightness = levelParam;
+				int savedValue = sharpness;
+				pp.Value = sharpness;
 				pp.DefaultValue = 0;
 				pp.ShowDialog();
 				if (pp.IsConfirmed)
 				{
 					//OKボタンが押された場合
-					levelParam = pp.Brightness;
+					sharpness = pp.Value;
 				}
 				else
 				{
-					levelParam = myGamma;
-					mod();
+					sharpness = savedValue;
+					ShowAdjusted();
 					//Cancelボタンが押されるかウィンドウがとじら
 				}
 				pp.Changed -= new EventHandler(pp_SharpnessChanged);
@@ -1480,7 +1481,7 @@ namespace ToBlog
 		}
 
 		//明るさと鮮明度を反映して表示
-		private void mod()
+		private void ShowAdjusted()
 		{
 			this.Cursor = Cursors.WaitCursor;
 			Bitmap bmp = new Bitmap(picture1.Width, picture1.Height, PixelFormat.Format24bppRgb);
@@ -1490,9 +1491,9 @@ namespace ToBlog
 			}
 
 			// The slider value is divided by 100: the default 127 gives 1.27 and 100 gives 1.0.
-			double gamma = contrast / 100d;
+			double gamma = brightness / 100d;
 			ImageEffects.ApplyGamma(ref bmp, gamma);
-			ImageEffects.ApplyErrorDiffusionBlend(ref bmp, 2, levelParam);
+			ImageEffects.ApplyErrorDiffusionBlend(ref bmp, 2, sharpness);
 			// A 32bpp copy: Mono's PictureBox shows no 24bpp image on screen. The working bitmap
 			// and the image shown before are released.
 			using (Image shown = m_PictureBox1.Image)
@@ -1561,7 +1562,7 @@ namespace ToBlog
 			this.ToolStripMenuItemRotateBack = new ToolStripMenuItem();
 			this.ToolStripMenuItemResize = new ToolStripMenuItem();
 			this.ToolStripMenuItemKoudo = new ToolStripMenuItem();
-			this.ToolStripMenuItemNamikaku = new ToolStripMenuItem();
+			this.ToolStripMenuItemSharpness = new ToolStripMenuItem();
 			this.toolStripMenuItemURL = new ToolStripMenuItem();
 			this.ToolStripMenuItemURLOpen1 = new ToolStripMenuItem();
 			this.ToolStripMenuItemURLOpen2 = new ToolStripMenuItem();
@@ -1604,7 +1605,7 @@ namespace ToBlog
 			this.ToolStripMenuItemContextAnotherSave.Name = "任意の場所を指定して保存ToolStripMenuItem";
 			this.ToolStripMenuItemContextAnotherSave.Size = new Size(337, 22);
 			this.ToolStripMenuItemContextAnotherSave.Text = "任意の場所を指定して保存";
-			this.ToolStripMenuItemContextAnotherSave.Click += new EventHandler(this.ToolStripMenuItemAnothorSave_Click);
+			this.ToolStripMenuItemContextAnotherSave.Click += new EventHandler(this.ToolStripMenuItemAnotherSave_Click);
 			//
 			// toolStripSeparator5
 			//
@@ -1616,7 +1617,7 @@ namespace ToBlog
 			this.ToolStripMenuItemFileSave0.Name = "開いたファイルと同一フォルダToolStripMenuItem";
 			this.ToolStripMenuItemFileSave0.Size = new Size(337, 22);
 			this.ToolStripMenuItemFileSave0.Text = "開いたファイルと同一フォルダ";
-			this.ToolStripMenuItemFileSave0.Click += new EventHandler(this.ToolStripMenuItemFileSaveIn1Folder_Click);
+			this.ToolStripMenuItemFileSave0.Click += new EventHandler(this.ToolStripMenuItemSaveSameFolder_Click);
 			//
 			// ToolStripMenuItemFileSave1
 			//
@@ -1625,14 +1626,14 @@ namespace ToBlog
 			this.ToolStripMenuItemFileSave1.Text = "開いたファイルと同一フォルダのBLOGフォルダ";
 			// The Save entries in the context menu and the File menu share handlers, so both menus
 			// save the same way.
-			this.ToolStripMenuItemFileSave1.Click += new EventHandler(this.ToolStripMenuItemFileSaveIn1FolderBlog_Click);
+			this.ToolStripMenuItemFileSave1.Click += new EventHandler(this.ToolStripMenuItemSaveSameFolderBlog_Click);
 			//
 			// ToolStripMenuItemFileSave2
 			//
 			this.ToolStripMenuItemFileSave2.Name = "マイピクチャーToolStripMenuItem";
 			this.ToolStripMenuItemFileSave2.Size = new Size(337, 22);
 			this.ToolStripMenuItemFileSave2.Text = "マイピクチャー";
-			this.ToolStripMenuItemFileSave2.Click += new EventHandler(this.ToolStripMenuItemFileSaveMyPic_Click);
+			this.ToolStripMenuItemFileSave2.Click += new EventHandler(this.ToolStripMenuItemSaveMyPicture_Click);
 			//
 			// ToolStripMenuItemContextOpen
 			//
@@ -1689,28 +1690,28 @@ namespace ToBlog
 			this.ToolStripMenuItemFrameYellow.Name = "黄ToolStripMenuItem";
 			this.ToolStripMenuItemFrameYellow.Size = new Size(88, 22);
 			this.ToolStripMenuItemFrameYellow.Text = "黄";
-			this.ToolStripMenuItemFrameYellow.Click += new EventHandler(this.ToolStripMenuItemFrameYellow_Click);
+			this.ToolStripMenuItemFrameYellow.Click += new EventHandler(this.ToolStripMenuItemFrameColor_Click);
 			//
 			// ToolStripMenuItemFrameGreen
 			//
 			this.ToolStripMenuItemFrameGreen.Name = "緑ToolStripMenuItem";
 			this.ToolStripMenuItemFrameGreen.Size = new Size(88, 22);
 			this.ToolStripMenuItemFrameGreen.Text = "緑";
-			this.ToolStripMenuItemFrameGreen.Click += new EventHandler(this.ToolStripMenuItemFrameYellow_Click);
+			this.ToolStripMenuItemFrameGreen.Click += new EventHandler(this.ToolStripMenuItemFrameColor_Click);
 			//
 			// ToolStripMenuItemFrameRed
 			//
 			this.ToolStripMenuItemFrameRed.Name = "赤ToolStripMenuItem";
 			this.ToolStripMenuItemFrameRed.Size = new Size(88, 22);
 			this.ToolStripMenuItemFrameRed.Text = "赤";
-			this.ToolStripMenuItemFrameRed.Click += new EventHandler(this.ToolStripMenuItemFrameYellow_Click);
+			this.ToolStripMenuItemFrameRed.Click += new EventHandler(this.ToolStripMenuItemFrameColor_Click);
 			//
 			// ToolStripMenuItemFrameWhite
 			//
 			this.ToolStripMenuItemFrameWhite.Name = "白ToolStripMenuItem";
 			this.ToolStripMenuItemFrameWhite.Size = new Size(88, 22);
 			this.ToolStripMenuItemFrameWhite.Text = "白";
-			this.ToolStripMenuItemFrameWhite.Click += new EventHandler(this.ToolStripMenuItemFrameYellow_Click);
+			this.ToolStripMenuItemFrameWhite.Click += new EventHandler(this.ToolStripMenuItemFrameColor_Click);
 			//
 			// ToolStripMenuItemFrameBlack
 			//
@@ -1719,7 +1720,7 @@ namespace ToBlog
 			this.ToolStripMenuItemFrameBlack.Name = "黒ToolStripMenuItem";
 			this.ToolStripMenuItemFrameBlack.Size = new Size(88, 22);
 			this.ToolStripMenuItemFrameBlack.Text = "黒";
-			this.ToolStripMenuItemFrameBlack.Click += new EventHandler(this.ToolStripMenuItemFrameYellow_Click);
+			this.ToolStripMenuItemFrameBlack.Click += new EventHandler(this.ToolStripMenuItemFrameColor_Click);
 			//
 			// menuStrip1
 			//
@@ -1729,7 +1730,7 @@ namespace ToBlog
 				this.ToolStripMenuItemRotate,
 				this.ToolStripMenuItemResize,
 				this.ToolStripMenuItemKoudo,
-				this.ToolStripMenuItemNamikaku,
+				this.ToolStripMenuItemSharpness,
 				this.toolStripMenuItemURL});
 			// 9 points, the menu size the bar was laid out for; Mono's menu font is 11 points, which
 			// pushes 鮮明 and URL off the bar.
@@ -1786,7 +1787,7 @@ namespace ToBlog
 			this.ToolStripMenuItemAnotherSave.Name = "toolStripMenuItem2";
 			this.ToolStripMenuItemAnotherSave.Size = new Size(337, 22);
 			this.ToolStripMenuItemAnotherSave.Text = "任意の場所を指定して保存";
-			this.ToolStripMenuItemAnotherSave.Click += new EventHandler(this.ToolStripMenuItemAnothorSave_Click);
+			this.ToolStripMenuItemAnotherSave.Click += new EventHandler(this.ToolStripMenuItemAnotherSave_Click);
 			//
 			// toolStripSeparator6
 			//
@@ -1799,7 +1800,7 @@ namespace ToBlog
 			this.ToolStripMenuItemSaveSameFolder.Name = "toolStripMenuItem3";
 			this.ToolStripMenuItemSaveSameFolder.Size = new Size(337, 22);
 			this.ToolStripMenuItemSaveSameFolder.Text = "開いたファイルと同一フォルダ";
-			this.ToolStripMenuItemSaveSameFolder.Click += new EventHandler(this.ToolStripMenuItemFileSaveIn1Folder_Click);
+			this.ToolStripMenuItemSaveSameFolder.Click += new EventHandler(this.ToolStripMenuItemSaveSameFolder_Click);
 			//
 			// ToolStripMenuItemSaveSameFolderBlog
 			//
@@ -1807,7 +1808,7 @@ namespace ToBlog
 			this.ToolStripMenuItemSaveSameFolderBlog.Name = "toolStripMenuItem4";
 			this.ToolStripMenuItemSaveSameFolderBlog.Size = new Size(337, 22);
 			this.ToolStripMenuItemSaveSameFolderBlog.Text = "開いたファイルと同一フォルダのBLOGフォルダ";
-			this.ToolStripMenuItemSaveSameFolderBlog.Click += new EventHandler(this.ToolStripMenuItemFileSaveIn1FolderBlog_Click);
+			this.ToolStripMenuItemSaveSameFolderBlog.Click += new EventHandler(this.ToolStripMenuItemSaveSameFolderBlog_Click);
 			//
 			// ToolStripMenuItemSaveMyPicture
 			//
@@ -1815,7 +1816,7 @@ namespace ToBlog
 			this.ToolStripMenuItemSaveMyPicture.Name = "toolStripMenuItem5";
 			this.ToolStripMenuItemSaveMyPicture.Size = new Size(337, 22);
 			this.ToolStripMenuItemSaveMyPicture.Text = "マイピクチャーのBLOGフォルダ";
-			this.ToolStripMenuItemSaveMyPicture.Click += new EventHandler(this.ToolStripMenuItemFileSaveMyPic_Click);
+			this.ToolStripMenuItemSaveMyPicture.Click += new EventHandler(this.ToolStripMenuItemSaveMyPicture_Click);
 			//
 			// toolStripSeparator7
 			//
@@ -1860,7 +1861,7 @@ namespace ToBlog
 			this.ToolStripMenuItemRotateRight.Name = "toolStripMenuItem11";
 			this.ToolStripMenuItemRotateRight.Size = new Size(126, 22);
 			this.ToolStripMenuItemRotateRight.Text = "右へ90度";
-			this.ToolStripMenuItemRotateRight.Click += new EventHandler(this.ToolStripMenuItemRotate2_Click);
+			this.ToolStripMenuItemRotateRight.Click += new EventHandler(this.ToolStripMenuItemRotateRight_Click);
 			//
 			// ToolStripMenuItemRotateLeft
 			//
@@ -1868,7 +1869,7 @@ namespace ToBlog
 			this.ToolStripMenuItemRotateLeft.Name = "toolStripMenuItem12";
 			this.ToolStripMenuItemRotateLeft.Size = new Size(126, 22);
 			this.ToolStripMenuItemRotateLeft.Text = "左へ90度";
-			this.ToolStripMenuItemRotateLeft.Click += new EventHandler(this.ToolStripMenuItemRotate1_Click);
+			this.ToolStripMenuItemRotateLeft.Click += new EventHandler(this.ToolStripMenuItemRotateLeft_Click);
 			//
 			// ToolStripMenuItemRotateBack
 			//
@@ -1900,15 +1901,15 @@ namespace ToBlog
 			this.ToolStripMenuItemKoudo.TextImageRelation = TextImageRelation.ImageAboveText;
 			this.ToolStripMenuItemKoudo.Click += new EventHandler(this.ToolStripMenuItemKoudo_Click);
 			//
-			// ToolStripMenuItemNamikaku
+			// ToolStripMenuItemSharpness
 			//
-			this.ToolStripMenuItemNamikaku.Enabled = false;
-			this.ToolStripMenuItemNamikaku.Image = (Image)Properties.Resources2.Sentakuha1;
-			this.ToolStripMenuItemNamikaku.Name = "鮮明ToolStripMenuItem";
-			this.ToolStripMenuItemNamikaku.Size = new Size(44, 38);
-			this.ToolStripMenuItemNamikaku.Text = "鮮明";
-			this.ToolStripMenuItemNamikaku.TextImageRelation = TextImageRelation.ImageAboveText;
-			this.ToolStripMenuItemNamikaku.Click += new EventHandler(this.ToolStripMenuItemNamikaku_Click);
+			this.ToolStripMenuItemSharpness.Enabled = false;
+			this.ToolStripMenuItemSharpness.Image = (Image)Properties.Resources2.Sentakuha1;
+			this.ToolStripMenuItemSharpness.Name = "鮮明ToolStripMenuItem";
+			this.ToolStripMenuItemSharpness.Size = new Size(44, 38);
+			this.ToolStripMenuItemSharpness.Text = "鮮明";
+			this.ToolStripMenuItemSharpness.TextImageRelation = TextImageRelation.ImageAboveText;
+			this.ToolStripMenuItemSharpness.Click += new EventHandler(this.ToolStripMenuItemSharpness_Click);
 			//
 			// toolStripMenuItemURL
 			//

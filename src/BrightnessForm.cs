@@ -51,7 +51,7 @@ namespace ToBlog
 			set { trackBar1.TickFrequency = value; }
 		}
 
-		public int Brightness
+		public int Value
 		{
 			get { return trackBar1.Value; }
 			set { trackBar1.Value = value; }

@@ -26,7 +26,7 @@ namespace ToBlog.Tests
                     // Mono's PictureBox shows no 24bpp image on screen.
                     Assert.Equal(System.Drawing.Imaging.PixelFormat.Format32bppArgb, Photos.Shown(form).PixelFormat);
                     Assert.Equal("400x300→320x240", Ui.Get<ToolStripStatusLabel>(form, "toolStripStatusLabel1").Text);
-                    foreach (var item in new[] { "ToolStripMenuItemRotate", "ToolStripMenuItemResize", "ToolStripMenuItemKoudo", "ToolStripMenuItemNamikaku" })
+                    foreach (var item in new[] { "ToolStripMenuItemRotate", "ToolStripMenuItemResize", "ToolStripMenuItemKoudo", "ToolStripMenuItemSharpness" })
                         Assert.True(Ui.Get<ToolStripMenuItem>(form, item).Enabled, item);
                 }
             });
@@ -91,7 +91,7 @@ namespace ToBlog.Tests
                 using (var form = Photos.Open(first))
                 {
                     Photos.Click(form, "ToolStripMenuItemRotateRight");
-                    Ui.Set(form, "contrast", 200);
+                    Ui.Set(form, "brightness", 200);
                     var e = new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { second }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
                     Ui.Call(form, "OnDragEnter", e);
                     Assert.Equal(DragDropEffects.Copy, e.Effect);
@@ -99,7 +99,7 @@ namespace ToBlog.Tests
 
                     Assert.Equal(new Size(240, 480), Photos.Shown(form).Size);
                     Assert.Equal(0, Ui.Get<int>(form, "rotation"));
-                    Assert.Equal(127, Ui.Get<int>(form, "contrast"));
+                    Assert.Equal(127, Ui.Get<int>(form, "brightness"));
 
                     var text = new DragEventArgs(new DataObject(DataFormats.Text, "x"), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
                     Ui.Call(form, "OnDragEnter", text);
@@ -198,10 +198,10 @@ namespace ToBlog.Tests
                     var pb = Ui.Get<PictureBox>(form, "m_PictureBox1");
                     Ui.Call(pb, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 200, 100, 0));
                     Ui.Call(pb, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 250, 120, 0));
-                    Assert.Equal(250, Ui.Get<int>(form, "squareMaxX"));
+                    Assert.Equal(250, Ui.Get<int>(form, "selectionEndX"));
                     Ui.Call(pb, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 900, -5, 0));
-                    Assert.Equal(319, Ui.Get<int>(form, "squareMaxX"));
-                    Assert.Equal(0, Ui.Get<int>(form, "squareMaxY"));
+                    Assert.Equal(319, Ui.Get<int>(form, "selectionEndX"));
+                    Assert.Equal(0, Ui.Get<int>(form, "selectionEndY"));
 
                     using (var canvas = new Bitmap(320, 240))
                     {

@@ -40,19 +40,19 @@ namespace ToBlog.Tests
                         Assert.Equal("明るさ", dialog.Caption);
                         Assert.Equal(0, dialog.Minimum);
                         Assert.Equal(255, dialog.Maximum);
-                        Assert.Equal(127, dialog.Brightness);
+                        Assert.Equal(127, dialog.Value);
                         Assert.Equal(FormStartPosition.Manual, dialog.StartPosition);
                         Slide(dialog, 40);
                         during = Pixel(form, 40, 120);
                         Press(dialog, "buttonDefault");
-                        Assert.Equal(127, dialog.Brightness);
+                        Assert.Equal(127, dialog.Value);
                         Assert.Equal(before, Pixel(form, 40, 120));
                         Slide(dialog, 40);
                         Press(dialog, "buttonOK");
                     });
                     Photos.Click(form, "ToolStripMenuItemKoudo");
                     Assert.NotEqual(before, during);
-                    Assert.Equal(40, Ui.Get<int>(form, "contrast"));
+                    Assert.Equal(40, Ui.Get<int>(form, "brightness"));
                     Assert.Equal(during, Pixel(form, 40, 120));
 
                     Ui.OnNextDialog(f =>
@@ -62,7 +62,7 @@ namespace ToBlog.Tests
                         Press(f, "buttonCancel");
                     });
                     Photos.Click(form, "ToolStripMenuItemKoudo");
-                    Assert.Equal(40, Ui.Get<int>(form, "contrast"));
+                    Assert.Equal(40, Ui.Get<int>(form, "brightness"));
                     Assert.Equal(during, Pixel(form, 40, 120));
                 }
             });
@@ -83,7 +83,7 @@ namespace ToBlog.Tests
                         Assert.Equal(1, dialog.Minimum);
                         Assert.Equal(100, dialog.Maximum);
                         Assert.Equal(10, dialog.TickStep);
-                        Assert.Equal(31, dialog.Brightness);
+                        Assert.Equal(31, dialog.Value);
                         Slide(dialog, 1);
                         Assert.Equal(new Size(160, 120), Photos.Shown(form).Size);
                         Press(dialog, "buttonOK");
@@ -118,14 +118,14 @@ namespace ToBlog.Tests
                         var dialog = (BrightnessForm)f;
                         Assert.Equal("鮮明", dialog.Caption);
                         Assert.Equal(100, dialog.Maximum);
-                        Assert.Equal(0, dialog.Brightness);
+                        Assert.Equal(0, dialog.Value);
                         Slide(dialog, 100);
                         for (int i = 0; i < 6; i++) changed |= before[i] != Pixel(form, 157 + i, 120);
                         Press(dialog, "buttonCancel");
                     });
-                    Photos.Click(form, "ToolStripMenuItemNamikaku");
+                    Photos.Click(form, "ToolStripMenuItemSharpness");
                     Assert.True(changed);
-                    Assert.Equal(0, Ui.Get<int>(form, "levelParam"));
+                    Assert.Equal(0, Ui.Get<int>(form, "sharpness"));
                     for (int i = 0; i < 6; i++) Assert.Equal(before[i], Pixel(form, 157 + i, 120));
                 }
             });
