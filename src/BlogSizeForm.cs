@@ -404,8 +404,6 @@ namespace ToBlog
 						toolStripStatusLabel1.Text = source.Width.ToString() + "x" + source.Height.ToString() + "→" +
 						picture1.Width.ToString() + "x" + picture1.Height.ToString();
 
-						scale = 1.0f;
-
 						// The form is kept at least 370 wide and the picture is centred in it. A
 						// 240-wide picture gives 256, which is raised to 370, and a left edge of
 						// (370 - 240) / 2 = 65.
@@ -437,11 +435,6 @@ namespace ToBlog
 
 						this.Activate();
 						this.Refresh();
-
-						string d = Path.GetDirectoryName(sourceFilePath);
-						string f = Path.GetFileName(sourceFilePath);
-						string ext = Path.GetExtension(sourceFilePath);
-						f = f.Substring(0, ext.Length);
 
                         ToolStripMenuItemFileSave0.Text = "開いたフォルダ\\";
 						ToolStripMenuItemFileSave1.Text = "開いたフォルダ\\Blog\\";
@@ -1156,9 +1149,9 @@ namespace ToBlog
 					string getLine;
 					while ((getLine = f.ReadLine()) != null)
 					{
-						if (!getLine.ToString().Equals(outFilePath))
+						if (!getLine.Equals(outFilePath))
 						{
-							l.Add(getLine.ToString());
+							l.Add(getLine);
 						}
 					}
 					f.Close();
@@ -1167,16 +1160,16 @@ namespace ToBlog
 				// The first write truncates the file and the rest append, so the whole list is
 				// rewritten in the new order. Reads and writes both use code page 932 (Shift_JIS)
 				// so paths round-trip.
-				for (int i = 0; i < l.ToArray().Length; i++)
+				for (int i = 0; i < l.Count; i++)
 				{
 					if (i == 0)
 					{
-						File.WriteAllText(saveListPath, l[i].ToString() + "\r\n",
+						File.WriteAllText(saveListPath, l[i] + "\r\n",
 							Encoding.GetEncoding(932));
 					}
 					else
 					{
-						File.AppendAllText(saveListPath, l[i].ToString() + "\r\n",
+						File.AppendAllText(saveListPath, l[i] + "\r\n",
 							Encoding.GetEncoding(932));
 					}
 				}
@@ -1750,7 +1743,7 @@ namespace ToBlog
 				this.ToolStripMenuItemSave,
 				this.toolStripSeparator7,
 				this.ToolStripMenuItemExit});
-			this.ToolStripMenuItemFile.Image = (Image)Properties.Resources2.Fairuu;
+			this.ToolStripMenuItemFile.Image = Properties.Resources2.Fairuu;
 			this.ToolStripMenuItemFile.Name = "ファイルToolStripMenuItem";
 			this.ToolStripMenuItemFile.Padding = new Padding(0);
 			this.ToolStripMenuItemFile.Size = new Size(60, 38);
@@ -1761,7 +1754,7 @@ namespace ToBlog
 			// ToolStripMenuItemFileOpen
 			//
 			this.ToolStripMenuItemFileOpen.AutoToolTip = true;
-			this.ToolStripMenuItemFileOpen.Image = (Image)Properties.Resources2.Hirakuuu;
+			this.ToolStripMenuItemFileOpen.Image = Properties.Resources2.Hirakuuu;
 			this.ToolStripMenuItemFileOpen.Name = "開くToolStripMenuItem";
 			this.ToolStripMenuItemFileOpen.Size = new Size(152, 22);
 			this.ToolStripMenuItemFileOpen.Text = "開く";
@@ -1776,14 +1769,14 @@ namespace ToBlog
 				this.ToolStripMenuItemSaveSameFolder,
 				this.ToolStripMenuItemSaveSameFolderBlog,
 				this.ToolStripMenuItemSaveMyPicture});
-			this.ToolStripMenuItemSave.Image = (Image)Properties.Resources2.Hozon;
+			this.ToolStripMenuItemSave.Image = Properties.Resources2.Hozon;
 			this.ToolStripMenuItemSave.Name = "toolStripMenuItem1";
 			this.ToolStripMenuItemSave.Size = new Size(152, 22);
 			this.ToolStripMenuItemSave.Text = "保存";
 			//
 			// ToolStripMenuItemAnotherSave
 			//
-			this.ToolStripMenuItemAnotherSave.Image = (Image)Properties.Resources2.Uwahozon;
+			this.ToolStripMenuItemAnotherSave.Image = Properties.Resources2.Uwahozon;
 			this.ToolStripMenuItemAnotherSave.Name = "toolStripMenuItem2";
 			this.ToolStripMenuItemAnotherSave.Size = new Size(337, 22);
 			this.ToolStripMenuItemAnotherSave.Text = "任意の場所を指定して保存";
@@ -1796,7 +1789,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemSaveSameFolder
 			//
-			this.ToolStripMenuItemSaveSameFolder.Image = (Image)Properties.Resources2.Uwahozon;
+			this.ToolStripMenuItemSaveSameFolder.Image = Properties.Resources2.Uwahozon;
 			this.ToolStripMenuItemSaveSameFolder.Name = "toolStripMenuItem3";
 			this.ToolStripMenuItemSaveSameFolder.Size = new Size(337, 22);
 			this.ToolStripMenuItemSaveSameFolder.Text = "開いたファイルと同一フォルダ";
@@ -1804,7 +1797,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemSaveSameFolderBlog
 			//
-			this.ToolStripMenuItemSaveSameFolderBlog.Image = (Image)Properties.Resources2.Uwahozon;
+			this.ToolStripMenuItemSaveSameFolderBlog.Image = Properties.Resources2.Uwahozon;
 			this.ToolStripMenuItemSaveSameFolderBlog.Name = "toolStripMenuItem4";
 			this.ToolStripMenuItemSaveSameFolderBlog.Size = new Size(337, 22);
 			this.ToolStripMenuItemSaveSameFolderBlog.Text = "開いたファイルと同一フォルダのBLOGフォルダ";
@@ -1812,7 +1805,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemSaveMyPicture
 			//
-			this.ToolStripMenuItemSaveMyPicture.Image = (Image)Properties.Resources2.Uwahozon;
+			this.ToolStripMenuItemSaveMyPicture.Image = Properties.Resources2.Uwahozon;
 			this.ToolStripMenuItemSaveMyPicture.Name = "toolStripMenuItem5";
 			this.ToolStripMenuItemSaveMyPicture.Size = new Size(337, 22);
 			this.ToolStripMenuItemSaveMyPicture.Text = "マイピクチャーのBLOGフォルダ";
@@ -1825,7 +1818,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemExit
 			//
-			this.ToolStripMenuItemExit.Image = (Image)Properties.Resources2.Syuryo;
+			this.ToolStripMenuItemExit.Image = Properties.Resources2.Syuryo;
 			this.ToolStripMenuItemExit.Name = "終了ToolStripMenuItem1";
 			this.ToolStripMenuItemExit.Size = new Size(152, 22);
 			this.ToolStripMenuItemExit.Text = "終了";
@@ -1833,7 +1826,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemHistory
 			//
-			this.ToolStripMenuItemHistory.Image = (Image)Properties.Resources2.Hirakuuu;
+			this.ToolStripMenuItemHistory.Image = Properties.Resources2.Hirakuuu;
 			this.ToolStripMenuItemHistory.Name = "保存履歴ToolStripMenuItem";
 			this.ToolStripMenuItemHistory.Size = new Size(68, 38);
 			this.ToolStripMenuItemHistory.Text = "保存履歴";
@@ -1848,7 +1841,7 @@ namespace ToBlog
 				this.ToolStripMenuItemRotateBack});
 			// Rotate, resize, brightness and sharpness stay disabled until MyOpen loads an image.
 			this.ToolStripMenuItemRotate.Enabled = false;
-			this.ToolStripMenuItemRotate.Image = (Image)Properties.Resources2.Kaitennn;
+			this.ToolStripMenuItemRotate.Image = Properties.Resources2.Kaitennn;
 			this.ToolStripMenuItemRotate.Name = "toolStripMenuItem10";
 			this.ToolStripMenuItemRotate.Padding = new Padding(0);
 			this.ToolStripMenuItemRotate.Size = new Size(36, 38);
@@ -1857,7 +1850,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemRotateRight
 			//
-			this.ToolStripMenuItemRotateRight.Image = (Image)Properties.Resources2.Migi;
+			this.ToolStripMenuItemRotateRight.Image = Properties.Resources2.Migi;
 			this.ToolStripMenuItemRotateRight.Name = "toolStripMenuItem11";
 			this.ToolStripMenuItemRotateRight.Size = new Size(126, 22);
 			this.ToolStripMenuItemRotateRight.Text = "右へ90度";
@@ -1865,7 +1858,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemRotateLeft
 			//
-			this.ToolStripMenuItemRotateLeft.Image = (Image)Properties.Resources2.Hidari;
+			this.ToolStripMenuItemRotateLeft.Image = Properties.Resources2.Hidari;
 			this.ToolStripMenuItemRotateLeft.Name = "toolStripMenuItem12";
 			this.ToolStripMenuItemRotateLeft.Size = new Size(126, 22);
 			this.ToolStripMenuItemRotateLeft.Text = "左へ90度";
@@ -1873,7 +1866,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemRotateBack
 			//
-			this.ToolStripMenuItemRotateBack.Image = (Image)Properties.Resources2.Kaitennn;
+			this.ToolStripMenuItemRotateBack.Image = Properties.Resources2.Kaitennn;
 			this.ToolStripMenuItemRotateBack.Name = "toolStripMenuItem13";
 			this.ToolStripMenuItemRotateBack.Size = new Size(126, 22);
 			this.ToolStripMenuItemRotateBack.Text = "元に戻す";
@@ -1882,7 +1875,7 @@ namespace ToBlog
 			// ToolStripMenuItemResize
 			//
 			this.ToolStripMenuItemResize.Enabled = false;
-			this.ToolStripMenuItemResize.Image = (Image)Properties.Resources2.Risaizu;
+			this.ToolStripMenuItemResize.Image = Properties.Resources2.Risaizu;
 			this.ToolStripMenuItemResize.Name = "ずーむtoolStripMenuItem";
 			this.ToolStripMenuItemResize.Padding = new Padding(0);
 			this.ToolStripMenuItemResize.Size = new Size(60, 38);
@@ -1893,7 +1886,7 @@ namespace ToBlog
 			// ToolStripMenuItemKoudo
 			//
 			this.ToolStripMenuItemKoudo.Enabled = false;
-			this.ToolStripMenuItemKoudo.Image = (Image)Properties.Resources2.Akarusa;
+			this.ToolStripMenuItemKoudo.Image = Properties.Resources2.Akarusa;
 			this.ToolStripMenuItemKoudo.Name = "明るさToolStripMenuItem";
 			this.ToolStripMenuItemKoudo.Padding = new Padding(0);
 			this.ToolStripMenuItemKoudo.Size = new Size(48, 38);
@@ -1904,7 +1897,7 @@ namespace ToBlog
 			// ToolStripMenuItemSharpness
 			//
 			this.ToolStripMenuItemSharpness.Enabled = false;
-			this.ToolStripMenuItemSharpness.Image = (Image)Properties.Resources2.Sentakuha1;
+			this.ToolStripMenuItemSharpness.Image = Properties.Resources2.Sentakuha1;
 			this.ToolStripMenuItemSharpness.Name = "鮮明ToolStripMenuItem";
 			this.ToolStripMenuItemSharpness.Size = new Size(44, 38);
 			this.ToolStripMenuItemSharpness.Text = "鮮明";
@@ -1921,7 +1914,7 @@ namespace ToBlog
 				this.ToolStripMenuItemURLOpen5,
 				this.toolStripURLSep,
 				this.ToolStripMenuItemURLSetting});
-			this.toolStripMenuItemURL.Image = (Image)Properties.Resources2.Url;
+			this.toolStripMenuItemURL.Image = Properties.Resources2.Url;
 			this.toolStripMenuItemURL.Name = "toolStripMenuItemURL";
 			this.toolStripMenuItemURL.Size = new Size(44, 38);
 			this.toolStripMenuItemURL.Text = "URL";
@@ -1930,7 +1923,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemURLOpen1
 			//
-			this.ToolStripMenuItemURLOpen1.Image = (Image)Properties.Resources2.Url;
+			this.ToolStripMenuItemURLOpen1.Image = Properties.Resources2.Url;
 			// These Names are the keys used by ToolStripMenuItemURLOpen_Click; they must stay
 			// "ts1" to "ts5".
 			this.ToolStripMenuItemURLOpen1.Name = "ts1";
@@ -1940,7 +1933,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemURLOpen2
 			//
-			this.ToolStripMenuItemURLOpen2.Image = (Image)Properties.Resources2.Url;
+			this.ToolStripMenuItemURLOpen2.Image = Properties.Resources2.Url;
 			this.ToolStripMenuItemURLOpen2.Name = "ts2";
 			this.ToolStripMenuItemURLOpen2.Size = new Size(107, 22);
 			this.ToolStripMenuItemURLOpen2.Text = "URL2";
@@ -1948,7 +1941,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemURLOpen3
 			//
-			this.ToolStripMenuItemURLOpen3.Image = (Image)Properties.Resources2.Url;
+			this.ToolStripMenuItemURLOpen3.Image = Properties.Resources2.Url;
 			this.ToolStripMenuItemURLOpen3.Name = "ts3";
 			this.ToolStripMenuItemURLOpen3.Size = new Size(107, 22);
 			this.ToolStripMenuItemURLOpen3.Text = "URL3";
@@ -1956,7 +1949,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemURLOpen4
 			//
-			this.ToolStripMenuItemURLOpen4.Image = (Image)Properties.Resources2.Url;
+			this.ToolStripMenuItemURLOpen4.Image = Properties.Resources2.Url;
 			this.ToolStripMenuItemURLOpen4.Name = "ts4";
 			this.ToolStripMenuItemURLOpen4.Size = new Size(107, 22);
 			this.ToolStripMenuItemURLOpen4.Text = "URL4";
@@ -1964,7 +1957,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemURLOpen5
 			//
-			this.ToolStripMenuItemURLOpen5.Image = (Image)Properties.Resources2.Url;
+			this.ToolStripMenuItemURLOpen5.Image = Properties.Resources2.Url;
 			this.ToolStripMenuItemURLOpen5.Name = "ts5";
 			this.ToolStripMenuItemURLOpen5.Size = new Size(107, 22);
 			this.ToolStripMenuItemURLOpen5.Text = "URL5";
@@ -1977,7 +1970,7 @@ namespace ToBlog
 			//
 			// ToolStripMenuItemURLSetting
 			//
-			this.ToolStripMenuItemURLSetting.Image = (Image)Properties.Resources2.Enpitu;
+			this.ToolStripMenuItemURLSetting.Image = Properties.Resources2.Enpitu;
 			this.ToolStripMenuItemURLSetting.Name = "設定ToolStripMenuItem";
 			this.ToolStripMenuItemURLSetting.Size = new Size(107, 22);
 			this.ToolStripMenuItemURLSetting.Text = "設定";
