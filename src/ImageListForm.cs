@@ -26,11 +26,11 @@ namespace ToBlog {
         Button button3;
 
         /// <summary>
-        /// size1 is the padding in pixels on each side of a thumbnail; size2 is the target row
-        /// height, so thumbnails fit in 64 - 2*3 = 58 pixels of height.
+        /// thumbnailPadding is the padding in pixels on each side of a thumbnail; rowHeight is the
+        /// target row height, so thumbnails fit in 64 - 2*3 = 58 pixels of height.
         /// </summary>
-        const int size1 = 3;
-        const int size2 = 64;
+        const int thumbnailPadding = 3;
+        const int rowHeight = 64;
 
         public ImageListForm() {
             InitializeComponent();
@@ -68,8 +68,8 @@ namespace ToBlog {
             while((line=sr.ReadLine())!=null){
                 //line == one path
 
-                if (File.Exists(line.ToString())) {
-                    list.Add(line.ToString());
+                if (File.Exists(line)) {
+                    list.Add(line);
                 }
             }
 
@@ -77,26 +77,26 @@ namespace ToBlog {
 
             // Close only queues the form to close; execution continues with the file emptied, the
             // loop below writes nothing and the list stays empty.
-            if ( list.ToArray().Length == 0 ) {
+            if ( list.Count == 0 ) {
                 MessageBox.Show("保存履歴がありません。", "BlogSize");
                 Close();
                 File.WriteAllText( path, "", Encoding.GetEncoding( 932 ) );
             }
 
             //ファイルの更新
-            for ( int i = 0; i < list.ToArray().Length; i++ ) {
+            for ( int i = 0; i < list.Count; i++ ) {
                 // The first write truncates the file and later writes append, so the file ends up
                 // holding exactly the existing paths in their original order.
                 if (i==0) {
-                    File.WriteAllText( path, list[i].ToString()+"\r\n", Encoding.GetEncoding( 932 ) );
+                    File.WriteAllText( path, list[i]+"\r\n", Encoding.GetEncoding( 932 ) );
                 } else {
-                    File.AppendAllText( path, list[i].ToString() +"\r\n", Encoding.GetEncoding( 932 ) );
+                    File.AppendAllText( path, list[i] +"\r\n", Encoding.GetEncoding( 932 ) );
                 }
             }
             //ファイルの更新クリア
 
             Bitmap bitmap = null;
-            foreach (string n in list.ToArray()) {
+            foreach (string n in list) {
 
                 using (FileStream file = File.OpenRead( n )) {
 
@@ -118,34 +118,34 @@ namespace ToBlog {
                         // Shrinks only when the image is at least as large as the available box,
                         // keeping aspect ratio by taking the smaller factor: a 224x116 image in a
                         // 106x58 box gives min(0.473, 0.5) = 0.473, about 106x55.
-                        if ((size2 - size1 * 2) <= image.Height || (lb.ClientSize.Width - size1 * 2) <= image.Width) {
+                        if ((rowHeight - thumbnailPadding * 2) <= image.Height || (lb.ClientSize.Width - thumbnailPadding * 2) <= image.Width) {
 
-                            p1 = (float)(lb.ClientSize.Width - size1 * 2) / (float)image.Width;
-                            p2 = (float)(size2 - size1 * 2) / (float)image.Height;
+                            p1 = (float)(lb.ClientSize.Width - thumbnailPadding * 2) / image.Width;
+                            p2 = (float)(rowHeight - thumbnailPadding * 2) / image.Height;
 
                             bitmap = ImageEffects.Resize((Bitmap)image, Math.Min(p1, p2), InterpolationMode.HighQualityBicubic);
 
-                            ImageItem mi1 = new ImageItem();
-                            mi1.Thumbnail = bitmap;
-                            mi1.FilePath = n;
+                            ImageItem item = new ImageItem();
+                            item.Thumbnail = bitmap;
+                            item.FilePath = n;
 
-                            lb.Items.Add(mi1);
+                            lb.Items.Add(item);
 
                         } else {
                             // Smaller images are still copied at scale 1 so the thumbnail no
                             // longer depends on the stream disposed below.
                             bitmap = ImageEffects.Resize((Bitmap)image, 1.0f, InterpolationMode.HighQualityBicubic);
 
-                            ImageItem mi1 = new ImageItem();
-                            mi1.Thumbnail = bitmap;
-                            mi1.FilePath = n;
+                            ImageItem item = new ImageItem();
+                            item.Thumbnail = bitmap;
+                            item.FilePath = n;
 
-                            lb.Items.Add(mi1);
+                            lb.Items.Add(item);
 
                         }
 
                     } finally {
-                        if (image != null) ((IDisposable)image).Dispose();
+                        if (image != null) image.Dispose();
                     }
                 }
             }
@@ -157,7 +157,7 @@ namespace ToBlog {
 
         }
 
-        void Form1_Load(object sender, EventArgs e) {
+        void ImageListForm_Load(object sender, EventArgs e) {
 
             // The form stays invisible while the list loads, so a form that closes for lack of
             // history never flashes on screen.
@@ -195,7 +195,7 @@ namespace ToBlog {
 
             System.Drawing.Image img = ((ImageItem)lb.Items[e.Index]).Thumbnail;
             // Row height is the thumbnail height plus the padding above and below.
-            e.ItemHeight = img.Height + size1 * 2;
+            e.ItemHeight = img.Height + thumbnailPadding * 2;
 
         }
 
@@ -217,24 +217,24 @@ namespace ToBlog {
 
                     lb.DoDragDrop( dataObject, System.Windows.Forms.DragDropEffects.Copy );
 
-                } catch ( Exception err ) {
+                } catch ( Exception ) {
                     MessageBox.Show("ファイルの読み込みに失敗しました。", "BlogSize");
                     Re_List();
 
                 }
             }
-            UpdatePreveiw();
+            UpdatePreview();
 
         }
 
         void listBox1_SelectedIndexChanged( object sender, EventArgs e ) {
-            UpdatePreveiw();
+            UpdatePreview();
         }
 
         /// <summary>
         /// Refreshing the picture box makes its Paint handler reload the selected file from disk.
         /// </summary>
-        void UpdatePreveiw() {
+        void UpdatePreview() {
             if ( lb.SelectedIndex == -1 ) {
                 return;
             }
@@ -261,25 +261,25 @@ namespace ToBlog {
                             // and with no padding.
                             if (pb.Height <= image.Height || pb.Width <= image.Width) {
 
-                                p1 = (float)pb.Width / (float)image.Width;
-                                p2 = (float)pb.Height / (float)image.Height;
+                                p1 = (float)pb.Width / image.Width;
+                                p2 = (float)pb.Height / image.Height;
 
 
-                                using (Image sbitmap2 = ImageEffects.Resize((Bitmap)image, Math.Min(p1, p2), InterpolationMode.HighQualityBicubic)) {
+                                using (Image preview = ImageEffects.Resize((Bitmap)image, Math.Min(p1, p2), InterpolationMode.HighQualityBicubic)) {
 
-                                    e.Graphics.DrawImage(sbitmap2, new Point((pb.Width - sbitmap2.Width) / 2, (pb.Height - sbitmap2.Height) / 2));
+                                    e.Graphics.DrawImage(preview, new Point((pb.Width - preview.Width) / 2, (pb.Height - preview.Height) / 2));
                                 }
 
                             } else {
-                                using (Image sbitmap2 = ImageEffects.Resize((Bitmap)image, 1.0f, InterpolationMode.HighQualityBicubic)) {
-                                    e.Graphics.DrawImage(sbitmap2, new Point((pb.Width - sbitmap2.Width) / 2, (pb.Height - sbitmap2.Height) / 2));
+                                using (Image preview = ImageEffects.Resize((Bitmap)image, 1.0f, InterpolationMode.HighQualityBicubic)) {
+                                    e.Graphics.DrawImage(preview, new Point((pb.Width - preview.Width) / 2, (pb.Height - preview.Height) / 2));
                                 }
                             }
 
                         }
 
                     }
-                } catch (Exception err) {
+                } catch (Exception) {
                     MessageBox.Show("ファイルの読み込みに失敗しました。", "BlogSize");
                     Re_List();
                 }
@@ -330,9 +330,8 @@ namespace ToBlog {
 
 
         void button3_Click(object sender, EventArgs e) {
-            string txt = ((ImageItem)(lb.Items[lb.SelectedIndex])).FilePath;
             // Opens the containing folder, not the file itself.
-            txt = Path.GetDirectoryName(((ImageItem)(lb.Items[lb.SelectedIndex])).FilePath);
+            string txt = Path.GetDirectoryName(((ImageItem)(lb.Items[lb.SelectedIndex])).FilePath);
 
              Process.Start( txt );
         }
@@ -425,7 +424,7 @@ namespace ToBlog {
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterScreen;
             this.Text = "BlogSize";
-            Load += new EventHandler(Form1_Load);
+            Load += new EventHandler(ImageListForm_Load);
             ((ISupportInitialize)pb).EndInit();
             this.ResumeLayout(false);
         }
