@@ -219,7 +219,7 @@ namespace ToBlog
             if (b.PixelFormat != PixelFormat.Format24bppRgb) { return false; }
             int w = b.Width;
             int h = b.Height;
-            byte b1, g1, r1;
+            byte r1, g1, b1;
             int x;
             PixelBuffer o = new PixelBuffer(b);
 
@@ -228,15 +228,15 @@ namespace ToBlog
                 for (int j = 0; j < w; j++)
                 {
                     x = o.RedIndex(j, i);
-                    b1 = o[x];
+                    r1 = o[x];
                     g1 = o[x - 1];
-                    r1 = o[x - 2];
+                    b1 = o[x - 2];
                     // The same va array is passed to every pixel, so an operation may use it as
                     // shared scratch space.
-                    m(ref b1, ref g1, ref r1, va);
-                    o[x] = b1;
+                    m(ref r1, ref g1, ref b1, va);
+                    o[x] = r1;
                     o[x - 1] = g1;
-                    o[x - 2] = r1;
+                    o[x - 2] = b1;
                 }
             }
             o.Dispose();
@@ -251,7 +251,7 @@ namespace ToBlog
         ////////////////////////////////////////////////////////////////////////
 
 
-        private static void InvertPixel(ref byte b, ref byte g, ref byte r, params double[] va) { b = (byte)(255 - b); g = (byte)(255 - g); r = (byte)(255 - r); }
+        private static void InvertPixel(ref byte r, ref byte g, ref byte b, params double[] va) { r = (byte)(255 - r); g = (byte)(255 - g); b = (byte)(255 - b); }
         public static bool Invert(ref Bitmap b)
         {
             PixelOperation m = new PixelOperation(InvertPixel);
@@ -263,7 +263,7 @@ namespace ToBlog
         // 去色
         // 
         ////////////////////////////////////////////////////////////////////////
-        private static void GrayscalePixel(ref byte b, ref byte g, ref byte r, params double[] va) { g = r = b = (byte)(b * 0.299 + g * 0.587 + r * 0.114); }
+        private static void GrayscalePixel(ref byte r, ref byte g, ref byte b, params double[] va) { g = b = r = (byte)(r * 0.299 + g * 0.587 + b * 0.114); }
         public static bool Grayscale(ref Bitmap b)
         {
             PixelOperation m = new PixelOperation(GrayscalePixel);
@@ -375,11 +375,11 @@ namespace ToBlog
         // 
         ////////////////////////////////////////////////////////////////////////
 
-        private static void BrightnessPixel(ref byte B, ref byte G, ref byte R, params double[] VA)
+        private static void BrightnessPixel(ref byte R, ref byte G, ref byte B, params double[] VA)
         {
-            B = ClampToByte(B + VA[0]);
-            G = ClampToByte(G + VA[0]);
             R = ClampToByte(R + VA[0]);
+            G = ClampToByte(G + VA[0]);
+            B = ClampToByte(B + VA[0]);
         }
         public static bool AdjustBrightness(ref Bitmap b, double va)
         {
@@ -397,11 +397,11 @@ namespace ToBlog
         // 
         ////////////////////////////////////////////////////////////////////////
 
-        private static void MultiplyPixel(ref byte B, ref byte G, ref byte R, params double[] VA)
+        private static void MultiplyPixel(ref byte R, ref byte G, ref byte B, params double[] VA)
         {
-            B = ClampToByte(B * VA[0]);
+            R = ClampToByte(R * VA[0]);
             G = ClampToByte(G * VA[1]);
-            R = ClampToByte(R * VA[2]);
+            B = ClampToByte(B * VA[2]);
         }
         public static bool MultiplyChannels(ref Bitmap b, double vb, double vg, double vr)
         {
@@ -415,11 +415,11 @@ namespace ToBlog
         // 
         ////////////////////////////////////////////////////////////////////////
 
-        private static void LookupPixel(ref byte B, ref byte G, ref byte R, params double[] VA)
+        private static void LookupPixel(ref byte R, ref byte G, ref byte B, params double[] VA)
         {
-            B = (byte)VA[B];
-            G = (byte)VA[G];
             R = (byte)VA[R];
+            G = (byte)VA[G];
+            B = (byte)VA[B];
         }
         public static bool AdjustContrast(ref Bitmap b, double v)
         {
@@ -498,20 +498,20 @@ namespace ToBlog
             PixelBuffer tmpptr = new PixelBuffer(tmp);
             PixelBuffer bptr = new PixelBuffer(b);
 
-            int r, Q, o1, p1, O1, O2;
-            for (O2 = 0; O2 < h; O2++)
+            int sumR, sumG, sumB, index, col, row;
+            for (row = 0; row < h; row++)
             {
-                for (O1 = 0; O1 < w; O1++)
+                for (col = 0; col < w; col++)
                 {
-                    o1 = 0;
-                    Q = o1;
-                    r = o1;
-                    for (tx = O2 - oy; tx <= O2 + oy; tx++)
+                    sumB = 0;
+                    sumG = sumB;
+                    sumR = sumB;
+                    for (tx = row - oy; tx <= row + oy; tx++)
                     {
-                        for (sx = O1 - ox; sx <= O1 + ox; sx++)
+                        for (sx = col - ox; sx <= col + ox; sx++)
                         {
-                            X = sx - O1 + ox;
-                            Y = tx - O2 + oy;
+                            X = sx - col + ox;
+                            Y = tx - row + oy;
                             // Zero weights are skipped, so sparse kernels such as the 3x3 emboss
                             // ones only read their non-zero taps.
                             if (m[X, Y] != 0)
@@ -522,24 +522,24 @@ namespace ToBlog
                                 // pixel's own row. A tap past the left or right edge takes the
                                 // centre's column. Border pixels therefore weight themselves more
                                 // instead of reading outside the buffer.
-                                if (tx < 0 || tx > h - 1) { ty = O2; }
-                                if (sx < 0 || sx > w - 1) { sy = O1; }
+                                if (tx < 0 || tx > h - 1) { ty = row; }
+                                if (sx < 0 || sx > w - 1) { sy = col; }
                                 // y held the kernel height until here and is reused as an offset
                                 // from now on, so the kernel height is not available after this
                                 // point.
                                 y = tmpptr.RedIndex(sy, ty);
-                                r += tmpptr[y] * m[X, Y];
-                                Q += tmpptr[y - 1] * m[X, Y];
-                                o1 += tmpptr[y - 2] * m[X, Y];
+                                sumR += tmpptr[y] * m[X, Y];
+                                sumG += tmpptr[y - 1] * m[X, Y];
+                                sumB += tmpptr[y - 2] * m[X, Y];
                             }
                         }
                     }
-                    p1 = bptr.RedIndex(O1, O2);
+                    index = bptr.RedIndex(col, row);
                     // Each sum is divided by q, then v is added. With q = 1 and v = 127, a kernel
                     // whose weights add to zero maps flat areas to mid-grey 127.
-                    bptr[p1] = ClampToByte((r) / q + v);
-                    bptr[p1 - 1] = ClampToByte((Q) / q + v);
-                    bptr[p1 - 2] = ClampToByte(o1 / q + v);
+                    bptr[index] = ClampToByte((sumR) / q + v);
+                    bptr[index - 1] = ClampToByte((sumG) / q + v);
+                    bptr[index - 2] = ClampToByte(sumB / q + v);
                 }
             }
             DisposeAll(bptr, tmpptr, tmp);
@@ -711,17 +711,17 @@ namespace ToBlog
         // 饱和度
         // 
         ////////////////////////////////////////////////////////////////////////
-        private static void SaturatePixel(ref byte B, ref byte G, ref byte R, params double[] points)
+        private static void SaturatePixel(ref byte R, ref byte G, ref byte B, params double[] points)
         {
             // Slots 4 to 6 are scratch space, reserved by the three zeros Saturate passes. All
-            // three originals are saved before B is overwritten because the G and R formulas still
-            // need the old B.
-            points[4] = B;
+            // three originals are saved before R is overwritten because the G and B formulas still
+            // need the old R.
+            points[4] = R;
             points[5] = G;
-            points[6] = R;
-            B = ClampToByte(points[4] * (points[0] + points[3]) + points[5] * points[1] + points[6] * points[2]);
+            points[6] = B;
+            R = ClampToByte(points[4] * (points[0] + points[3]) + points[5] * points[1] + points[6] * points[2]);
             G = ClampToByte(points[4] * points[0] + points[5] * (points[1] + points[3]) + points[6] * points[2]);
-            R = ClampToByte(points[4] * points[0] + points[5] * points[1] + points[6] * (points[2] + points[3]));
+            B = ClampToByte(points[4] * points[0] + points[5] * points[1] + points[6] * (points[2] + points[3]));
 
         }
         public static bool Saturate(ref Bitmap b, double v)
@@ -743,11 +743,11 @@ namespace ToBlog
         // 曝光
         // 
         ////////////////////////////////////////////////////////////////////////
-        private static void TablePixel(ref byte B, ref byte G, ref byte R, params double[] v)
+        private static void TablePixel(ref byte R, ref byte G, ref byte B, params double[] v)
         {
-            B = ClampToByte(v[B]);
-            G = ClampToByte(v[G]);
             R = ClampToByte(v[R]);
+            G = ClampToByte(v[G]);
+            B = ClampToByte(v[B]);
         }
         public static bool ApplyGamma(ref Bitmap b, double v)
         {
@@ -798,9 +798,9 @@ namespace ToBlog
             if (b.PixelFormat != System.Drawing.Imaging.PixelFormat.Format24bppRgb) { return false; }
             int w = b.Width;
             int h = b.Height;
-            int[] B = new int[16];
-            int[] G = new int[16];
             int[] R = new int[16];
+            int[] G = new int[16];
+            int[] B = new int[16];
             // The filter samples the untouched clone so results written into b do not shift later
             // windows.
             Bitmap tmp = (Bitmap)b.Clone();
@@ -809,9 +809,9 @@ namespace ToBlog
             int j, i, tx, ty, S, MB, MG, MR;
             int SG, SB, TB, TG, TR;
 
-            for (int O1 = 0; O1 < h; O1++)
+            for (int row = 0; row < h; row++)
             {
-                for (int O2 = 0; O2 < w; O2++)
+                for (int col = 0; col < w; col++)
                 {
                     MB = MG = MR = -1;
                     S = TB = TG = TR = 0;
@@ -819,35 +819,35 @@ namespace ToBlog
                     // bin is found, then the exact values inside that bin are averaged.
                     for (i = 0; i <= 15; i++)
                     {
-                        B[i] = G[i] = R[i] = 0;
+                        R[i] = G[i] = B[i] = 0;
                     }
-                    for (ty = O1 - va; ty <= O1 + va; ty++)
+                    for (ty = row - va; ty <= row + va; ty++)
                     {
-                        for (tx = O2 - va; tx <= O2 + va; tx++)
+                        for (tx = col - va; tx <= col + va; tx++)
                         {
                             // Only pixels inside the image count, so the window is clipped at the
                             // borders rather than padded.
                             if (ty < 0 || ty > h - 1 || tx < 0 || tx > w - 1) { continue; }
                             tmpptr.SelectPixel(tx, ty);
-                            B[tmpptr.Red >> 4]++;
+                            R[tmpptr.Red >> 4]++;
                             G[tmpptr.Green >> 4]++;
-                            R[tmpptr.Blue >> 4]++;
+                            B[tmpptr.Blue >> 4]++;
                         }
                     }
                     for (i = 0; i <= 15; i++)
                     {
                         // Strict less-than keeps the lowest bin on a tie. Each channel's counters
                         // stay paired with the same channel's field when written back below.
-                        if (MR < B[i]) { MR = B[i]; TR = i; }
+                        if (MR < R[i]) { MR = R[i]; TR = i; }
                         if (MG < G[i]) { MG = G[i]; TG = i; }
-                        if (MB < R[i]) { MB = R[i]; TB = i; }
+                        if (MB < B[i]) { MB = B[i]; TB = i; }
                     }
 
                     // 精确度提升
                     S = SG = SB = MB = MG = MR = 0;
-                    for (ty = O1 - va; ty <= O1 + va; ty++)
+                    for (ty = row - va; ty <= row + va; ty++)
                     {
-                        for (tx = O2 - va; tx <= O2 + va; tx++)
+                        for (tx = col - va; tx <= col + va; tx++)
                         {
                             if (ty < 0 || ty > h - 1 || tx < 0 || tx > w - 1) { continue; }
                             tmpptr.SelectPixel(tx, ty);
@@ -868,7 +868,7 @@ namespace ToBlog
                             }
                         }
                     }
-                    bptr.SelectPixel(O2, O1);
+                    bptr.SelectPixel(col, row);
                     // The chosen bin holds at least one pixel, because the centre pixel is always
                     // in the window. S, SG and SB are therefore never zero here.
                     bptr.Red = (byte)(MR / S);
@@ -940,12 +940,12 @@ namespace ToBlog
             int[] hist = new int[256];
 
             GrayPixelReader p = new GrayPixelReader(b);
-            int x, y;
-            for (x = 0; x < h; x++)
+            int y, x;
+            for (y = 0; y < h; y++)
             {
-                for (y = 0; y < w; y++)
+                for (x = 0; x < w; x++)
                 {
-                    hist[p[y, x]]++;
+                    hist[p[x, y]]++;
                 }
             }
             p.Dispose();
@@ -1022,63 +1022,63 @@ namespace ToBlog
                 Gauss[i] = Math.Exp(-(i * i / (2.0 * (va * va))));
             }
             // 小对大
-            double sb, sg, sr, sp;
+            double sr, sg, sb, sp;
             int x;
             Bitmap tmp = (Bitmap)b.Clone();
             PixelBuffer tmpptr = new PixelBuffer(tmp);
             PixelBuffer bptr = new PixelBuffer(b);
-            int r, O1, O2;
-            for (O1 = 0; O1 < h; O1++)
+            int r, row, col;
+            for (row = 0; row < h; row++)
             {
-                for (O2 = 0; O2 < w; O2++)
+                for (col = 0; col < w; col++)
                 {
                     double p = 0;
-                    sr = sp = sg = sb = p;
+                    sb = sp = sg = sr = p;
                     // This is the horizontal pass. It reads b and writes the copy, and the
                     // vertical pass below reads that copy back into b. Swapping the buffers would
                     // blur one direction twice and the other not at all.
-                    for (r = O2 - size; r <= O2 + size; r++)
+                    for (r = col - size; r <= col + size; r++)
                     {
                         // Taps outside the row are left out rather than clamped, and the
                         // normalising sum shrinks to match.
                         if (r < 0 | r > w - 1) { continue; }
-                        x = bptr.RedIndex(r, O1);
-                        sp = Gauss[Math.Abs(r - O2)];
-                        sb += bptr[x] * sp;
+                        x = bptr.RedIndex(r, row);
+                        sp = Gauss[Math.Abs(r - col)];
+                        sr += bptr[x] * sp;
                         sg += bptr[x - 1] * sp;
-                        sr += bptr[x - 2] * sp;
+                        sb += bptr[x - 2] * sp;
                         // Dividing by the sum of the weights actually used keeps brightness
                         // unchanged. This holds even though the 1/(sqrt(2 pi) sigma) factor is
                         // dropped and edge taps are skipped.
                         p += sp;
                     }
-                    x = tmpptr.RedIndex(O2, O1);
-                    tmpptr[x] = ClampToByte(sb / p);
+                    x = tmpptr.RedIndex(col, row);
+                    tmpptr[x] = ClampToByte(sr / p);
                     tmpptr[x - 1] = ClampToByte(sg / p);
-                    tmpptr[x - 2] = ClampToByte(sr / p);
+                    tmpptr[x - 2] = ClampToByte(sb / p);
                 }
             }
 
-            for (O1 = 0; O1 < h; O1++)
+            for (row = 0; row < h; row++)
             {
-                for (O2 = 0; O2 < w; O2++)
+                for (col = 0; col < w; col++)
                 {
                     double o = 0;
-                    sr = sp = sg = sb = o;
-                    for (r = O1 - size; r <= O1 + size; r++)
+                    sb = sp = sg = sr = o;
+                    for (r = row - size; r <= row + size; r++)
                     {
                         if (r < 0 | r > h - 1) { continue; }
-                        x = tmpptr.RedIndex(O2, r);
-                        sp = Gauss[Math.Abs(r - O1)];
-                        sb += tmpptr[x] * sp;
+                        x = tmpptr.RedIndex(col, r);
+                        sp = Gauss[Math.Abs(r - row)];
+                        sr += tmpptr[x] * sp;
                         sg += tmpptr[x - 1] * sp;
-                        sr += tmpptr[x - 2] * sp;
+                        sb += tmpptr[x - 2] * sp;
                         o += sp;
                     }
-                    x = bptr.RedIndex(O2, O1);
-                    bptr[x] = ClampToByte(sb / o);
+                    x = bptr.RedIndex(col, row);
+                    bptr[x] = ClampToByte(sr / o);
                     bptr[x - 1] = ClampToByte(sg / o);
-                    bptr[x - 2] = ClampToByte(sr / o);
+                    bptr[x - 2] = ClampToByte(sb / o);
                 }
             }
             DisposeAll(bptr, tmpptr, tmp);
