@@ -191,7 +191,7 @@ namespace ToBlog{
             for (y = 0; y < Height; y += step)
                 for (x = 0; x < Width; x += step)
                 {
-                    int r32 = 0; int g23 = r32; int r12 = r32; k = r32;
+                    int blue = 0; int green = blue; int red = blue; k = blue;
 
                     for (int m = y; m < y + step; m++)
                         for (int n = x; n < x + step; n++)
@@ -202,24 +202,24 @@ namespace ToBlog{
                             if (m > Height - 1 | n > Width - 1) continue;
                             k++;
                             index = sptr.RedIndex(n, m);
-                            r12 += sptr[index];             //R
-                            g23 += sptr[index - 1];         //G
-                            r32 += sptr[index - 2];         //B
+                            red += sptr[index];             //R
+                            green += sptr[index - 1];         //G
+                            blue += sptr[index - 2];         //B
                         }
 
                     // k is at least 1, because each block starts inside the image. The average is
                     // therefore taken over real pixels only.
-                    r12 /= k;
-                    g23 /= k;
-                    r32 /= k;
+                    red /= k;
+                    green /= k;
+                    blue /= k;
                     for (int m = y; m < y + step; m++)
                         for (int n = x; n < x + step; n++)
                         {
                             if (m > Height - 1 | n > Width - 1) continue;
                             index = sptr.RedIndex(n, m);
-                            sptr[index] = (byte)r12;
-                            sptr[index - 1] = (byte)g23;
-                            sptr[index - 2] = (byte)r32;
+                            sptr[index] = (byte)red;
+                            sptr[index - 1] = (byte)green;
+                            sptr[index - 2] = (byte)blue;
                         }
                 }
             sptr.Dispose();
@@ -250,12 +250,12 @@ namespace ToBlog{
             // with step 4 gives u = 3 for blocks starting at 0, 4 and 8.
             int u = Width / step + 1;
             int v = Height / step + 1;
-            var maskB = new byte[u, v];
-            var maskG = new byte[u, v];
             var maskR = new byte[u, v];
+            var maskG = new byte[u, v];
+            var maskB = new byte[u, v];
 
             int p = 0, q;
-            byte bb, gg, rr;
+            byte rr, gg, bb;
 
             PixelBuffer sptr = new PixelBuffer(b);
             for (i = 0; i < Height; i += step)
@@ -263,7 +263,7 @@ namespace ToBlog{
                 q = 0;
                 for (j = 0; j < Width; j += step)
                 {
-                    int r32 = 0; int g23 = r32; int b12 = r32; k = r32;
+                    int blue = 0; int green = blue; int red = blue; k = blue;
 
                     for (m = i; m < i + step; m++)
                         for (n = j; n < j + step; n++)
@@ -271,39 +271,39 @@ namespace ToBlog{
                             if (m > Height - 1 | n > Width - 1) continue;
                             k++;
                             index = sptr.RedIndex(n, m);
-                            b12 += sptr[index];             //R
-                            g23 += sptr[index - 1];         //G
-                            r32 += sptr[index - 2];         //B
+                            red += sptr[index];             //R
+                            green += sptr[index - 1];         //G
+                            blue += sptr[index - 2];         //B
                         }
 
-                    b12 /= k;
-                    g23 /= k;
-                    r32 /= k;
+                    red /= k;
+                    green /= k;
+                    blue /= k;
 
                     // The masks are indexed [column, row] and keep the plain average for the dot
                     // colour that is drawn later.
-                    maskB[q, p] = (byte)b12;
-                    maskG[q, p] = (byte)g23;
-                    maskR[q, p] = (byte)r32;
+                    maskR[q, p] = (byte)red;
+                    maskG[q, p] = (byte)green;
+                    maskB[q, p] = (byte)blue;
 
 
                     // The block background is darkened by 20% for bright values and brightened by
                     // 20% for dark ones, so the dot drawn on top stands out. For example, 200
                     // becomes 160 and 100 becomes 120.
-                    if (b12 > 127)
-                        bb = (byte)(b12 * 0.8);
+                    if (red > 127)
+                        rr = (byte)(red * 0.8);
                     else
-                        bb = (byte)(b12 * 1.2);
+                        rr = (byte)(red * 1.2);
 
-                    if (g23 > 127)
-                        gg = (byte)(g23 * 0.8);
+                    if (green > 127)
+                        gg = (byte)(green * 0.8);
                     else
-                        gg = (byte)(g23 * 1.2);
+                        gg = (byte)(green * 1.2);
 
-                    if (r32 > 127)
-                        rr = (byte)(r32 * 0.8);
+                    if (blue > 127)
+                        bb = (byte)(blue * 0.8);
                     else
-                        rr = (byte)(r32 * 1.2);
+                        bb = (byte)(blue * 1.2);
 
                     for (m = i; m < i + step; m++)
                         for (n = j; n < j + step; n++)
@@ -311,9 +311,9 @@ namespace ToBlog{
                             if (m > Height - 1 | n > Width - 1) continue;
 
                             index = sptr.RedIndex(n, m);
-                            sptr[index] = bb;
+                            sptr[index] = rr;
                             sptr[index - 1] = gg;
-                            sptr[index - 2] = rr;
+                            sptr[index - 2] = bb;
                         }
 
                     q++;
@@ -345,7 +345,7 @@ namespace ToBlog{
                 {
                     // One ellipse is drawn per block, fitted inside the step x step square at the
                     // block's top-left corner.
-                    bc.Color = Color.FromArgb(maskB[q, p], maskG[q, p], maskR[q, p]);
+                    bc.Color = Color.FromArgb(maskR[q, p], maskG[q, p], maskB[q, p]);
                     //offset
                     ra.X = j;
                     ra.Y = i;
@@ -387,11 +387,11 @@ namespace ToBlog{
 
             int u = Width / step + 1;
             int v = Height / step + 1;
-            var maskB = new byte[u, v];
-            var maskG = new byte[u, v];
             var maskR = new byte[u, v];
+            var maskG = new byte[u, v];
+            var maskB = new byte[u, v];
             int p = 0, q;
-            byte bb, gg, rr;
+            byte rr, gg, bb;
             PixelBuffer sptr = new PixelBuffer(b);
 
             for (i = 0; i < Height; i += step)
@@ -399,7 +399,7 @@ namespace ToBlog{
                 q = 0;
                 for (j = 0; j < Width; j += step)
                 {
-                    int r32 = 0; int g23 = r32; int r12 = r32; k = r32;
+                    int blue = 0; int green = blue; int red = blue; k = blue;
 
                     for (m = i; m < i + step; m++)
                         for (n = j; n < j + step; n++)
@@ -407,28 +407,28 @@ namespace ToBlog{
                             if (m > Height - 1 | n > Width - 1) continue;
                             k++;
                             index = sptr.RedIndex(n, m);
-                            r12 += sptr[index];             //R
-                            g23 += sptr[index - 1];         //G
-                            r32 += sptr[index - 2];         //B
+                            red += sptr[index];             //R
+                            green += sptr[index - 1];         //G
+                            blue += sptr[index - 2];         //B
                         }
 
-                    r12 /= k;
-                    g23 /= k;
-                    r32 /= k;
+                    red /= k;
+                    green /= k;
+                    blue /= k;
 
-                    maskB[q, p] = (byte)r12;
-                    maskG[q, p] = (byte)g23;
-                    maskR[q, p] = (byte)r32;
+                    maskR[q, p] = (byte)red;
+                    maskG[q, p] = (byte)green;
+                    maskB[q, p] = (byte)blue;
 
-                    bb = (byte)r12;
-                    gg = (byte)g23;
-                    rr = (byte)r32;
+                    rr = (byte)red;
+                    gg = (byte)green;
+                    bb = (byte)blue;
                     // Only values from 16 to 229 are shifted, so subtracting 15 here and adding 15
                     // later can never wrap a byte. For example, 100 gives a background of 85 and a
                     // triangle of 115.
-                    if (r12 < 230 & r12 > 15) bb = (byte)(r12 - 15);
-                    if (g23 < 230 & g23 > 15) gg = (byte)(g23 - 15);
-                    if (r32 < 230 & r32 > 15) rr = (byte)(r32 - 15);
+                    if (red < 230 & red > 15) rr = (byte)(red - 15);
+                    if (green < 230 & green > 15) gg = (byte)(green - 15);
+                    if (blue < 230 & blue > 15) bb = (byte)(blue - 15);
 
 
 
@@ -437,9 +437,9 @@ namespace ToBlog{
                         {
                             if (m > Height - 1 | n > Width - 1) continue;
                             index = sptr.RedIndex(n, m);
-                            sptr[index] = bb;
+                            sptr[index] = rr;
                             sptr[index - 1] = gg;
-                            sptr[index - 2] = rr;
+                            sptr[index - 2] = bb;
                         }
                     q++;
                 }
@@ -468,18 +468,18 @@ namespace ToBlog{
                 q = 0;
                 for (j = 0; j < Width; j += step)
                 {
-                    bb = maskB[q, p];
-                    gg = maskG[q, p];
                     rr = maskR[q, p];
+                    gg = maskG[q, p];
+                    bb = maskB[q, p];
 
-                    if (bb < 230 & bb > 15)
-                        bb = (byte)(bb + 15);
-                    if (gg < 230 & gg > 15)
-                        gg = (byte)(gg + 15);
                     if (rr < 230 & rr > 15)
                         rr = (byte)(rr + 15);
+                    if (gg < 230 & gg > 15)
+                        gg = (byte)(gg + 15);
+                    if (bb < 230 & bb > 15)
+                        bb = (byte)(bb + 15);
 
-                    bc.Color = Color.FromArgb(bb, gg, rr);
+                    bc.Color = Color.FromArgb(rr, gg, bb);
                     // The triangle covers the upper-left half of each block, which leaves the
                     // darker background visible on the other half.
                     pt[0].X = j; pt[0].Y = i;
@@ -506,10 +506,10 @@ namespace ToBlog{
             // The parameters carry hue (0 to 359), saturation (0 to 255) and lightness (0 to 255)
             // in that order, whatever their names say.
             int h = r;
-            const double sss = 255.0;
+            const double maxLevel = 255.0;
 
-            double aa = g / sss;
-            double cc = b / sss;
+            double aa = g / maxLevel;
+            double cc = b / maxLevel;
 
             double dd, abs, l, s;
 
@@ -571,9 +571,9 @@ namespace ToBlog{
 
             // The first output takes the hue +120 ramp, the second the hue itself, and the third
             // hue -120.
-            red1 = (byte)(abs * sss);
-            green1 = (byte)(dd * sss);
-            blue1 = (byte)(cc * sss);
+            red1 = (byte)(abs * maxLevel);
+            green1 = (byte)(dd * maxLevel);
+            blue1 = (byte)(cc * maxLevel);
         }
 
 
@@ -652,9 +652,9 @@ namespace ToBlog{
             }
             int Width = b.Width; int Height = b.Height;
             int[] y = new int[256];
-            int[] db = new int[256];
-            int[] dg = new int[256];
             int[] dr = new int[256];
+            int[] dg = new int[256];
+            int[] db = new int[256];
 
             int i, index, z;
             var sptr = new PixelBuffer(b);
@@ -663,9 +663,9 @@ namespace ToBlog{
                 for (k = 0; k < Width; k++)
                 {
                     index = sptr.RedIndex(k, j);         //画素位置の取得 
-                    db[sptr[index]]++;
+                    dr[sptr[index]]++;
                     dg[sptr[index - 1]]++;
-                    dr[sptr[index - 2]]++;
+                    db[sptr[index - 2]]++;
 
                     //輝度値の算出 (NTSC)
                     z = (int)(sptr[index] * 0.299 + sptr[index - 1] * 0.587 + sptr[index - 2] * 0.114);
@@ -676,12 +676,12 @@ namespace ToBlog{
             int max = -1;
             for (i = 0; i < 256; i++)
             {
-                if (db[i] > max)
-                    max = db[i];
-                if (dg[i] > max)
-                    max = dg[i];
                 if (dr[i] > max)
                     max = dr[i];
+                if (dg[i] > max)
+                    max = dg[i];
+                if (db[i] > max)
+                    max = db[i];
                 if (y[i] > max)
                     max = y[i];
             }
@@ -706,9 +706,9 @@ namespace ToBlog{
                 p[i].X = 10 + i;
                 // The plot area runs from y = 150 down to y = 10. The largest count reaches 140
                 // pixels high, and x is shifted right by 10 to leave room for the axis.
-                p[i].Y = 150 - db[i] * 140.00f / max;
+                p[i].Y = 150 - dr[i] * 140.00f / max;
             }
-            //青成分を描画
+            //赤成分を描画
             gp.DrawLines(pen, p);
 
             //緑成分を描画
@@ -718,10 +718,10 @@ namespace ToBlog{
             gp.DrawLines(pen, p);
 
 
-            //赤成分を描画
+            //青成分を描画
             pen.Color = Color.Blue;
             for (i = 0; i < 256; i++)
-                p[i].Y = 150 - dr[i] * 140.00f / max;
+                p[i].Y = 150 - db[i] * 140.00f / max;
             gp.DrawLines(pen, p);
 
 
@@ -854,7 +854,7 @@ namespace ToBlog{
                 {
                     if (x < 0 | x > Width - 1) continue;
 
-                    int sumB = 0, sumG = 0, sumR = 0; k = 0;
+                    int sumR = 0, sumG = 0, sumB = 0; k = 0;
 
                     for (int m = y; m < y + step; m++)
                         for (int n = x; n < x + step; n++)
@@ -863,16 +863,16 @@ namespace ToBlog{
                             if (m > bottom | n > right) continue;
                             k++;
                             index = sptr.RedIndex(n, m);
-                            sumB += sptr[index];
+                            sumR += sptr[index];
                             sumG += sptr[index - 1];
-                            sumR += sptr[index - 2];
+                            sumB += sptr[index - 2];
                         }
 
                     // A block start that lies inside both the image and the area always counts
                     // itself, so k is at least 1.
-                    sumB /= k;
-                    sumG /= k;
                     sumR /= k;
+                    sumG /= k;
+                    sumB /= k;
 
                     for (int m = y; m < y + step; m++)
                         for (int n = x; n < x + step; n++)
@@ -880,9 +880,9 @@ namespace ToBlog{
                             if (m > Height - 1 | n > Width - 1) continue;
                             if (m > bottom | n > right) continue;
                             index = sptr.RedIndex(n, m);
-                            sptr[index] = (byte)sumB;
+                            sptr[index] = (byte)sumR;
                             sptr[index - 1] = (byte)sumG;
-                            sptr[index - 2] = (byte)sumR;
+                            sptr[index - 2] = (byte)sumB;
                         }
                 }
             }
@@ -909,11 +909,11 @@ namespace ToBlog{
             int Width = b.Width;
             int Height = b.Height;
             // Window size and middle index: radius 1 gives 9 samples with the median at index 4.
-            int lavel = (2 * radius + 1) * (2 * radius + 1);
-            int median = lavel / 2;
-            var valueB = new byte[lavel];
-            var valueG = new byte[lavel];
-            var valueR = new byte[lavel];
+            int windowSize = (2 * radius + 1) * (2 * radius + 1);
+            int median = windowSize / 2;
+            var valueR = new byte[windowSize];
+            var valueG = new byte[windowSize];
+            var valueB = new byte[windowSize];
             int s;
 
             // Values are read from a copy, so already filtered pixels never feed their neighbours.
@@ -935,23 +935,23 @@ namespace ToBlog{
                             if (l < 0 | l > Width - 1) continue;
                             if (k < 0 | k > Height - 1) continue;
                             sptrTmp.SelectPixel(l, k);
-                            valueB[s] = sptrTmp.Red;
+                            valueR[s] = sptrTmp.Red;
                             valueG[s] = sptrTmp.Green;
-                            valueR[s] = sptrTmp.Blue;
+                            valueB[s] = sptrTmp.Blue;
                             s++;
                         }
                     // Each channel is sorted on its own, so the output can combine medians taken
                     // from different pixels.
-                    Array.Sort(valueB, 0, s);
-                    Array.Sort(valueG, 0, s);
                     Array.Sort(valueR, 0, s);
-                    if (s == lavel) s = median;
+                    Array.Sort(valueG, 0, s);
+                    Array.Sort(valueB, 0, s);
+                    if (s == windowSize) s = median;
                     else s /= 2;
 
                     sptr.SelectPixel(j, i);
-                    sptr.Red = valueB[s];
+                    sptr.Red = valueR[s];
                     sptr.Green = valueG[s];
-                    sptr.Blue = valueR[s];
+                    sptr.Blue = valueB[s];
                 }
 
             sptrTmp.Dispose();
@@ -968,17 +968,17 @@ namespace ToBlog{
         //ここから、色相変更の実装
         #region
         //色相をずらす
-        static void ShiftHuePixel(ref byte b, ref byte g, ref byte r, params double[] h)
+        static void ShiftHuePixel(ref byte r, ref byte g, ref byte b, params double[] h)
         {
         
             int hu, sa, be;
-            RgbToHsl(b, g, r, out hu, out sa, out be);
+            RgbToHsl(r, g, b, out hu, out sa, out be);
            // h[0] carries the shift in degrees. Results past 360 or below 0 wrap around. For
            // example, 350 + 20 = 370 becomes 10.
            hu += (int)h[0];
             if (hu > 360) hu -= 360;
             if (hu < 0) hu += 360;
-            HslToRgb(hu, sa, be, out b, out g, out r);
+            HslToRgb(hu, sa, be, out r, out g, out b);
             
         }
 
@@ -998,15 +998,15 @@ namespace ToBlog{
     
 
         //ここから輝度変更
-        static void AdjustLightnessPixel(ref byte b, ref byte g, ref byte r, params double[] l)
+        static void AdjustLightnessPixel(ref byte r, ref byte g, ref byte b, params double[] l)
         {
           
             int h, s, mn;
-            RgbToHsl(b, g, r, out h, out s, out mn);
+            RgbToHsl(r, g, b, out h, out s, out mn);
             // Lightness is clamped to 0 to 255 after the offset, so large percentages saturate to
             // black or white.
             mn = ClampToByte(mn + l[0]);
-            HslToRgb(h, s, mn, out b, out g, out r);
+            HslToRgb(h, s, mn, out r, out g, out b);
           
 
         }
@@ -1053,8 +1053,8 @@ namespace ToBlog{
             double distance, theta, tx, ty;
 
 
-            Bitmap wtBmp = new Bitmap(Width + border * 2, Height + border * 2, b.PixelFormat);
-            Graphics gp = Graphics.FromImage(wtBmp);
+            Bitmap padded = new Bitmap(Width + border * 2, Height + border * 2, b.PixelFormat);
+            Graphics gp = Graphics.FromImage(padded);
 
             gp.Clear(background);
             gp.DrawImageUnscaled(b, border, border);
@@ -1066,7 +1066,7 @@ namespace ToBlog{
             gp.Clear(background); gp.Dispose();
 
 
-            var dsttmp = new PixelBuffer(wtBmp);
+            var srcptr = new PixelBuffer(padded);
             var dstptr = new PixelBuffer(b);
 
 
@@ -1092,19 +1092,19 @@ namespace ToBlog{
                         ty += border;
                         switch (mode)
                         {
-                            case ResampleMode.Nearest3: SampleNearest(dstptr, dsttmp, j, i, tx, ty); break;
-                            case ResampleMode.Bilinear3: SampleBilinear(dstptr, dsttmp, j, i, tx, ty); break;
-                            case ResampleMode.Bicubic3: SampleBicubic(dstptr, dsttmp, j, i, tx, ty); break;
-                            case ResampleMode.Bicubic4: SampleBSpline(dstptr, dsttmp, j, i, tx, ty); break;
-                            case ResampleMode.Bezier3: SampleBicubic2(dstptr, dsttmp, j, i, tx, ty); break;
-                            case ResampleMode.Spline3: SampleLanczos(dstptr, dsttmp, j, i, tx, ty); break;
+                            case ResampleMode.Nearest3: SampleNearest(dstptr, srcptr, j, i, tx, ty); break;
+                            case ResampleMode.Bilinear3: SampleBilinear(dstptr, srcptr, j, i, tx, ty); break;
+                            case ResampleMode.Bicubic3: SampleBicubic(dstptr, srcptr, j, i, tx, ty); break;
+                            case ResampleMode.Bicubic4: SampleBSpline(dstptr, srcptr, j, i, tx, ty); break;
+                            case ResampleMode.Bezier3: SampleBicubic2(dstptr, srcptr, j, i, tx, ty); break;
+                            case ResampleMode.Spline3: SampleLanczos(dstptr, srcptr, j, i, tx, ty); break;
                         }
                     }
                 }
             }
             dstptr.Dispose();
-            dsttmp.Dispose();
-            wtBmp.Dispose();
+            srcptr.Dispose();
+            padded.Dispose();
         }
 
         //最近傍法
