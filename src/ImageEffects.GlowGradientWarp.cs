@@ -167,15 +167,15 @@ namespace ToBlog
 			double centerF;
 			double afterX;
 			double afterY;
-			PixelBuffer g2 = new PixelBuffer(newImage);
-			PixelBuffer b2 = new PixelBuffer(b);
+			PixelBuffer ob = new PixelBuffer(newImage);
+			PixelBuffer ob2 = new PixelBuffer(b);
 
-			for (int a = 0; a < height; a++)
+			for (int y0 = 0; y0 < height; y0++)
 			{
-				for (int r = 0; r < width; r++)
+				for (int x0 = 0; x0 < width; x0++)
 				{
-					kyori = Math.Sqrt((r - x) * (r - x) + (a - y) * (a - y));
-					rad = Math.Atan2(a - y, r - x);
+					kyori = Math.Sqrt((x0 - x) * (x0 - x) + (y0 - y) * (y0 - y));
+					rad = Math.Atan2(y0 - y, x0 - x);
 					// The rotation added grows linearly with the distance from the center; for
 					// example angle = 0.01 turns a pixel 50 pixels away by 0.5 radians.
 					rad += angle * kyori;
@@ -189,13 +189,13 @@ namespace ToBlog
 						// routeWidth.
 						afterX += routeWidth;
 						afterY += routeWidth;
-						SampleBilinear(b2, g2, r, a, afterX, afterY);
+						SampleBilinear(ob2, ob, x0, y0, afterX, afterY);
 					}
 				}
 			}
 
-			b2.Dispose();
-			g2.Dispose();
+			ob2.Dispose();
+			ob.Dispose();
 			newImage.Dispose();
 
 			return true;
