@@ -20,7 +20,7 @@ namespace ToBlog
             int height = b.Height;
             int[,] gy = { { -1, -2, -1 }, { 0, 0, 0 }, { 1, 2, 1 } };
             int[,] gx = { { -1, 0, 1 }, { -2, 0, 2 }, { -1, 0, 1 } };
-            int x, y, i, j;
+            int y, x, i, j;
             double sx, sx1, sx2, sy, sy1, sy2;
             // Reads come from an unmodified clone, so each output pixel sees original neighbours
             // rather than ones already replaced.
@@ -32,27 +32,26 @@ namespace ToBlog
                 for (j = 0; j < width; j++)
                 {
                     sx = sx1 = sx2 = sy = sy1 = sy2 = 0;
-                    // x walks rows and y walks columns, the reverse of the usual names.
-                    for (x = i - 1; x <= i + 1; x++)
+                    for (y = i - 1; y <= i + 1; y++)
                     {
-                        for (y = j - 1; y <= j + 1; y++)
+                        for (x = j - 1; x <= j + 1; x++)
                         {
                             // The kernels are indexed [column offset, row offset], which
                             // transposes both matrices as written. As used, gx responds to
                             // vertical change and gy to horizontal. The magnitude sqrt(sx² + sy²)
                             // is the same either way.
-                            int kx = y - j + 1;
-                            int ky = x - i + 1;
-                            int xl = y;
-                            int yl = x;
+                            int kx = x - j + 1;
+                            int ky = y - i + 1;
+                            int xl = x;
+                            int yl = y;
                             // A neighbour is off the image only when the centre is on the border.
                             // Putting the centre coordinate in its place repeats the border row or
                             // column.
-                            if ((y < 0) | (y > width - 1))
+                            if ((x < 0) | (x > width - 1))
                             {
                                 xl = j;
                             }
-                            if ((x < 0) | (x > height - 1))
+                            if ((y < 0) | (y > height - 1))
                             {
                                 yl = i;
                             }
@@ -197,11 +196,10 @@ namespace ToBlog
 
         public static Bitmap CreateCheckerboard(int width, int height, int sizeOfBox, Color black, Color white, bool isColorful)
         {
-            // rows counts tiles across and lines counts tiles down. The +1 covers a partial last
-            // tile: width 100 with size 30 gives 4 tiles, the last cut to 10 pixels. sizeOfBox 0
-            // throws DivideByZeroException.
-            int rows = (width / sizeOfBox) + 1;
-            int lines = (height / sizeOfBox) + 1;
+            // The +1 covers a partial last tile: width 100 with size 30 gives 4 tiles, the last cut
+            // to 10 pixels. sizeOfBox 0 throws DivideByZeroException.
+            int tilesAcross = (width / sizeOfBox) + 1;
+            int tilesDown = (height / sizeOfBox) + 1;
             SolidBrush solidBrush1 = new SolidBrush(black);
             SolidBrush solidBrush2 = new SolidBrush(white);
             SolidBrush solidBrush;
@@ -210,9 +208,9 @@ namespace ToBlog
             Rectangle rectS = new Rectangle(0, 0, sizeOfBox, sizeOfBox);
             Bitmap bmp = new Bitmap(width, height, PixelFormat.Format24bppRgb);
             Graphics gh = Graphics.FromImage(bmp);
-            for (int i = 0; i < rows; i++)
+            for (int i = 0; i < tilesAcross; i++)
             {
-                for (int j = 0; j < lines; j++)
+                for (int j = 0; j < tilesDown; j++)
                 {
                     rectS.X = sizeOfBox * i;
                     rectS.Y = sizeOfBox * j;
@@ -676,13 +674,13 @@ namespace ToBlog
             int width = b.Width;
             int height = b.Height;
             int num = (sizeOfRect + 1) * (sizeOfRect + 1);
-            int[] yd = new int[4];
-            Point[] np = new Point[4];
-            Rectangle rc = new Rectangle(0, 0, width - 1, height - 1);
-            int[] el = new int[4];
-            int[] ob = new int[4];
-            int[] pm = new int[4];
-            int[] inn = new int[4];
+            int[] diff = new int[4];
+            Point[] pots = new Point[4];
+            Rectangle rect = new Rectangle(0, 0, width - 1, height - 1);
+            int[] left = new int[4];
+            int[] right = new int[4];
+            int[] top = new int[4];
+            int[] bottom = new int[4];
             int r, g, bl, rm, gm, bm, i, j, k, mm, n1, nh;
             byte[] rs = new byte[num];
             byte[] gs = new byte[num];
@@ -698,40 +696,40 @@ namespace ToBlog
             {
                 for (j = 0; j < width; j++)
                 {
-                    np[0].X = j - sizeOfRect;
-                    np[0].Y = i - sizeOfRect;
-                    el[0] = j - sizeOfRect;
-                    ob[0] = j;
-                    pm[0] = i - sizeOfRect;
-                    inn[0] = i;
-                    np[1].X = j + sizeOfRect;
-                    np[1].Y = i - sizeOfRect;
-                    el[1] = j;
-                    ob[1] = j + sizeOfRect;
-                    pm[1] = i - sizeOfRect;
-                    inn[1] = i;
-                    np[2].X = j + sizeOfRect;
-                    np[2].Y = i + sizeOfRect;
-                    el[2] = j;
-                    ob[2] = j + sizeOfRect;
-                    pm[2] = i;
-                    inn[2] = i + sizeOfRect;
-                    np[3].X = j - sizeOfRect;
-                    np[3].Y = i + sizeOfRect;
-                    el[3] = j - sizeOfRect;
-                    ob[3] = j;
-                    pm[3] = i;
-                    inn[3] = i + sizeOfRect;
+                    pots[0].X = j - sizeOfRect;
+                    pots[0].Y = i - sizeOfRect;
+                    left[0] = j - sizeOfRect;
+                    right[0] = j;
+                    top[0] = i - sizeOfRect;
+                    bottom[0] = i;
+                    pots[1].X = j + sizeOfRect;
+                    pots[1].Y = i - sizeOfRect;
+                    left[1] = j;
+                    right[1] = j + sizeOfRect;
+                    top[1] = i - sizeOfRect;
+                    bottom[1] = i;
+                    pots[2].X = j + sizeOfRect;
+                    pots[2].Y = i + sizeOfRect;
+                    left[2] = j;
+                    right[2] = j + sizeOfRect;
+                    top[2] = i;
+                    bottom[2] = i + sizeOfRect;
+                    pots[3].X = j - sizeOfRect;
+                    pots[3].Y = i + sizeOfRect;
+                    left[3] = j - sizeOfRect;
+                    right[3] = j;
+                    top[3] = i;
+                    bottom[3] = i + sizeOfRect;
                     for (k = 0; k <= 3; k++)
                     {
-                        yd[k] = 1000;
-                        if (rc.Contains(np[k]))
+                        diff[k] = 1000;
+                        if (rect.Contains(pots[k]))
                         {
                             rm = gm = bm = 0;
                             r = g = bl = 255;
-                            for (mm = el[k]; mm <= ob[k]; mm++)
+                            for (mm = left[k]; mm <= right[k]; mm++)
                             {
-                                for (int ii = pm[k]; ii <= inn[k]; ii++)
+                                for (int ii = top[k]; ii <= bottom[k]; ii++)
                                 {
                                     bmp.SelectPixel(mm, ii);
                                     if (bmp.Red > rm)
@@ -760,25 +758,25 @@ namespace ToBlog
                                     }
                                 }
                             }
-                            yd[k] = rm - r + (gm - g) + (bm - bl);
+                            diff[k] = rm - r + (gm - g) + (bm - bl);
                         }
                     }
                     int min = 1000;
                     int mark = 0;
                     for (mm = 0; mm <= 3; mm++)
                     {
-                        if (yd[mm] < min)
+                        if (diff[mm] < min)
                         {
-                            min = yd[mm];
+                            min = diff[mm];
                             mark = mm;
                         }
                     }
                     // Each quadrant holds exactly num pixels, so the sample arrays are refilled
                     // completely for every pixel.
                     n1 = 0;
-                    for (mm = el[mark]; mm <= ob[mark]; mm++)
+                    for (mm = left[mark]; mm <= right[mark]; mm++)
                     {
-                        for (nh = pm[mark]; nh <= inn[mark]; nh++)
+                        for (nh = top[mark]; nh <= bottom[mark]; nh++)
                         {
                             bmp.SelectPixel(mm, nh);
                             rs[n1] = bmp.Red;
