@@ -24,9 +24,9 @@ namespace ToBlog
 
             int w = b.Width;
             int h = b.Height;
-            int d = 2;
+            int border = 2;
             int i, j;
-            double j1, a, y1, x1;
+            double distance, angle, y1, x1;
             // The centre falls back to the image middle only when both coordinates are zero; a
             // single zero coordinate is kept as given.
             if (x == 0 & y == 0)
@@ -35,55 +35,55 @@ namespace ToBlog
                 y = h / 2d;
             }
 
-            // The source is copied into a frame padded by d pixels of colour c, so bicubic
+            // The source is copied into a frame padded by border pixels of colour c, so bicubic
             // neighbours around edge samples stay inside the buffer.
-            Bitmap c1 = new Bitmap(w + d * 2, h + d * 2, b.PixelFormat);
-            Graphics e = Graphics.FromImage(c1);
-            e.Clear(c);
-            e.DrawImageUnscaled(b, d, d);
-            e.Dispose();
+            Bitmap padded = new Bitmap(w + border * 2, h + border * 2, b.PixelFormat);
+            Graphics g = Graphics.FromImage(padded);
+            g.Clear(c);
+            g.DrawImageUnscaled(b, border, border);
+            g.Dispose();
 
             // Pixels outside radius r are never written in the loop, so after this clear they keep
             // colour c. With Color.Transparent they keep the original image instead.
-            e = Graphics.FromImage(b);
+            g = Graphics.FromImage(b);
             if (c != Color.Transparent)
             {
-                e.Clear(c);
+                g.Clear(c);
             }
-            e.Dispose();
+            g.Dispose();
 
-            // This accepts sample points up to one pixel beyond the image. The d = 2 padding still
+            // This accepts sample points up to one pixel beyond the image. The border of 2 still
             // covers their bicubic neighbourhood.
-            var q = new RectangleF(-1, -1, w + 1, h + 1);
+            var bounds = new RectangleF(-1, -1, w + 1, h + 1);
 
-            PixelBuffer c2 = new PixelBuffer(c1);
-            PixelBuffer b2 = new PixelBuffer(b);
+            PixelBuffer src = new PixelBuffer(padded);
+            PixelBuffer dst = new PixelBuffer(b);
 
             for (i = 0; i < h; i++)
             {
                 for (j = 0; j < w; j++)
                 {
-                    j1 = Math.Sqrt((j - x) * (j - x) + (i - y) * (i - y));
-                    if (j1 <= r)
+                    distance = Math.Sqrt((j - x) * (j - x) + (i - y) * (i - y));
+                    if (distance <= r)
                     {
-                        j1 = r - j1;
-                        a = Math.Atan2(i - y, j - x);
-                        x1 = j1 * Math.Cos(a) + x;
-                        y1 = j1 * Math.Sin(a) + y;
-                        if (q.Contains(new PointF((float)x1, (float)y1)))
+                        distance = r - distance;
+                        angle = Math.Atan2(i - y, j - x);
+                        x1 = distance * Math.Cos(angle) + x;
+                        y1 = distance * Math.Sin(angle) + y;
+                        if (bounds.Contains(new PointF((float)x1, (float)y1)))
                         {
                             // The shift converts image coordinates into coordinates of the padded
-                            // copy c1.
-                            x1 = x1 + d;
-                            y1 = y1 + d;
-                            SampleBicubic(b2, c2, j, i, x1, y1);
+                            // copy.
+                            x1 = x1 + border;
+                            y1 = y1 + border;
+                            SampleBicubic(dst, src, j, i, x1, y1);
                         }
                     }
                 }
             }
-            c2.Dispose();
-            b2.Dispose();
-            c1.Dispose();
+            src.Dispose();
+            dst.Dispose();
+            padded.Dispose();
             return true;
         }
 
@@ -104,35 +104,35 @@ namespace ToBlog
             int w1 = D * 2 + s1 * 2;
             // The factors rise to full colour in the middle band and fade to transparent at both
             // ends, giving each strip a soft edge on both sides.
-            var p1 = new[] {0.0f, 0.9f, 1.0f, 1.0f, 0.9f, 0.0f};
-            var p2 = new[] {0.0f, 0.17f, 0.4f, 0.6f, 0.83f, 1.0f};
-            Blend b2 = new Blend();
-            b2.Factors = p1;
-            b2.Positions = p2;
+            var factors = new[] {0.0f, 0.9f, 1.0f, 1.0f, 0.9f, 0.0f};
+            var positions = new[] {0.0f, 0.17f, 0.4f, 0.6f, 0.83f, 1.0f};
+            Blend blend = new Blend();
+            blend.Factors = factors;
+            blend.Positions = positions;
             Rectangle rec = new Rectangle(0, 0, D, D + s1 * 2);
-            LinearGradientBrush b1 = new LinearGradientBrush(rec, c, Color.Transparent, LinearGradientMode.Vertical);
-            b1.Blend = b2;
-            Bitmap b = new Bitmap(D, D + s1 * 2, PixelFormat.Format32bppArgb);
-            Graphics g = Graphics.FromImage(b);
-            g.FillRectangle(b1, rec);
+            LinearGradientBrush gradient = new LinearGradientBrush(rec, c, Color.Transparent, LinearGradientMode.Vertical);
+            gradient.Blend = blend;
+            Bitmap strip = new Bitmap(D, D + s1 * 2, PixelFormat.Format32bppArgb);
+            Graphics g = Graphics.FromImage(strip);
+            g.FillRectangle(gradient, rec);
             g.Dispose();
-            b1.Dispose();
+            gradient.Dispose();
 
-            Bitmap b3 = new Bitmap(w1, w1, PixelFormat.Format32bppArgb);
-            g = Graphics.FromImage(b3);
+            Bitmap tile = new Bitmap(w1, w1, PixelFormat.Format32bppArgb);
+            g = Graphics.FromImage(tile);
 
             // The first four draws place the vertical strips, partly outside the tile at the top
             // and bottom edges. After the rotation, the same strip is drawn as horizontal bars.
-            g.DrawImageUnscaled(b, s, -s);
-            g.DrawImageUnscaled(b, s, w1 - s);
-            g.DrawImageUnscaled(b, D + s1 + s, -D - s1 - s);
-            g.DrawImageUnscaled(b, D + s1 + s, D + s);
-            b.RotateFlip(RotateFlipType.Rotate90FlipNone);
-            g.DrawImageUnscaled(b, -D - s1 - s, s);
-            g.DrawImageUnscaled(b, D + s, s);
-            g.DrawImageUnscaled(b, -s, D + s1 + s);
-            g.DrawImageUnscaled(b, w1 - s, D + s1 + s);
-            b.Dispose();
+            g.DrawImageUnscaled(strip, s, -s);
+            g.DrawImageUnscaled(strip, s, w1 - s);
+            g.DrawImageUnscaled(strip, D + s1 + s, -D - s1 - s);
+            g.DrawImageUnscaled(strip, D + s1 + s, D + s);
+            strip.RotateFlip(RotateFlipType.Rotate90FlipNone);
+            g.DrawImageUnscaled(strip, -D - s1 - s, s);
+            g.DrawImageUnscaled(strip, D + s, s);
+            g.DrawImageUnscaled(strip, -s, D + s1 + s);
+            g.DrawImageUnscaled(strip, w1 - s, D + s1 + s);
+            strip.Dispose();
 
             // Corner squares of side s1 fill the crossings of the strips at every multiple of the
             // grid, including positions cut by the tile border.
@@ -161,9 +161,9 @@ namespace ToBlog
             br.Dispose();
             g.Dispose();
 
-            TextureBrush b02 = new TextureBrush(b3);
-            b3.Dispose();
-            return b02;
+            TextureBrush brush = new TextureBrush(tile);
+            tile.Dispose();
+            return brush;
         }
 
         /// <summary>
@@ -185,15 +185,15 @@ namespace ToBlog
             int w = b.Width;
             int h = b.Height;
 
-            TextureBrush b3 = CreateShadowBrush(D, c);
+            TextureBrush brush = CreateShadowBrush(D, c);
             // Rotating the brush turns the whole tiled pattern by a degrees. The fill still covers
             // exactly the bitmap rectangle.
-            b3.RotateTransform(a);
+            brush.RotateTransform(a);
 
             Graphics g = Graphics.FromImage(b);
-            g.FillRectangle(b3, new Rectangle(0, 0, w, h));
+            g.FillRectangle(brush, new Rectangle(0, 0, w, h));
             g.Dispose();
-            b3.Dispose();
+            brush.Dispose();
             return true;
         }
 
@@ -217,80 +217,80 @@ namespace ToBlog
 
             int w = b.Width;
             int h = b.Height;
-            int d = r - r1;
-            int b0 = 3;
-            double k1;
+            int ringWidth = r - r1;
+            int border = 3;
+            double srcX;
 
-            Bitmap b2 = new Bitmap(w + b0 * 2, h + b0 * 2, PixelFormat.Format24bppRgb);
-            Graphics g = Graphics.FromImage(b2);
+            Bitmap padded = new Bitmap(w + border * 2, h + border * 2, PixelFormat.Format24bppRgb);
+            Graphics g = Graphics.FromImage(padded);
             g.Clear(b1);
-            g.DrawImageUnscaled(b, b0, b0);
+            g.DrawImageUnscaled(b, border, border);
             g.Dispose();
 
             // The output side is (r + 2) * 2 with the centre at r + 1. For example, r = 100 gives
             // a 204 px square centred at 101.
-            int j1 = (d + r1) * 2 + 2;
+            int side = (ringWidth + r1) * 2 + 2;
 
 
-            Bitmap b3 = new Bitmap(j1, j1, PixelFormat.Format24bppRgb);
-            double x = d + r1 + 1;
-            double y = d + r1 + 1;
+            Bitmap ring = new Bitmap(side, side, PixelFormat.Format24bppRgb);
+            double x = ringWidth + r1 + 1;
+            double y = ringWidth + r1 + 1;
 
-            g = Graphics.FromImage(b3);
+            g = Graphics.FromImage(ring);
             g.Clear(b1);
             g.Dispose();
 
-            var q = new RectangleF(-1, -1, w + 1, h + 1);
+            var bounds = new RectangleF(-1, -1, w + 1, h + 1);
 
-            PixelBuffer b7 = new PixelBuffer(b2);
-            PixelBuffer b6 = new PixelBuffer(b3);
+            PixelBuffer src = new PixelBuffer(padded);
+            PixelBuffer dst = new PixelBuffer(ring);
 
-            int j2, j3;
-            const double K0 = 2 * Math.PI;
-            for (j2 = 0; j2 < j1; j2++)
+            int row, col;
+            const double FullTurn = 2 * Math.PI;
+            for (row = 0; row < side; row++)
             {
-                for (j3 = 0; j3 < j1; j3++)
+                for (col = 0; col < side; col++)
                 {
-                    double j4 = Math.Sqrt((j3 - x) * (j3 - x) + (j2 - y) * (j2 - y));
-                    double j5 = Math.Atan2(j2 - y, j3 - x);
-                    j4 = j4 - r1;
+                    double radius = Math.Sqrt((col - x) * (col - x) + (row - y) * (row - y));
+                    double angle = Math.Atan2(row - y, col - x);
+                    radius = radius - r1;
 
                     // Atan2 ranges over -π..π, so the angle maps linearly onto columns 0..w-1.
-                    k1 = (j5 + Math.PI) / K0 * (w - 1);
-                    double q1;
+                    srcX = (angle + Math.PI) / FullTurn * (w - 1);
+                    double srcY;
 
                     if (u)
                     {
-                        // The radius r1..r maps onto rows. For example, with r1 = 20 and r = 80 (d
-                        // = 60), a point 50 px from the centre lies 30 px into the ring, which is
+                        // The radius r1..r maps onto rows. For example, with r1 = 20 and r = 80 (ring
+                        // width 60), a point 50 px from the centre lies 30 px into the ring, which is
                         // the middle row. With u set, the direction is reversed so the top row
                         // lands on the outer edge.
-                        q1 = (1.0 - j4 / d) * (h - 1);
+                        srcY = (1.0 - radius / ringWidth) * (h - 1);
                     }
                     else
                     {
-                        q1 = j4 / d * (h - 1);
+                        srcY = radius / ringWidth * (h - 1);
                     }
 
-                    if (q.Contains(new PointF((float)k1, (float)q1)))
+                    if (bounds.Contains(new PointF((float)srcX, (float)srcY)))
                     {
-                        k1 = k1 + b0;
-                        q1 = q1 + b0;
-                        SampleBicubic(b6, b7, j3, j2, k1, q1);
+                        srcX = srcX + border;
+                        srcY = srcY + border;
+                        SampleBicubic(dst, src, col, row, srcX, srcY);
                     }
 
                 }
             }
-            b7.Dispose();
-            b6.Dispose();
-            b2.Dispose();
+            src.Dispose();
+            dst.Dispose();
+            padded.Dispose();
             // This disposes the incoming bitmap, so no other reference to it may be used after the
             // call.
             b.Dispose();
 
             // A clone, since libgdiplus fails in RotateFlip on a 24bpp bitmap a Graphics drew on.
-            b = (Bitmap)b3.Clone();
-            b3.Dispose();
+            b = (Bitmap)ring.Clone();
+            ring.Dispose();
             // The final rotation orients the ring differently for each direction u.
             if (u)
             {
@@ -325,47 +325,47 @@ namespace ToBlog
             // d below is an integer mean.
             int d = (r + 1) * (r + 1);
             var p = new int[4];
-            var cc = new Point[4];
+            var corners = new Point[4];
 
-            var rr = new Rectangle(0, 0, w - 1, h - 1);
+            var bounds = new Rectangle(0, 0, w - 1, h - 1);
 
             var x1 = new int[4];
             var x2 = new int[4];
             var y1 = new int[4];
             var y2 = new int[4];
             int c, c1, j, j1, j2, j3, k1, k2;
-            double q2;
+            double weight;
 
             // All reads go through the clone, so values already written to b do not affect later
             // neighbourhoods.
-            Bitmap b1 = b.Clone() as Bitmap;
-            GrayPixelReader b2 = new GrayPixelReader(b1);
-            GrayPixelReader b3 = new GrayPixelReader(b);
+            Bitmap copy = b.Clone() as Bitmap;
+            GrayPixelReader copyPixels = new GrayPixelReader(copy);
+            GrayPixelReader pixels = new GrayPixelReader(b);
             int i, j0;
             for (i = 0; i < h; i++)
             {
                 for (j0 = 0; j0 < w; j0++)
                 {
-                    cc[0].X = j0 - r;
-                    cc[0].Y = i - r;
+                    corners[0].X = j0 - r;
+                    corners[0].Y = i - r;
                     x1[0] = j0 - r;
                     x2[0] = j0;
                     y1[0] = i - r;
                     y2[0] = i;
-                    cc[1].X = j0 + r;
-                    cc[1].Y = i - r;
+                    corners[1].X = j0 + r;
+                    corners[1].Y = i - r;
                     x1[1] = j0;
                     x2[1] = j0 + r;
                     y1[1] = i - r;
                     y2[1] = i;
-                    cc[2].X = j0 + r;
-                    cc[2].Y = i + r;
+                    corners[2].X = j0 + r;
+                    corners[2].Y = i + r;
                     x1[2] = j0;
                     x2[2] = j0 + r;
                     y1[2] = i;
                     y2[2] = i + r;
-                    cc[3].X = j0 - r;
-                    cc[3].Y = i + r;
+                    corners[3].X = j0 - r;
+                    corners[3].Y = i + r;
                     x1[3] = j0 - r;
                     x2[3] = j0;
                     y1[3] = i;
@@ -374,10 +374,10 @@ namespace ToBlog
                     for (k1 = 0; k1 <= 3; k1++)
                     {
                         // The sentinel 1000 is above any possible gray range of 255, so quadrants
-                        // whose far corner lies outside rr are never preferred over one that was
+                        // whose far corner lies outside bounds are never preferred over one that was
                         // measured.
                         p[k1] = 1000;
-                        if (rr.Contains(cc[k1]))
+                        if (bounds.Contains(corners[k1]))
                         {
                             c = 0;
                             c1 = 255;
@@ -385,7 +385,7 @@ namespace ToBlog
                             {
                                 for (j = y1[k1]; j <= y2[k1]; j++)
                                 {
-                                    j1 = b2[k2, j];
+                                    j1 = copyPixels[k2, j];
                                     if (j1 > c)
                                     {
                                         c = j1;
@@ -409,13 +409,13 @@ namespace ToBlog
                             j2 = j3;
                         }
                     }
-                    // izriševa v b3 na i,j pozicijo, in sicer povprečje iz b2 v nekem območju x1,y1,x2,y2
+                    // izriševa v pixels na i,j pozicijo, in sicer povprečje iz copyPixels v nekem območju x1,y1,x2,y2
                     c1 = 0;
                     for (k1 = x1[j2]; k1 <= x2[j2]; k1++)
                     {
                         for (k2 = y1[j2]; k2 <= y2[j2]; k2++)
                         {
-                            c1 = c1 + b2[k1, k2];
+                            c1 = c1 + copyPixels[k1, k2];
                         }
                     }
                     if (u)
@@ -423,18 +423,18 @@ namespace ToBlog
                         // With u set, the mean is blended with the current pixel. The weight is 1
                         // for a flat quadrant and drops to a floor of 0.5 as the range grows, so
                         // edges keep at least half of the original.
-                        q2 = Math.Max(0.5, (255 - p[j2]) / 255.0);
-                        b3[j0, i] = ClampToByte(q2 * (c1 / d) + (1 - q2) * b3[j0, i]);
+                        weight = Math.Max(0.5, (255 - p[j2]) / 255.0);
+                        pixels[j0, i] = ClampToByte(weight * (c1 / d) + (1 - weight) * pixels[j0, i]);
                     }
                     else
                     {
-                        b3[j0, i] = ClampToByte(c1 / d);
+                        pixels[j0, i] = ClampToByte(c1 / d);
                     }
                 }
             }
-            b3.Dispose();
-            b2.Dispose();
-            b1.Dispose();
+            pixels.Dispose();
+            copyPixels.Dispose();
+            copy.Dispose();
             return true;
         }
 
@@ -452,7 +452,7 @@ namespace ToBlog
             int w = b.Width;
             int h = b.Height;
 
-            var r = new Rectangle(0, 0, w - 1, h - 1);
+            var bounds = new Rectangle(0, 0, w - 1, h - 1);
 
 
             var d = new double[4];
@@ -470,11 +470,11 @@ namespace ToBlog
             byte r1, g1, b1;
 
 
-            Bitmap b2 = new Bitmap(w, h, PixelFormat.Format8bppIndexed);
-            MakeGrayPalette(b2);
+            Bitmap map = new Bitmap(w, h, PixelFormat.Format8bppIndexed);
+            MakeGrayPalette(map);
 
-            GrayPixelReader A1 = new GrayPixelReader(b2);
-            PixelBuffer C1 = new PixelBuffer(b);
+            GrayPixelReader mapPixels = new GrayPixelReader(map);
+            PixelBuffer pixels = new PixelBuffer(b);
 
             int m, n;
 
@@ -483,11 +483,11 @@ namespace ToBlog
             {
                 for (n = 0; n < w; n++)
                 {
-                    C1.SelectPixel(n, m);
+                    pixels.SelectPixel(n, m);
 
-                    r1 = C1.Red;
-                    g1 = C1.Green;
-                    b1 = C1.Blue;
+                    r1 = pixels.Red;
+                    g1 = pixels.Green;
+                    b1 = pixels.Blue;
 
                     x[0] = n + 1;
                     y[0] = m - 1;
@@ -502,10 +502,10 @@ namespace ToBlog
 
                     for (n1 = 0; n1 < 4; n1++)
                     {
-                        if (r.Contains(x[n1], y[n1])) // Razlike v barvah
+                        if (bounds.Contains(x[n1], y[n1])) // Razlike v barvah
                         {
-                            C1.SelectPixel(x[n1], y[n1]);
-                            d[n1] = (C1.Red - r1) * (C1.Red - r1) + (C1.Green - g1) * (C1.Green - g1) + (C1.Blue - b1) * (C1.Blue - b1);
+                            pixels.SelectPixel(x[n1], y[n1]);
+                            d[n1] = (pixels.Red - r1) * (pixels.Red - r1) + (pixels.Green - g1) * (pixels.Green - g1) + (pixels.Blue - b1) * (pixels.Blue - b1);
                         }
                         else
                         {
@@ -526,30 +526,30 @@ namespace ToBlog
                             f = d[i];
                         }
                     }
-                    A1[n, m] = ClampToByte(255 - Math.Sqrt(f) / f1); // To posledica invertiranja.
+                    mapPixels[n, m] = ClampToByte(255 - Math.Sqrt(f) / f1); // To posledica invertiranja.
                 }
             }
-            A1.Dispose();
-            C1.Dispose();
+            mapPixels.Dispose();
+            pixels.Dispose();
 
             // Setting u stretches the contrast of the gray map. Setting u1 draws the map back over
             // the colour bitmap. Otherwise the colour bitmap is disposed and replaced by the 8bpp
             // map.
             if (u)
             {
-                StretchGrayContrast(ref b2, new double[0]);
+                StretchGrayContrast(ref map, new double[0]);
             }
             if (u1)
             {
                 Graphics g = Graphics.FromImage(b);
-                g.DrawImageUnscaled(b2, 0, 0);
+                g.DrawImageUnscaled(map, 0, 0);
                 g.Dispose();
-                b2.Dispose();
+                map.Dispose();
             }
             else
             {
                 b.Dispose();
-                b = b2;
+                b = map;
             }
             return true;
         }
@@ -574,9 +574,9 @@ namespace ToBlog
             int h = b.Height;
             int d = (r + 1) * (r + 1);
             var p = new int[4];
-            var cc = new Point[4];
+            var corners = new Point[4];
 
-            var rr = new Rectangle(0, 0, w - 1, h - 1);
+            var bounds = new Rectangle(0, 0, w - 1, h - 1);
 
             var x1 = new int[4];
             var x2 = new int[4];
@@ -589,37 +589,37 @@ namespace ToBlog
 
 
             int j, j1, j2, j3, k1, k2, k3, k4, k5, c1, c2, c3;
-            double b1;
-            Bitmap b2 = b.Clone() as Bitmap;
+            double weight;
+            Bitmap copy = b.Clone() as Bitmap;
 
-            PixelBuffer b3 = new PixelBuffer(b2);
-            PixelBuffer b4 = new PixelBuffer(b);
+            PixelBuffer copyPixels = new PixelBuffer(copy);
+            PixelBuffer pixels = new PixelBuffer(b);
 
             int i, j0;
             for (i = 0; i < h; i++)
             {
                 for (j0 = 0; j0 < w; j0++)
                 {
-                    cc[0].X = j0 - r;
-                    cc[0].Y = i - r;
+                    corners[0].X = j0 - r;
+                    corners[0].Y = i - r;
                     x1[0] = j0 - r;
                     x2[0] = j0;
                     y1[0] = i - r;
                     y2[0] = i;
-                    cc[1].X = j0 + r;
-                    cc[1].Y = i - r;
+                    corners[1].X = j0 + r;
+                    corners[1].Y = i - r;
                     x1[1] = j0;
                     x2[1] = j0 + r;
                     y1[1] = i - r;
                     y2[1] = i;
-                    cc[2].X = j0 + r;
-                    cc[2].Y = i + r;
+                    corners[2].X = j0 + r;
+                    corners[2].Y = i + r;
                     x1[2] = j0;
                     x2[2] = j0 + r;
                     y1[2] = i;
                     y2[2] = i + r;
-                    cc[3].X = j0 - r;
-                    cc[3].Y = i + r;
+                    corners[3].X = j0 - r;
+                    corners[3].Y = i + r;
                     x1[3] = j0 - r;
                     x2[3] = j0;
                     y1[3] = i;
@@ -628,7 +628,7 @@ namespace ToBlog
                     for (k3 = 0; k3 <= 3; k3++)
                     {
                         p[k3] = 1000;
-                        if (rr.Contains(cc[k3]))
+                        if (bounds.Contains(corners[k3]))
                         {
                             int r1 = 0;
                             k5 = r1;
@@ -642,30 +642,30 @@ namespace ToBlog
                             {
                                 for (j = y1[k3]; j <= y2[k3]; j++)
                                 {
-                                    b3.SelectPixel(j3, j);
-                                    if (b3.Red > k2)
+                                    copyPixels.SelectPixel(j3, j);
+                                    if (copyPixels.Red > k2)
                                     {
-                                        k2 = b3.Red;
+                                        k2 = copyPixels.Red;
                                     }
-                                    if (b3.Red < k1)
+                                    if (copyPixels.Red < k1)
                                     {
-                                        k1 = b3.Red;
+                                        k1 = copyPixels.Red;
                                     }
-                                    if (b3.Green > k4)
+                                    if (copyPixels.Green > k4)
                                     {
-                                        k4 = b3.Green;
+                                        k4 = copyPixels.Green;
                                     }
-                                    if (b3.Green < j1)
+                                    if (copyPixels.Green < j1)
                                     {
-                                        j1 = b3.Green;
+                                        j1 = copyPixels.Green;
                                     }
-                                    if (b3.Blue > k5)
+                                    if (copyPixels.Blue > k5)
                                     {
-                                        k5 = b3.Blue;
+                                        k5 = copyPixels.Blue;
                                     }
-                                    if (b3.Blue < j2)
+                                    if (copyPixels.Blue < j2)
                                     {
-                                        j2 = b3.Blue;
+                                        j2 = copyPixels.Blue;
                                     }
                                 }
                             }
@@ -693,31 +693,31 @@ namespace ToBlog
                     {
                         for (j1 = y1[k2]; j1 <= y2[k2]; j1++)
                         {
-                            b3.SelectPixel(k1, j1);
-                            c1 = c1 + b3.Red;
-                            c2 = c2 + b3.Green;
-                            c3 = c3 + b3.Blue;
+                            copyPixels.SelectPixel(k1, j1);
+                            c1 = c1 + copyPixels.Red;
+                            c2 = c2 + copyPixels.Green;
+                            c3 = c3 + copyPixels.Blue;
                         }
                     }
-                    b4.SelectPixel(j0, i);
+                    pixels.SelectPixel(j0, i);
 
                     // Each channel is blended separately using that channel's own range in the
                     // chosen quadrant. Its weight never drops below 0.6.
-                    b1 = Math.Max(0.6, (255.0 - d1[k2]) / 255);
-                    b4.Red = ClampToByte(b1 * (c1 / d) + (1 - b1) * b4.Red);
+                    weight = Math.Max(0.6, (255.0 - d1[k2]) / 255);
+                    pixels.Red = ClampToByte(weight * (c1 / d) + (1 - weight) * pixels.Red);
 
-                    b1 = Math.Max(0.6, (255.0 - d2[k2]) / 255);
-                    b4.Green = ClampToByte(b1 * (c2 / d) + (1 - b1) * b4.Green);
+                    weight = Math.Max(0.6, (255.0 - d2[k2]) / 255);
+                    pixels.Green = ClampToByte(weight * (c2 / d) + (1 - weight) * pixels.Green);
 
-                    b1 = Math.Max(0.6, (255.0 - d3[k2]) / 255);
-                    b4.Blue = ClampToByte(b1 * (c3 / d) + (1 - b1) * b4.Blue);
+                    weight = Math.Max(0.6, (255.0 - d3[k2]) / 255);
+                    pixels.Blue = ClampToByte(weight * (c3 / d) + (1 - weight) * pixels.Blue);
 
                 }
             }
 
-            b4.Dispose();
-            b3.Dispose();
-            b2.Dispose();
+            pixels.Dispose();
+            copyPixels.Dispose();
+            copy.Dispose();
             return true;
         }
 
@@ -732,14 +732,14 @@ namespace ToBlog
                 return false;
             }
 
-            Bitmap b1 = b.Clone() as Bitmap;
+            Bitmap copy = b.Clone() as Bitmap;
             Graphics g = Graphics.FromImage(b);
             g.Clear(c);
 
-            DrawWithOpacity(g, b1, a, 0, 0);
+            DrawWithOpacity(g, copy, a, 0, 0);
 
             g.Dispose();
-            b1.Dispose();
+            copy.Dispose();
             return true;
         }
 
@@ -770,58 +770,58 @@ namespace ToBlog
             }
 
 
-            int m = 3;
+            int border = 3;
 
 
-            RectangleF rr = new RectangleF(-1, -1, w + 1, h + 1);
+            RectangleF bounds = new RectangleF(-1, -1, w + 1, h + 1);
 
-            double y1 = 0.017453292519943295; //Math.PI / 180
+            double radiansPerDegree = Math.PI / 180;
 
-            double a;
+            double slope;
 
-            // For near-vertical angles the tangent is replaced by a very large slope, so y = a·x +
-            // b1 still describes an almost vertical line.
-            if (Math.Abs(Math.Cos(q * y1)) < 1E-20)
+            // For near-vertical angles the tangent is replaced by a very large slope, so y =
+            // slope·x + intercept still describes an almost vertical line.
+            if (Math.Abs(Math.Cos(q * radiansPerDegree)) < 1E-20)
             {
-                a = 1E+20;
+                slope = 1E+20;
             }
             else
             {
-                a = Math.Sin(q * y1) / Math.Cos(q * y1);
+                slope = Math.Sin(q * radiansPerDegree) / Math.Cos(q * radiansPerDegree);
             }
 
-            double b1, s, t;
+            double intercept, s, t;
 
             // This selects which half-plane is overwritten. Angles in (90, 270] flip the chosen
             // side, so the same line direction mirrors consistently.
-            bool y2 = 90 < q & q <= 270;
+            bool flipSide = 90 < q & q <= 270;
 
-            b1 = y - a * x;
+            intercept = y - slope * x;
 
-            if (y2)
+            if (flipSide)
             {
-                // (t, s) is a unit normal to the line. Moving a pixel 2·d1 along it lands on its
-                // mirror image, with the sign depending on the side.
-                s = Math.Sin((q - 90) * y1);
-                t = Math.Cos((q - 90) * y1);
+                // (t, s) is a unit normal to the line. Moving a pixel 2·distance along it lands on
+                // its mirror image, with the sign depending on the side.
+                s = Math.Sin((q - 90) * radiansPerDegree);
+                t = Math.Cos((q - 90) * radiansPerDegree);
             }
             else
             {
-                s = Math.Sin((q + 90) * y1);
-                t = Math.Cos((q + 90) * y1);
+                s = Math.Sin((q + 90) * radiansPerDegree);
+                t = Math.Cos((q + 90) * radiansPerDegree);
             }
             // The 3 px padding of colour o keeps bicubic sampling near the edges inside the
             // buffer.
-            Bitmap c = new Bitmap(w + m * 2, h + m * 2, b.PixelFormat);
-            Graphics g = Graphics.FromImage(c);
+            Bitmap padded = new Bitmap(w + border * 2, h + border * 2, b.PixelFormat);
+            Graphics g = Graphics.FromImage(padded);
             g.Clear(o);
-            g.DrawImageUnscaled(b, m, m);
+            g.DrawImageUnscaled(b, border, border);
             g.Dispose();
 
-            double d, f, d1;
+            double srcX, srcY, distance;
 
-            PixelBuffer e = new PixelBuffer(c);
-            PixelBuffer e1 = new PixelBuffer(b);
+            PixelBuffer src = new PixelBuffer(padded);
+            PixelBuffer dst = new PixelBuffer(b);
 
             int i, j;
 
@@ -829,37 +829,37 @@ namespace ToBlog
             {
                 for (j = 0; j < w; j++)
                 {
-                    if ((y2 & a * j + b1 > i) | (!y2 & a * j + b1 < i))
+                    if ((flipSide & slope * j + intercept > i) | (!flipSide & slope * j + intercept < i))
                     {
-                        d1 = Math.Abs(i - a * j - b1) / Math.Sqrt(1 + a * a);
-                        if (i < a * j + b1)
+                        distance = Math.Abs(i - slope * j - intercept) / Math.Sqrt(1 + slope * slope);
+                        if (i < slope * j + intercept)
                         {
-                            d = j + 2 * d1 * t;
-                            f = i + 2 * d1 * s;
+                            srcX = j + 2 * distance * t;
+                            srcY = i + 2 * distance * s;
                         }
                         else
                         {
-                            d = j - 2 * d1 * t;
-                            f = i - 2 * d1 * s;
+                            srcX = j - 2 * distance * t;
+                            srcY = i - 2 * distance * s;
                         }
-                        if (rr.Contains((float)d, (float)f))
+                        if (bounds.Contains((float)srcX, (float)srcY))
                         {
-                            d = d + m;
-                            f = f + m;
-                            SampleBicubic(e1, e, j, i, d, f);
+                            srcX = srcX + border;
+                            srcY = srcY + border;
+                            SampleBicubic(dst, src, j, i, srcX, srcY);
                         }
                         else
                         {
-                            e1[j, i, ColorChannel.Red] = o.R;
-                            e1[j, i, ColorChannel.Green] = o.G;
-                            e1[j, i, ColorChannel.Blue] = o.B;
+                            dst[j, i, ColorChannel.Red] = o.R;
+                            dst[j, i, ColorChannel.Green] = o.G;
+                            dst[j, i, ColorChannel.Blue] = o.B;
                         }
                     }
                 }
             }
-            e.Dispose();
-            e1.Dispose();
-            c.Dispose();
+            src.Dispose();
+            dst.Dispose();
+            padded.Dispose();
 
             return true;
         }
@@ -881,7 +881,7 @@ namespace ToBlog
             int w = b.Width;
             int h = b.Height;
 
-            ChannelAccumulator[,] C3 = new ChannelAccumulator[w, h];
+            ChannelAccumulator[,] cells = new ChannelAccumulator[w, h];
 
             if (x == 0 & y == 0)
             {
@@ -889,15 +889,15 @@ namespace ToBlog
                 y = h / 2;
             }
 
-            const double d1 = 57.29577951308232; // 180 / PI
-            double r2, b1;
+            const double degreesPerRadian = 180 / Math.PI;
+            double radius, angle;
             int f, j;
 
-            var r3 = new Rectangle(0, 0, w - 1, h - 1);
+            var bounds = new Rectangle(0, 0, w - 1, h - 1);
 
-            Bitmap c = b.Clone() as Bitmap;
-            PixelBuffer A1 = new PixelBuffer(c);
-            PixelBuffer f1 = new PixelBuffer(b);
+            Bitmap copy = b.Clone() as Bitmap;
+            PixelBuffer copyPixels = new PixelBuffer(copy);
+            PixelBuffer pixels = new PixelBuffer(b);
 
             int m, n;
 
@@ -905,23 +905,23 @@ namespace ToBlog
             {
                 for (n = 0; n < w; n++)
                 {
-                    r2 = Math.Sqrt((n - x) * (n - x) + (m - y) * (m - y));
-                    b1 = Math.Atan2(m - y, n - x) * d1;
-                    r2 = (int)(r2 + 0.5) / r * r;
+                    radius = Math.Sqrt((n - x) * (n - x) + (m - y) * (m - y));
+                    angle = Math.Atan2(m - y, n - x) * degreesPerRadian;
+                    radius = (int)(radius + 0.5) / r * r;
                     // Integer division truncates toward zero, so negative angles (lower half of
                     // Atan2) snap toward 0° rather than downward.
-                    b1 = (int)(b1 + 0.5) / r1 * r1 / d1;
-                    f = (int)(r2 * Math.Cos(b1) + x);
-                    j = (int)(r2 * Math.Sin(b1) + y);
+                    angle = (int)(angle + 0.5) / r1 * r1 / degreesPerRadian;
+                    f = (int)(radius * Math.Cos(angle) + x);
+                    j = (int)(radius * Math.Sin(angle) + y);
                     // First pass: every pixel adds its colour to the accumulator at its
                     // representative pixel, so each cell gathers the sum and count of its members.
-                    if (r3.Contains(f, j))
+                    if (bounds.Contains(f, j))
                     {
-                        A1.SelectPixel(n, m);
-                        C3[f, j].RedSum = C3[f, j].RedSum + A1.Red;
-                        C3[f, j].GreenSum = C3[f, j].GreenSum + A1.Green;
-                        C3[f, j].BlueSum = C3[f, j].BlueSum + A1.Blue;
-                        C3[f, j].Count = C3[f, j].Count + 1;
+                        copyPixels.SelectPixel(n, m);
+                        cells[f, j].RedSum = cells[f, j].RedSum + copyPixels.Red;
+                        cells[f, j].GreenSum = cells[f, j].GreenSum + copyPixels.Green;
+                        cells[f, j].BlueSum = cells[f, j].BlueSum + copyPixels.Blue;
+                        cells[f, j].Count = cells[f, j].Count + 1;
                     }
                 }
             }
@@ -935,12 +935,12 @@ namespace ToBlog
                     // Second pass: the cell average is written into the clone at the
                     // representative pixel only. Pixels that no cell maps to keep their original
                     // colour.
-                    if (C3[k, i].Count != 0)
+                    if (cells[k, i].Count != 0)
                     {
-                        A1.SelectPixel(k, i);
-                        A1.Red = (byte)(C3[k, i].RedSum / C3[k, i].Count);
-                        A1.Green = (byte)(C3[k, i].GreenSum / C3[k, i].Count);
-                        A1.Blue = (byte)(C3[k, i].BlueSum / C3[k, i].Count);
+                        copyPixels.SelectPixel(k, i);
+                        copyPixels.Red = (byte)(cells[k, i].RedSum / cells[k, i].Count);
+                        copyPixels.Green = (byte)(cells[k, i].GreenSum / cells[k, i].Count);
+                        copyPixels.Blue = (byte)(cells[k, i].BlueSum / cells[k, i].Count);
                     }
                 }
             }
@@ -953,25 +953,25 @@ namespace ToBlog
             {
                 for (d = 0; d < w; d++)
                 {
-                    r2 = Math.Sqrt((d - x) * (d - x) + (l - y) * (l - y));
-                    b1 = Math.Atan2(l - y, d - x) * d1;
-                    r2 = (int)(r2 + 0.5) / r * r;
-                    b1 = (int)(b1 + 0.5) / r1 * r1 / d1;
-                    f = (int)(r2 * Math.Cos(b1) + x);
-                    j = (int)(r2 * Math.Sin(b1) + y);
-                    if (r3.Contains(f, j))
+                    radius = Math.Sqrt((d - x) * (d - x) + (l - y) * (l - y));
+                    angle = Math.Atan2(l - y, d - x) * degreesPerRadian;
+                    radius = (int)(radius + 0.5) / r * r;
+                    angle = (int)(angle + 0.5) / r1 * r1 / degreesPerRadian;
+                    f = (int)(radius * Math.Cos(angle) + x);
+                    j = (int)(radius * Math.Sin(angle) + y);
+                    if (bounds.Contains(f, j))
                     {
-                        f1.SelectPixel(d, l);
-                        A1.SelectPixel(f, j);
-                        f1.Red = A1.Red;
-                        f1.Green = A1.Green;
-                        f1.Blue = A1.Blue;
+                        pixels.SelectPixel(d, l);
+                        copyPixels.SelectPixel(f, j);
+                        pixels.Red = copyPixels.Red;
+                        pixels.Green = copyPixels.Green;
+                        pixels.Blue = copyPixels.Blue;
                     }
                 }
             }
-            A1.Dispose();
-            f1.Dispose();
-            c.Dispose();
+            copyPixels.Dispose();
+            pixels.Dispose();
+            copy.Dispose();
             return true;
         }
 
