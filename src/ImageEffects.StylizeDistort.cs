@@ -34,7 +34,7 @@ namespace ToBlog
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             int N = 0;
             float Rk;
-            float LenthR;
+            float LengthR;
             System.Drawing.RectangleF dRectangleF = new RectangleF(0, 0, Wide, Height);
             do {
                 N += 1;
@@ -46,8 +46,8 @@ namespace ToBlog
                 dRectangleF.X = F0x * (1 - Rk);
                 dRectangleF.Y = F0y * (1 - Rk);
                 g.DrawImage(b0, dRectangleF);
-                LenthR = MinSize * Rk;
-            } while (LenthR > 5);
+                LengthR = MinSize * Rk;
+            } while (LengthR > 5);
             g.Dispose();
             b0.Dispose();
             return true;
@@ -76,7 +76,7 @@ namespace ToBlog
             System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(b);
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             int n = 0;
-            float rk, lenthR;
+            float rk, lengthR;
             Bitmap bs, bb;
             System.Drawing.RectangleF drf0 = new RectangleF(0, 0, Wide, Height);
             do {
@@ -94,8 +94,8 @@ namespace ToBlog
                 g.DrawImage(bb, drf0);
                 // Both temporaries are created again on every pass and must be released each time.
                 DisposeAll(bs, bb);
-                lenthR = MinSize * rk;
-            } while (lenthR > 5);
+                lengthR = MinSize * rk;
+            } while (lengthR > 5);
             g.Dispose();
             b0.Dispose();
             return true;
@@ -184,14 +184,14 @@ namespace ToBlog
                     }
                     for (y0 = 0; y0 < dH; y0++) {
                         for (x0 = -shiftDif; x0 <= shiftDif; x0++) {
-                            int a0 = i + x0;
-                            if (a0 < 0 | a0 > W - 1) { continue; }
-                            int b0x0 = j + y0;
-                            if (b0x0 > H - 1) { continue; }
+                            int targetX = i + x0;
+                            if (targetX < 0 | targetX > W - 1) { continue; }
+                            int targetY = j + y0;
+                            if (targetY > H - 1) { continue; }
                             // Cells marked -1 are skipped, so only real weights change neighbours.
                             // Each change is clamped to 0..255 before it is written back.
                             if (dif[y0, x0 + shiftDif] >= 0) {
-                                p0[a0, b0x0] = ClampToByte(p0[a0, b0x0] + (Error * dif[y0, x0 + shiftDif]));
+                                p0[targetX, targetY] = ClampToByte(p0[targetX, targetY] + (Error * dif[y0, x0 + shiftDif]));
                             }
                         }
                     }
@@ -294,7 +294,7 @@ namespace ToBlog
             // The rectangle ends one pixel short, so bilinear sampling always has a right and a
             // lower neighbour.
             System.Drawing.RectangleF dRectangleF = new RectangleF(0, 0, wide - 1, height - 1);
-            double D0;
+            double distance;
             double angle;
             double shiftX;
             double shiftY;
@@ -302,12 +302,12 @@ namespace ToBlog
             PixelBuffer p1 = new PixelBuffer(b);
             for (int j = 0; j < height; j++) {
                 for (int i = 0; i < wide; i++) {
-                    D0 = Math.Sqrt((i - Cx) * (i - Cx) + (j - Cy) * (j - Cy));
-                    if (D0 >= radius) {
-                        D0 = radius;
+                    distance = Math.Sqrt((i - Cx) * (i - Cx) + (j - Cy) * (j - Cy));
+                    if (distance >= radius) {
+                        distance = radius;
                         angle = Math.Atan2(j - Cy, i - Cx);
-                        shiftX = D0 * Math.Cos(angle) + Cx;
-                        shiftY = D0 * Math.Sin(angle) + Cy;
+                        shiftX = distance * Math.Cos(angle) + Cx;
+                        shiftY = distance * Math.Sin(angle) + Cy;
                         if (dRectangleF.Contains(new PointF((float)shiftX, (float)shiftY))) {
                             SampleBilinear(p1, p0, i, j, shiftX, shiftY);
                         }
@@ -335,7 +335,7 @@ namespace ToBlog
                 return false;
             }
             int wide = b.Width;
-            int heght = b.Height;
+            int height = b.Height;
             // For example, with alpha 50, an original value of 150 and a blurred value of 100, the
             // result is 150 + 0.5*50 = 175.
             double alphaD = alpha * 1.0 / 100.0;
@@ -344,7 +344,7 @@ namespace ToBlog
             PixelBuffer pp0 = new PixelBuffer(b0);
             PixelBuffer p = new PixelBuffer(b);
             // The last row and the last column are left unchanged.
-            for (int j = 0; j < heght - 1; j++) {
+            for (int j = 0; j < height - 1; j++) {
                 for (int i = 0; i < wide - 1; i++) {
                     pp0.SelectPixel(i, j);//均值
                     p.SelectPixel(i, j);//原始
@@ -441,9 +441,9 @@ namespace ToBlog
                             // pixel falls below the threshold. The white tile background therefore
                             // stays transparent. For example, gray 64 with threshold 128 gives a
                             // factor of 0.5.
-                            p1[k, j, ColorChannel.FA] = ClampToByte((255 - p1[k, j, ColorChannel.R]) * ((1 - p[k, j] / (double)th[i])));
+                            p1[k, j, ColorChannel.Alpha] = ClampToByte((255 - p1[k, j, ColorChannel.Red]) * ((1 - p[k, j] / (double)th[i])));
                         } else {
-                            p1[k, j, ColorChannel.FA] = 0;
+                            p1[k, j, ColorChannel.Alpha] = 0;
                         }
                     }
                 }
@@ -472,19 +472,19 @@ namespace ToBlog
             }
             int wide = b.Width;
             int height = b.Height;
-            int ifoo = 1;
+            int border = 1;
             double xmaxd = Amount;
             double ymaxd = freq;
             // Converts degrees to radians, so freq is read as degrees of phase per pixel.
-            double PI = Math.PI / 180.0;
+            double radiansPerDegree = Math.PI / 180.0;
             double xx, yy;
             System.Drawing.RectangleF dRectangleF = new RectangleF(0, 0, wide - 1, height - 1);
-            // A padded copy with a gray border of ifoo pixels, so that samples near the edge still
-            // have neighbours. Every sample coordinate is shifted by ifoo to match.
-            Bitmap b0 = new Bitmap(wide + ifoo * 2, height + ifoo * 2, b.PixelFormat);//填充以后的底版
+            // A padded copy with a gray border, so that samples near the edge still have
+            // neighbours. Every sample coordinate is shifted by border to match.
+            Bitmap b0 = new Bitmap(wide + border * 2, height + border * 2, b.PixelFormat);//填充以后的底版
             System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(b0);
             g.Clear(Color.Gray);
-            g.DrawImageUnscaled(b, ifoo, ifoo);
+            g.DrawImageUnscaled(b, border, border);
             g.Dispose();
             PixelBuffer p1 = new PixelBuffer(b0);
             PixelBuffer p = new PixelBuffer(b);
@@ -496,21 +496,21 @@ namespace ToBlog
                         // SIN moves rows vertically according to x, XOR moves columns horizontally
                         // according to y, and XOY does both.
                         case WaveAxis.SIN: {
-                                yy = j + xmaxd * Math.Sin(ymaxd * PI * i);
+                                yy = j + xmaxd * Math.Sin(ymaxd * radiansPerDegree * i);
                                 break;
                             }
                         case WaveAxis.XOR: {
-                                xx = i + xmaxd * Math.Sin(ymaxd * PI * j);
+                                xx = i + xmaxd * Math.Sin(ymaxd * radiansPerDegree * j);
                                 break;
                             }
                         case WaveAxis.XOY: {
-                                xx = i + xmaxd * Math.Sin(ymaxd * PI * j);
-                                yy = j + xmaxd * Math.Sin(ymaxd * PI * i);
+                                xx = i + xmaxd * Math.Sin(ymaxd * radiansPerDegree * j);
+                                yy = j + xmaxd * Math.Sin(ymaxd * radiansPerDegree * i);
                                 break;
                             }
                     }
                     if (dRectangleF.Contains(new System.Drawing.PointF((float)xx, (float)yy))) {
-                        xx += ifoo; yy += ifoo;
+                        xx += border; yy += border;
                         SampleBilinear(p, p1, i, j, xx, yy);
                     } else {
                         // Points that land outside are clamped to the nearest edge pixel instead
@@ -519,7 +519,7 @@ namespace ToBlog
                         if (xx > wide - 1) { xx = wide - 1; }
                         if (yy < 0) { yy = 0; }
                         if (yy > height - 1) { yy = height - 1; }
-                        xx += ifoo; yy += ifoo;
+                        xx += border; yy += border;
                         SampleBilinear(p, p1, i, j, xx, yy);
                     }
                 }
@@ -540,12 +540,12 @@ namespace ToBlog
             }
             int wide = b.Width;
             int height = b.Height;
-            int ifoo = 2;
+            int border = 2;
             // A two-pixel gray border, so bilinear sampling at the edge stays inside the buffer.
-            Bitmap b0 = new Bitmap(wide + ifoo * 2, height + ifoo * 2, b.PixelFormat);//填充以后的底版
+            Bitmap b0 = new Bitmap(wide + border * 2, height + border * 2, b.PixelFormat);//填充以后的底版
             System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(b0);
             g.Clear(Color.Gray);
-            g.DrawImageUnscaled(b, ifoo, ifoo);
+            g.DrawImageUnscaled(b, border, border);
             g.Dispose();
             System.Drawing.RectangleF dRectangleF = new RectangleF(0, 0, wide - 1, height - 1);
             double xx, yy;
@@ -557,7 +557,7 @@ namespace ToBlog
                     xx = i + Amount * ((_Random.Next(201) - 100) * 0.01);
                     yy = j + Amount * ((_Random.Next(201) - 100) * 0.01);
                     if (dRectangleF.Contains(new System.Drawing.PointF((float)xx, (float)yy))) {
-                        xx += ifoo; yy += ifoo;
+                        xx += border; yy += border;
                         SampleBilinear(p, p1, i, j, xx, yy);
                     }
                 }
@@ -579,11 +579,11 @@ namespace ToBlog
             Graphics g = System.Drawing.Graphics.FromImage(b0);
             g.DrawImageUnscaled(b, 0, 0);
             g.Dispose();
-            byte aFA = (byte)(255 * Amount / 100);
+            byte alpha = (byte)(255 * Amount / 100);
             ChannelPixelAccessor p = new ChannelPixelAccessor(b0);
             for (int j = 0; j < height; j++) {
                 for (int i = 0; i < wide; i++) {
-                    p[i, j, ColorChannel.FA] = aFA;
+                    p[i, j, ColorChannel.Alpha] = alpha;
                 }
             }
             p.Dispose();
