@@ -51,7 +51,7 @@ namespace ToBlog
         public static bool DetectEdges2(ref Bitmap b, bool gray)
         {
             // The weights sum to zero, so uniform regions become black and edges stand out.
-            int[,] _params = {
+            int[,] kernel = {
                                 {  -1,  -1,  -1 },
                                 {  -1,   8,  -1 },
                                 {  -1,  -1,  -1 }
@@ -60,11 +60,11 @@ namespace ToBlog
             if (gray)
             {
                 // Grayscale conversion only runs when the convolution succeeds.
-                return Convolve(ref b, _params, 1, 255) && ConvertToIndexedGray(ref b);
+                return Convolve(ref b, kernel, 1, 255) && ConvertToIndexedGray(ref b);
             }
             else
             {
-                return Convolve(ref b, _params, 1, 255);
+                return Convolve(ref b, kernel, 1, 255);
             }
         }
 
@@ -79,7 +79,7 @@ namespace ToBlog
 
             // The weights sum to zero (60 minus the 60 of the ring), so flat areas come out 0 and
             // only changes remain.
-            int[,] _params = {
+            int[,] kernel = {
                                 { -1, -2, -3, -2, -1 },
                                 { -2, -3, -4, -3, -2 },
                                 { -3, -4, 60, -4, -3 },
@@ -89,11 +89,11 @@ namespace ToBlog
 
             if (gray)
             {
-                return Convolve(ref b, _params, 1, 255) && ConvertToIndexedGray(ref b);
+                return Convolve(ref b, kernel, 1, 255) && ConvertToIndexedGray(ref b);
             }
             else
             {
-                return Convolve(ref b, _params, 1, 255);
+                return Convolve(ref b, kernel, 1, 255);
             }
         }
 
@@ -118,12 +118,12 @@ namespace ToBlog
 
             // Lookup table for 0..255, so each pixel needs no Sin call. The divisor 160 puts the
             // peak at 80.
-            double[] _sin = new double[0xFF + 1];
+            double[] sinTable = new double[0xFF + 1];
             {
                 int n;
                 for (n = 0; n <= 0xFF; n++)
                 {
-                    _sin[n] = strength * Math.Sin((double)n * Math.PI / 160);
+                    sinTable[n] = strength * Math.Sin((double)n * Math.PI / 160);
                 }
             }
 
@@ -167,10 +167,10 @@ namespace ToBlog
                     // or the pencil layer is white, so white in either source stays white in the
                     // output.
                     value = Math.Sqrt(dodge * burn);  //覆い焼きの計算
-                    // _sin peaks at n = 80 (sin(π/2)), so mid-range values lose up to strength and
-                    // values near 0 or 255 lose little. (int)value stays within 0..255 only while
-                    // strength is small enough that the value doesn't go below 0.
-                    value -= _sin[(int)value];    //輪郭だけ強調させる計算
+                    // sinTable peaks at n = 80 (sin(π/2)), so mid-range values lose up to strength
+                    // and values near 0 or 255 lose little. (int)value stays within 0..255 only
+                    // while strength is small enough that the value doesn't go below 0.
+                    value -= sinTable[(int)value];    //輪郭だけ強調させる計算
 
                     dst[x, y] = ClampToByte(0xFF - value);
                 }
@@ -907,52 +907,52 @@ namespace ToBlog
             double rightY = topY;
 
             //中心と上辺の2点で三角形を作る
-            PointF[] _oPoints = {new PointF((float)cx, (float)cy),
+            PointF[] wedgePoints = {new PointF((float)cx, (float)cy),
                                  new PointF((float)leftX, (float)topY),
                                  new PointF((float)rightX, (float)rightY)};
 
-            System.Drawing.Drawing2D.GraphicsPath _oGra = new System.Drawing.Drawing2D.GraphicsPath();
+            System.Drawing.Drawing2D.GraphicsPath wedge = new System.Drawing.Drawing2D.GraphicsPath();
 
-            _oGra.AddPolygon(_oPoints);
+            wedge.AddPolygon(wedgePoints);
 
             double stepDegrees = step * 180 / Math.PI; //ラジアンから度数法へ
 
-            PointF _center = new PointF((float)cx, (float)cy);
+            PointF center = new PointF((float)cx, (float)cy);
 
-            System.Drawing.Drawing2D.Matrix _hel = new System.Drawing.Drawing2D.Matrix();
+            System.Drawing.Drawing2D.Matrix rotation = new System.Drawing.Drawing2D.Matrix();
 
-            TextureBrush _bb = new TextureBrush(b);
+            TextureBrush brush = new TextureBrush(b);
 
-            Bitmap _bbr = new Bitmap(width, height, b.PixelFormat);
-            Graphics _tdyz = Graphics.FromImage(_bbr);
-            _tdyz.Clear(background);
-            _tdyz.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+            Bitmap result = new Bitmap(width, height, b.PixelFormat);
+            Graphics g = Graphics.FromImage(result);
+            g.Clear(background);
+            g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 
             //回していく
             for (int i = 0; i < count; i++)
             {
-                _hel.Reset();
-                _hel.RotateAt((float)stepDegrees * i, _center);//回転行列を作る
+                rotation.Reset();
+                rotation.RotateAt((float)stepDegrees * i, center);//回転行列を作る
 
                 //図形への回転の適用
-                System.Drawing.Drawing2D.GraphicsPath _gra = _oGra.Clone() as System.Drawing.Drawing2D.GraphicsPath;
-                _gra.Transform(_hel);
+                System.Drawing.Drawing2D.GraphicsPath rotatedWedge = wedge.Clone() as System.Drawing.Drawing2D.GraphicsPath;
+                rotatedWedge.Transform(rotation);
 
-                _bb.ResetTransform();
+                brush.ResetTransform();
 
                 // The brush is rotated by the same matrix as the path, so every copy of the wedge
                 // shows the same texture region turned into its place.
-                _bb.Transform = _hel;
+                brush.Transform = rotation;
 
-                _tdyz.FillPath(_bb, _gra);
+                g.FillPath(brush, rotatedWedge);
 
-                _gra.Dispose();
+                rotatedWedge.Dispose();
             }
 
             // The original b is disposed and replaced by the new bitmap, so callers must not keep
             // a reference to the old object.
-            DisposeAll(new IDisposable[] { _tdyz, _bb, _hel, _oGra, b });
-            b = _bbr;
+            DisposeAll(new IDisposable[] { g, brush, rotation, wedge, b });
+            b = result;
 
             return true;
         }
@@ -996,7 +996,7 @@ namespace ToBlog
         /// <param name="g">加算する画像（フォーマットが24bppRgbのみ）</param>
         /// <param name="r">加算するチャンネル</param>
         /// <returns>正しく処理できたときは[True]、出来なかったときは[False]を返す。</returns>
-        public static bool AddImages(Bitmap b, Bitmap g, global::ColorChannel r)
+        public static bool AddImages(Bitmap b, Bitmap g, ColorChannel r)
         {
             if (b.PixelFormat != PixelFormat.Format24bppRgb)
             {
@@ -1022,7 +1022,7 @@ namespace ToBlog
 
             switch (r)
             {
-                case global::ColorChannel.All:
+                case ColorChannel.All:
                     for (int y = 0; y < height; y++)
                     {
                         for (int x = 0; x < width; x++)
@@ -1037,7 +1037,7 @@ namespace ToBlog
                         }
                     }
                     break;
-                case global::ColorChannel.Red:
+                case ColorChannel.Red:
                     for (int y = 0; y < height; y++)
                     {
                         for (int x = 0; x < width; x++)
@@ -1048,7 +1048,7 @@ namespace ToBlog
                         }
                     }
                     break;
-                case global::ColorChannel.Green:
+                case ColorChannel.Green:
                     for (int y = 0; y < height; y++)
                     {
                         for (int x = 0; x < width; x++)
@@ -1059,7 +1059,7 @@ namespace ToBlog
                         }
                     }
                     break;
-                case global::ColorChannel.Blue:
+                case ColorChannel.Blue:
                     for (int y = 0; y < height; y++)
                     {
                         for (int x = 0; x < width; x++)
@@ -1086,7 +1086,7 @@ namespace ToBlog
         /// <param name="left">加算する位置x</param>
         /// <param name="top">加算する位置y</param>
         /// <returns>正しく処理できたときは[True]、出来なかったときは[False]を返す。</returns>
-        public static bool AddImagesAt(Bitmap b, Bitmap g, global::ColorChannel r, int left, int top)
+        public static bool AddImagesAt(Bitmap b, Bitmap g, ColorChannel r, int left, int top)
         {
             if (b.PixelFormat != PixelFormat.Format24bppRgb)
             {
@@ -1118,7 +1118,7 @@ namespace ToBlog
 
             switch (r)
             {
-                case global::ColorChannel.All:
+                case ColorChannel.All:
                     for (int y = startY; y < endY; y++)
                     {
                         for (int x = startX; x < endX; x++)
@@ -1133,7 +1133,7 @@ namespace ToBlog
                         }
                     }
                     break;
-                case global::ColorChannel.Red:
+                case ColorChannel.Red:
                     for (int y = startY; y < endY; y++)
                     {
                         for (int x = startX; x < endX; x++)
@@ -1144,7 +1144,7 @@ namespace ToBlog
                         }
                     }
                     break;
-                case global::ColorChannel.Green:
+                case ColorChannel.Green:
                     for (int y = startY; y < endY; y++)
                     {
                         for (int x = startX; x < endX; x++)
@@ -1155,7 +1155,7 @@ namespace ToBlog
                         }
                     }
                     break;
-                case global::ColorChannel.Blue:
+                case ColorChannel.Blue:
                     for (int y = startY; y < endY; y++)
                     {
                         for (int x = startX; x < endX; x++)
@@ -1203,11 +1203,11 @@ namespace ToBlog
             // weight 0..20 gives a base of 1.010..1.030; a larger base pulls the result further
             // toward the brightest neighbours.
             double logBase = 1.01 + ((double)weight) / 1000;
-            double[] _pow = new double[0xFF + 1];
+            double[] powTable = new double[0xFF + 1];
             int n;
             for (n = 0; n <= 0xFF; n++)
             {
-                _pow[n] = Math.Pow(logBase, n);
+                powTable[n] = Math.Pow(logBase, n);
             }
 
             int[,] mask = new int[radius * 2 + 1, radius * 2 + 1];
@@ -1245,9 +1245,9 @@ namespace ToBlog
                             {
                                 src.SelectPixel(nx, ny);
 
-                                sumR += _pow[(int)src.Red] * mask[nx - x + radius, ny - y + radius];
-                                sumG += _pow[(int)src.Green] * mask[nx - x + radius, ny - y + radius];
-                                sumB += _pow[(int)src.Blue] * mask[nx - x + radius, ny - y + radius];
+                                sumR += powTable[(int)src.Red] * mask[nx - x + radius, ny - y + radius];
+                                sumG += powTable[(int)src.Green] * mask[nx - x + radius, ny - y + radius];
+                                sumB += powTable[(int)src.Blue] * mask[nx - x + radius, ny - y + radius];
 
                                 // count is the number of disc pixels that fall inside the image.
                                 // The centre pixel always counts, so count is at least 1 and the
