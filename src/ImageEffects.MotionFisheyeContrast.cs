@@ -238,10 +238,10 @@ namespace ToBlog
             graphics = Graphics.FromImage(b1);
             graphics.Dispose();
 
-            double i1;
-            double x0;
+            double srcX;
+            double srcY;
             double k1;
-            using (ChannelPixelAccessor ufr = new ChannelPixelAccessor(b3), ur = new ChannelPixelAccessor(b1))
+            using (ChannelPixelAccessor ur = new ChannelPixelAccessor(b3), wr = new ChannelPixelAccessor(b1))
             {
                 double d3 = A / 2.0;
                 for (int i = 1; i < A; i++)
@@ -249,27 +249,27 @@ namespace ToBlog
                     {
                         // k1 is half the chord of a circle of radius d3 at row i. Row 0 would give
                         // 0, which is why the loop starts at 1. For example, with A = 100 and i =
-                        // 10, k1 = sqrt(1000 - 100) = 30, so column j1 = 20 maps to i1 = 50 *
+                        // 10, k1 = sqrt(1000 - 100) = 30, so column j1 = 20 maps to srcX = 50 *
                         // (-30) / 30 + 50 = 0.
                         k1 = Math.Sqrt(2 * d3 * i - i * i);
                         if (k1 == 0)
                         {
-                            i1 = 0;
+                            srcX = 0;
                         }
                         else
                         {
-                            i1 = d3 * (j1 - d3) / k1 + d3;
+                            srcX = d3 * (j1 - d3) / k1 + d3;
                         }
-                        x0 = i;
+                        srcY = i;
                         // Only source points inside the A x A area are sampled. Output pixels
                         // outside it are left as the new bitmap was created.
-                        if (rect.Contains((float)i1, (float)x0))
+                        if (rect.Contains((float)srcX, (float)srcY))
                         {
                             // Coordinates are shifted by P because the picture sits at offset P
                             // inside b3.
-                            i1 += P;
-                            x0 += P;
-                            SampleBicubic(ur, ufr, j1, i, i1, x0);
+                            srcX += P;
+                            srcY += P;
+                            SampleBicubic(wr, ur, j1, i, srcX, srcY);
                         }
                     }
             }
@@ -362,26 +362,26 @@ namespace ToBlog
         /// <param name="y0">用于计算原图图像的索引</param>
         public static void SampleBilinear(ChannelPixelAccessor wr, ChannelPixelAccessor ur, int i, int j, double x0, double y0)
         {
-            int x1 = (int)Math.Floor(x0);
-            int y1 = 1 + x1;
+            int left = (int)Math.Floor(x0);
+            int right = 1 + left;
             // The weights are fractional distances. For example, x0 = 2.25 takes 0.75 from column
             // 2 and 0.25 from column 3.
-            double x = x0 - x1;
-            double _x = 1 - x;
+            double fracX = x0 - left;
+            double restX = 1 - fracX;
 
-            int x2 = (int)Math.Floor(y0);
-            int y2 = 1 + x2;
-            double y = y0 - x2;
-            double _y = 1 - y;
+            int top = (int)Math.Floor(y0);
+            int bottom = 1 + top;
+            double fracY = y0 - top;
+            double restY = 1 - fracY;
 
             // The byte casts truncate rather than round.
-            byte A = (byte)(ur[x1, x2, ColorChannel.Alpha] * _x * _y + ur[y1, x2, ColorChannel.Alpha] * x * _y + ur[x1, y2, ColorChannel.Alpha] * _x * y + ur[y1, y2, ColorChannel.Alpha] * x * y);
+            byte A = (byte)(ur[left, top, ColorChannel.Alpha] * restX * restY + ur[right, top, ColorChannel.Alpha] * fracX * restY + ur[left, bottom, ColorChannel.Alpha] * restX * fracY + ur[right, bottom, ColorChannel.Alpha] * fracX * fracY);
             wr[i, j, ColorChannel.Alpha] = A;
             if (A != 0)
             {
-                wr[i, j, ColorChannel.Red] = (byte)((ur[x1, x2, ColorChannel.Red] * ur[x1, x2, ColorChannel.Alpha] * _x * _y + ur[y1, x2, ColorChannel.Red] * ur[y1, x2, ColorChannel.Alpha] * x * _y + ur[x1, y2, ColorChannel.Red] * ur[x1, y2, ColorChannel.Alpha] * _x * y + ur[y1, y2, ColorChannel.Red] * ur[y1, y2, ColorChannel.Alpha] * x * y) / A);
-                wr[i, j, ColorChannel.Green] = (byte)((ur[x1, x2, ColorChannel.Green] * ur[x1, x2, ColorChannel.Alpha] * _x * _y + ur[y1, x2, ColorChannel.Green] * ur[y1, x2, ColorChannel.Alpha] * x * _y + ur[x1, y2, ColorChannel.Green] * ur[x1, y2, ColorChannel.Alpha] * _x * y + ur[y1, y2, ColorChannel.Green] * ur[y1, y2, ColorChannel.Alpha] * x * y) / A);
-                wr[i, j, ColorChannel.Blue] = (byte)((ur[x1, x2, ColorChannel.Blue] * ur[x1, x2, ColorChannel.Alpha] * _x * _y + ur[y1, x2, ColorChannel.Blue] * ur[y1, x2, ColorChannel.Alpha] * x * _y + ur[x1, y2, ColorChannel.Blue] * ur[x1, y2, ColorChannel.Alpha] * _x * y + ur[y1, y2, ColorChannel.Blue] * ur[y1, y2, ColorChannel.Alpha] * x * y) / A);
+                wr[i, j, ColorChannel.Red] = (byte)((ur[left, top, ColorChannel.Red] * ur[left, top, ColorChannel.Alpha] * restX * restY + ur[right, top, ColorChannel.Red] * ur[right, top, ColorChannel.Alpha] * fracX * restY + ur[left, bottom, ColorChannel.Red] * ur[left, bottom, ColorChannel.Alpha] * restX * fracY + ur[right, bottom, ColorChannel.Red] * ur[right, bottom, ColorChannel.Alpha] * fracX * fracY) / A);
+                wr[i, j, ColorChannel.Green] = (byte)((ur[left, top, ColorChannel.Green] * ur[left, top, ColorChannel.Alpha] * restX * restY + ur[right, top, ColorChannel.Green] * ur[right, top, ColorChannel.Alpha] * fracX * restY + ur[left, bottom, ColorChannel.Green] * ur[left, bottom, ColorChannel.Alpha] * restX * fracY + ur[right, bottom, ColorChannel.Green] * ur[right, bottom, ColorChannel.Alpha] * fracX * fracY) / A);
+                wr[i, j, ColorChannel.Blue] = (byte)((ur[left, top, ColorChannel.Blue] * ur[left, top, ColorChannel.Alpha] * restX * restY + ur[right, top, ColorChannel.Blue] * ur[right, top, ColorChannel.Alpha] * fracX * restY + ur[left, bottom, ColorChannel.Blue] * ur[left, bottom, ColorChannel.Alpha] * restX * fracY + ur[right, bottom, ColorChannel.Blue] * ur[right, bottom, ColorChannel.Alpha] * fracX * fracY) / A);
             }
         }
 
@@ -512,29 +512,29 @@ namespace ToBlog
             Bitmap b1 = (Bitmap)b.Clone();
 
             #region AA
-            int i;
-            int r;
-            int g;
-            int l1;
-            int l;
-            using (PixelBuffer wr = new PixelBuffer(b1), ump = new PixelBuffer(b))
+            int red;
+            int blue;
+            int green;
+            int srcIndex;
+            int dstIndex;
+            using (PixelBuffer src = new PixelBuffer(b1), dst = new PixelBuffer(b))
             {
                 for (int i1 = 0; i1 < height; i1++)
                     for (int j = 0; j < width; j++)
                     {
-                        l1 = wr.RedIndex(j, i1);
+                        srcIndex = src.RedIndex(j, i1);
 
                         // The three bytes are read from the returned position and the two before
                         // it.
-                        i = wr[l1];
-                        g = wr[l1 - 1];
-                        r = wr[l1 - 2];
+                        red = src[srcIndex];
+                        green = src[srcIndex - 1];
+                        blue = src[srcIndex - 2];
 
-                        l = ump.RedIndex(j, i1);
+                        dstIndex = dst.RedIndex(j, i1);
 
-                        ump[l] = ClampToByte(i % 256d);
-                        ump[l - 1] = ClampToByte(g % 256d);
-                        ump[l - 2] = ClampToByte(r % 256d);
+                        dst[dstIndex] = ClampToByte(red % 256d);
+                        dst[dstIndex - 1] = ClampToByte(green % 256d);
+                        dst[dstIndex - 2] = ClampToByte(blue % 256d);
                     }
             }
             #endregion
