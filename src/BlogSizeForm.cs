@@ -105,7 +105,7 @@ namespace ToBlog
 		/// blank second line leaves slot 2 hidden and the next entry goes to slot 3. Lines after
 		/// the fifth are ignored.
 		/// </summary>
-		private void MyIni()
+		private void LoadUrls()
 		{
 			string myPath = Path.GetDirectoryName(Application.ExecutablePath);
 			myPath += "\\URLList.txt";
@@ -123,7 +123,7 @@ namespace ToBlog
 			{
 				StreamReader sr = new StreamReader(myPath, Encoding.GetEncoding(932));
 
-				string oneRead;
+				string line;
 				int i = 1;
 				// All slots are hidden first so that a reload after editing the settings drops
 				// entries no longer in the file.
@@ -133,44 +133,44 @@ namespace ToBlog
 				ToolStripMenuItemURLOpen4.Visible = false;
 				ToolStripMenuItemURLOpen5.Visible = false;
 
-				bool bvis = false;
+				bool anyVisible = false;
 
-                while ((oneRead = sr.ReadLine()) != null)
+                while ((line = sr.ReadLine()) != null)
                 {
-                    string[] sA = oneRead.Split(new char[] { '\t' });
-					if (sA.Length > 1 && !sA[0].Trim().Equals(""))
+                    string[] fields = line.Split(new char[] { '\t' });
+					if (fields.Length > 1 && !fields[0].Trim().Equals(""))
 					{
 						switch (i)
 						{
 							case 1:
-								ToolStripMenuItemURLOpen1.Text = sA[0];
-								url1 = sA[1];
+								ToolStripMenuItemURLOpen1.Text = fields[0];
+								url1 = fields[1];
 								ToolStripMenuItemURLOpen1.Visible = true;
-								bvis = true;
+								anyVisible = true;
 								break;
 							case 2:
-								ToolStripMenuItemURLOpen2.Text = sA[0];
-								url2 = sA[1];
+								ToolStripMenuItemURLOpen2.Text = fields[0];
+								url2 = fields[1];
 								ToolStripMenuItemURLOpen2.Visible = true;
-								bvis = true;
+								anyVisible = true;
 								break;
 							case 3:
-								ToolStripMenuItemURLOpen3.Text = sA[0];
-								url3 = sA[1];
+								ToolStripMenuItemURLOpen3.Text = fields[0];
+								url3 = fields[1];
 								ToolStripMenuItemURLOpen3.Visible = true;
-								bvis = true;
+								anyVisible = true;
 								break;
 							case 4:
-								ToolStripMenuItemURLOpen4.Text = sA[0];
-								url4 = sA[1];
+								ToolStripMenuItemURLOpen4.Text = fields[0];
+								url4 = fields[1];
 								ToolStripMenuItemURLOpen4.Visible = true;
-								bvis = true;
+								anyVisible = true;
 								break;
 							case 5:
-								ToolStripMenuItemURLOpen5.Text = sA[0];
-								url5 = sA[1];
+								ToolStripMenuItemURLOpen5.Text = fields[0];
+								url5 = fields[1];
 								ToolStripMenuItemURLOpen5.Visible = true;
-								bvis = true;
+								anyVisible = true;
 								break;
 						}
 					}
@@ -180,7 +180,7 @@ namespace ToBlog
 				sr.Close();
 
 				// The separator is shown only if at least one URL slot is visible.
-				if (bvis)
+				if (anyVisible)
 				{
 					toolStripURLSep.Visible = true;
 				}
@@ -238,7 +238,7 @@ namespace ToBlog
 			m_PictureBox1.MouseUp += new MouseEventHandler(this.PictureBoxMouseUp);
 			m_PictureBox1.Paint += new PaintEventHandler(this.PictureBoxPaint);
 
-			MyIni();
+			LoadUrls();
 
 			hsize = 120 + (zoom - 1) * 4;
 			wsize = hsize;
@@ -322,10 +322,10 @@ namespace ToBlog
 					// by Resize, outlives it.
 					using (Image source = Image.FromStream(fs, false, false))
 					{
-						// 画像の向きを取得 [n]
+						// 画像の向きを取得
 						ushort nOrientation1 = GetOrientationInt16((Bitmap)source);
 
-						// 画像の向きを呼び戻す for JPEG [n]
+						// 画像の向きを呼び戻す for JPEG
 						switch (nOrientation1)
 						{
 							case 3:
@@ -475,22 +475,22 @@ namespace ToBlog
 				// skipped. That is why the four branches below need only strict comparisons.
 				if (selectionStartX != selectionEndX && selectionStartY != selectionEndY)
 				{
-					if (selectionStartX > selectionEndX && selectionStartY > selectionEndY)	//ok
+					if (selectionStartX > selectionEndX && selectionStartY > selectionEndY)
 					{
 						cl = selectionEndX;
 						ct = selectionEndY;
 					}
-					else if (selectionStartX > selectionEndX && selectionStartY < selectionEndY)	//ok
+					else if (selectionStartX > selectionEndX && selectionStartY < selectionEndY)
 					{
 						cl = selectionEndX;
 						ct = selectionStartY;
 					}
-					else if (selectionStartX < selectionEndX && selectionStartY > selectionEndY)	//ok
+					else if (selectionStartX < selectionEndX && selectionStartY > selectionEndY)
 					{
 						cl = selectionStartX;
 						ct = selectionEndY;
 					}
-					else if (selectionStartX < selectionEndX && selectionStartY < selectionEndY)	//ok
+					else if (selectionStartX < selectionEndX && selectionStartY < selectionEndY)
 					{
 						cl = selectionStartX;
 						ct = selectionStartY;
@@ -860,56 +860,56 @@ namespace ToBlog
 		//明るさ設定
 		private void ToolStripMenuItemKoudo_Click(object sender, EventArgs e)
 		{
-			using (BrightnessForm pp = new BrightnessForm())
+			using (BrightnessForm dialog = new BrightnessForm())
 			{
-				pp.Changed += new EventHandler(this.pp_BrightnessChanged);
-				pp.Caption = "明るさ";
-				pp.TickStep = 128;
+				dialog.Changed += new EventHandler(this.dialog_BrightnessChanged);
+				dialog.Caption = "明るさ";
+				dialog.TickStep = 128;
 				// The dialog goes below the form, or above it when it would pass the bottom of the
 				// primary screen's working area, or at the top edge if there is no room above
 				// either. Horizontally it aligns with the form, moving left of it when it would
 				// pass the right edge.
-				if (this.Top + this.Height + pp.Height > Screen.GetWorkingArea(new Point(0, 0)).Bottom)
+				if (this.Top + this.Height + dialog.Height > Screen.GetWorkingArea(new Point(0, 0)).Bottom)
 				{
-					if (this.Top - pp.Height > 0)
+					if (this.Top - dialog.Height > 0)
 					{
-						pp.Top = this.Top - pp.Height;
+						dialog.Top = this.Top - dialog.Height;
 					}
 					else
 					{
-						pp.Top = 0;
+						dialog.Top = 0;
 					}
 				}
 				else
 				{
-					pp.Top = this.Top + this.Height;
+					dialog.Top = this.Top + this.Height;
 				}
 				if (this.Left < 0)
 				{
-					pp.Left = 0;
+					dialog.Left = 0;
 				}
 				else
 				{
-					if (this.Left + pp.Width > Screen.GetWorkingArea(new Point(0, 0)).Right)
+					if (this.Left + dialog.Width > Screen.GetWorkingArea(new Point(0, 0)).Right)
 					{
-						pp.Left = this.Left - pp.Width;
+						dialog.Left = this.Left - dialog.Width;
 					}
 					else
 					{
-						pp.Left = this.Left;
+						dialog.Left = this.Left;
 					}
 				}
 				// Changed updates the image live while the slider moves. On cancel the saved value
 				// is restored and ShowAdjusted runs again to undo that preview; on OK the value is
 				// already shown.
 				int savedValue = brightness;
-				pp.Value = brightness;
-				pp.DefaultValue = 127;
-				pp.ShowDialog();
-				if (pp.IsConfirmed)
+				dialog.Value = brightness;
+				dialog.DefaultValue = 127;
+				dialog.ShowDialog();
+				if (dialog.IsConfirmed)
 				{
 					//OKボタンが押された場合
-					brightness = pp.Value;
+					brightness = dialog.Value;
 				}
 				else
 				{
@@ -918,23 +918,23 @@ namespace ToBlog
 					//Cancelボタンが押されるかウィンドウがとじら
 				}
 				// Detached so the disposed dialog holds no reference to this form.
-				pp.Changed -= new EventHandler(this.pp_BrightnessChanged);
+				dialog.Changed -= new EventHandler(this.dialog_BrightnessChanged);
 			}
 		}
 
-		private void pp_BrightnessChanged(object sender, EventArgs e)
+		private void dialog_BrightnessChanged(object sender, EventArgs e)
 		{
 			brightness = ((BrightnessForm)sender).Value;
 			ShowAdjusted();
 		}
 
-		private void pp_ZoomChanged(object sender, EventArgs e)
+		private void dialog_ZoomChanged(object sender, EventArgs e)
 		{
 			zoom = ((BrightnessForm)sender).Value;
 			ApplyZoom();
 		}
 
-		private void pp_SharpnessChanged(object sender, EventArgs e)
+		private void dialog_SharpnessChanged(object sender, EventArgs e)
 		{
 			sharpness = ((BrightnessForm)sender).Value;
 			ShowAdjusted();
@@ -992,22 +992,22 @@ namespace ToBlog
 
 				// The start and end points can lie in any corner, so the crop's top-left is the
 				// smaller x and smaller y of the two.
-				if (selectionStartX > selectionEndX && selectionStartY > selectionEndY)	//ok
+				if (selectionStartX > selectionEndX && selectionStartY > selectionEndY)
 				{
 					cl = selectionEndX;
 					ct = selectionEndY;
 				}
-				else if (selectionStartX > selectionEndX && selectionStartY < selectionEndY)	//ok
+				else if (selectionStartX > selectionEndX && selectionStartY < selectionEndY)
 				{
 					cl = selectionEndX;
 					ct = selectionStartY;
 				}
-				else if (selectionStartX < selectionEndX && selectionStartY > selectionEndY)	//ok
+				else if (selectionStartX < selectionEndX && selectionStartY > selectionEndY)
 				{
 					cl = selectionStartX;
 					ct = selectionEndY;
 				}
-				else if (selectionStartX < selectionEndX && selectionStartY < selectionEndY)	//ok
+				else if (selectionStartX < selectionEndX && selectionStartY < selectionEndY)
 				{
 					cl = selectionStartX;
 					ct = selectionStartY;
@@ -1182,53 +1182,53 @@ namespace ToBlog
 		//リサイズ
 		private void ToolStripMenuItemResize_Click(object sender, EventArgs e)
 		{
-			using (BrightnessForm pp = new BrightnessForm())
+			using (BrightnessForm dialog = new BrightnessForm())
 			{
-				pp.Changed += new EventHandler(this.pp_ZoomChanged);
-				pp.Caption = "サイズ";
-				pp.Minimum = 1;
-				pp.Maximum = 100;
-				pp.TickStep = 10;
-				if (this.Top + this.Height + pp.Height > Screen.GetWorkingArea(new Point(0, 0)).Bottom)
+				dialog.Changed += new EventHandler(this.dialog_ZoomChanged);
+				dialog.Caption = "サイズ";
+				dialog.Minimum = 1;
+				dialog.Maximum = 100;
+				dialog.TickStep = 10;
+				if (this.Top + this.Height + dialog.Height > Screen.GetWorkingArea(new Point(0, 0)).Bottom)
 				{
-					if (this.Top - pp.Height > 0)
+					if (this.Top - dialog.Height > 0)
 					{
-						pp.Top = this.Top - pp.Height;
+						dialog.Top = this.Top - dialog.Height;
 					}
 					else
 					{
-						pp.Top = 0;
+						dialog.Top = 0;
 					}
 				}
 				else
 				{
-					pp.Top = this.Top + this.Height;
+					dialog.Top = this.Top + this.Height;
 				}
 				if (this.Left < 0)
 				{
-					pp.Left = 0;
+					dialog.Left = 0;
 				}
 				else
 				{
-					if (this.Left + pp.Width > Screen.GetWorkingArea(new Point(0, 0)).Right)
+					if (this.Left + dialog.Width > Screen.GetWorkingArea(new Point(0, 0)).Right)
 					{
-						pp.Left = this.Left - pp.Width;
+						dialog.Left = this.Left - dialog.Width;
 					}
 					else
 					{
-						pp.Left = this.Left;
+						dialog.Left = this.Left;
 					}
 				}
 				// Same live preview as for brightness, but a size change reopens the file through
 				// ApplyZoom, and so does the restore on cancel.
 				int savedValue = zoom;
-				pp.Value = zoom;
-				pp.DefaultValue = 31;
-				pp.ShowDialog();
-				if (pp.IsConfirmed)
+				dialog.Value = zoom;
+				dialog.DefaultValue = 31;
+				dialog.ShowDialog();
+				if (dialog.IsConfirmed)
 				{
 					//OKボタンが押された場合
-					zoom = pp.Value;
+					zoom = dialog.Value;
 				}
 				else
 				{
@@ -1236,7 +1236,7 @@ namespace ToBlog
 					ApplyZoom();
 					//Cancelボタンが押されるかウィンドウがとじら
 				}
-				pp.Changed -= new EventHandler(this.pp_ZoomChanged);
+				dialog.Changed -= new EventHandler(this.dialog_ZoomChanged);
 			}
 		}
 
@@ -1283,11 +1283,11 @@ namespace ToBlog
 
 		private void ToolStripMenuItemURL_Click(object sender, EventArgs e)
 		{
-			using (UrlEntryForm pp = new UrlEntryForm())
+			using (UrlEntryForm dialog = new UrlEntryForm())
 			{
-				if (pp.ShowDialog() == DialogResult.Yes)
+				if (dialog.ShowDialog() == DialogResult.Yes)
 				{
-					MyIni();
+					LoadUrls();
 				}
 			}
 		}
@@ -1415,53 +1415,53 @@ namespace ToBlog
 		//鮮明度設定(0から100まで)
 		private void ToolStripMenuItemSharpness_Click(object sender, EventArgs e)
 		{
-			using (BrightnessForm pp = new BrightnessForm())
+			using (BrightnessForm dialog = new BrightnessForm())
 			{
-				pp.Changed += new EventHandler(pp_SharpnessChanged);
-				pp.Caption = "鮮明";
-				pp.Minimum = 0;
-				pp.Maximum = 100;
-				pp.TickStep = 10;
-				if (this.Top + this.Height + pp.Height > Screen.GetWorkingArea(new Point(0, 0)).Bottom)
+				dialog.Changed += new EventHandler(dialog_SharpnessChanged);
+				dialog.Caption = "鮮明";
+				dialog.Minimum = 0;
+				dialog.Maximum = 100;
+				dialog.TickStep = 10;
+				if (this.Top + this.Height + dialog.Height > Screen.GetWorkingArea(new Point(0, 0)).Bottom)
 				{
-					if (this.Top - pp.Height > 0)
+					if (this.Top - dialog.Height > 0)
 					{
-						pp.Top = this.Top - pp.Height;
+						dialog.Top = this.Top - dialog.Height;
 					}
 					else
 					{
-						pp.Top = 0;
+						dialog.Top = 0;
 					}
 				}
 				else
 				{
-					pp.Top = this.Top + this.Height;
+					dialog.Top = this.Top + this.Height;
 				}
 				if (this.Left < 0)
 				{
-					pp.Left = 0;
+					dialog.Left = 0;
 				}
 				else
 				{
-					if (this.Left + pp.Width > Screen.GetWorkingArea(new Point(0, 0)).Right)
+					if (this.Left + dialog.Width > Screen.GetWorkingArea(new Point(0, 0)).Right)
 					{
-						pp.Left = this.Left - pp.Width;
+						dialog.Left = this.Left - dialog.Width;
 					}
 					else
 					{
-						pp.Left = this.Left;
+						dialog.Left = this.Left;
 					}
 				}
 				// Same live-preview and restore-on-cancel pattern as for brightness, for sharpness
 				// from 0 to 100.
 				int savedValue = sharpness;
-				pp.Value = sharpness;
-				pp.DefaultValue = 0;
-				pp.ShowDialog();
-				if (pp.IsConfirmed)
+				dialog.Value = sharpness;
+				dialog.DefaultValue = 0;
+				dialog.ShowDialog();
+				if (dialog.IsConfirmed)
 				{
 					//OKボタンが押された場合
-					sharpness = pp.Value;
+					sharpness = dialog.Value;
 				}
 				else
 				{
@@ -1469,7 +1469,7 @@ namespace ToBlog
 					ShowAdjusted();
 					//Cancelボタンが押されるかウィンドウがとじら
 				}
-				pp.Changed -= new EventHandler(pp_SharpnessChanged);
+				dialog.Changed -= new EventHandler(dialog_SharpnessChanged);
 			}		
 		}
 
@@ -1500,9 +1500,9 @@ namespace ToBlog
 
 		private void ToolStripMenuItemHistory_Click(object sender, EventArgs e)
 		{
-			using (ImageListForm pp = new ImageListForm())
+			using (ImageListForm dialog = new ImageListForm())
 			{
-				pp.ShowDialog();
+				dialog.ShowDialog();
 			}
 		}
 

@@ -23,12 +23,12 @@ namespace ToBlog {
             RectangleF rectangle =
               new RectangleF(r.X, ClientRectangle.Y, ClientRectangle.Width, ClientRectangle.Height);
             using (Brush brush = new SolidBrush(ForeColor)) {
-                e.Graphics.DrawString(GuideString(e.Graphics, Text),
+                e.Graphics.DrawString(FitToWidth(e.Graphics, Text),
                   Font, brush, rectangle);
             }
         }
 
-        private string GuideString(Graphics g, string fullpath) {
+        private string FitToWidth(Graphics g, string fullpath) {
             SizeF size = g.MeasureString(fullpath, Font);
             // Stops once the text fits or MakeShort can shorten no further, so the loop always
             // ends.
@@ -47,8 +47,7 @@ namespace ToBlog {
         /// C:\a\...\c\f.png. A path of one or two segments has no middle and is kept whole.
         /// </summary>
         private string MakeShort(string path) {
-            string p1 = path;
-            List<string> dirs = new List<string>(p1.Split('\\'));
+            List<string> dirs = new List<string>(path.Split('\\'));
             int center = dirs.Count / 2;
             if (dirs.Count > 2 && dirs[center] != "...") {
                 dirs[center] = "...";

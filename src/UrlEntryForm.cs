@@ -9,7 +9,7 @@ namespace ToBlog
 {
 	/// <summary>
 	/// Edits the five bookmark slots of URLList.txt next to the executable: one line per slot,
-	/// label, tab, URL, in code page 932, as BlogSizeForm.MyIni reads them. Saving closes with
+	/// label, tab, URL, in code page 932, as BlogSizeForm.LoadUrls reads them. Saving closes with
 	/// DialogResult.Yes.
 	/// </summary>
 	public class UrlEntryForm : Form
@@ -54,9 +54,9 @@ namespace ToBlog
 			string[] lines = File.ReadAllLines(ListPath(), Encoding.GetEncoding(932));
 			for (int i = 0; i < lines.Length && i < 5; i++)
 			{
-				string[] sA = lines[i].Split(new char[] { '\t' });
-				textBoxNames[i].Text = sA[0];
-				textBoxUrls[i].Text = sA.Length > 1 ? sA[1] : "";
+				string[] fields = lines[i].Split(new char[] { '\t' });
+				textBoxNames[i].Text = fields[0];
+				textBoxUrls[i].Text = fields.Length > 1 ? fields[1] : "";
 			}
 		}
 

@@ -171,7 +171,7 @@ namespace ToBlog.Tests
                                 g.Clear(Color.White);
                                 Ui.Call(pb, "OnPaint", new PaintEventArgs(g, new Rectangle(Point.Empty, pb.Size)));
                                 string longPath = "\\photos" + string.Concat(Enumerable.Repeat("\\a-rather-long-folder-name", 8)) + "\\picture.jpg";
-                                string shortened = (string)Ui.Call(label, "GuideString", g, longPath);
+                                string shortened = (string)Ui.Call(label, "FitToWidth", g, longPath);
                                 Assert.StartsWith("\\photos\\", shortened);
                                 Assert.Contains("\\...\\", shortened);
                                 Assert.EndsWith("\\picture.jpg", shortened);
