@@ -941,7 +941,7 @@ namespace ToBlog
 		}
 
 		//拡大
-		private void ToolStripMenuItemZoom2_Click(object sender, EventArgs e)
+		private void ToolStripMenuItemZoomIn_Click(object sender, EventArgs e)
 		{
 			zoom++;
 			if (zoom > 100)
@@ -953,7 +953,7 @@ namespace ToBlog
 		}
 
 		//縮小
-		private void ToolStripMenuItemZoom1_Click(object sender, EventArgs e)
+		private void ToolStripMenuItemZoomOut_Click(object sender, EventArgs e)
 		{
 			zoom--;
 			if (zoom < 1)

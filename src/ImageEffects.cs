@@ -338,34 +338,34 @@ namespace ToBlog
             int w = b.Width;
             int h = b.Height;
             int x;
-            PixelBuffer Os = new PixelBuffer(b);
-            PixelBuffer op = new PixelBuffer((re = new Bitmap(w, h, PixelFormat.Format24bppRgb)));
+            PixelBuffer src = new PixelBuffer(b);
+            PixelBuffer dst = new PixelBuffer((re = new Bitmap(w, h, PixelFormat.Format24bppRgb)));
 
             bool c;
             for (int i = 0; i < h; i++)
             {
                 for (int j = 0; j < w; j++)
                 {
-                    x = Os.RedIndex(j, i);
-                    c = Os[x] * 0.299 + Os[x - 1] * 0.587 + Os[x - 2] * 0.114 > va;
+                    x = src.RedIndex(j, i);
+                    c = src[x] * 0.299 + src[x - 1] * 0.587 + src[x - 2] * 0.114 > va;
                     // Values at or below the threshold take colour TC, and everything above
                     // becomes white.
                     if (!c)
                     {
-                        op[x] = TC.R;
-                        op[x - 1] = TC.G;
-                        op[x - 2] = TC.B;
+                        dst[x] = TC.R;
+                        dst[x - 1] = TC.G;
+                        dst[x - 2] = TC.B;
 
                     }
                     else
                     {
-                        op[x] = 255;
-                        op[x - 1] = 255;
-                        op[x - 2] = 255;
+                        dst[x] = 255;
+                        dst[x - 1] = 255;
+                        dst[x - 2] = 255;
                     }
                 }
             }
-            DisposeAll(op, Os);
+            DisposeAll(dst, src);
             return true;
         }
 
@@ -682,19 +682,19 @@ namespace ToBlog
             int[] c = new int[n];
 
             int p = 0;
-            int o, i, j;
-            PixelBuffer Os = new PixelBuffer(b);
+            int index, i, j;
+            PixelBuffer pixels = new PixelBuffer(b);
             for (i = 0; i < h; i++)
             {
                 for (j = 0; j < w; j++, p++)
                 {
-                    o = Os.RedIndex(j, i);
+                    index = pixels.RedIndex(j, i);
                     // The three bytes are packed into one 24-bit int, for example 0x12, 0x34, 0x56
                     // gives 0x123456, so equal colours compare equal as integers.
-                    c[p] = (Os[o] << 8 | Os[o - 1]) << 8 | Os[o - 2];
+                    c[p] = (pixels[index] << 8 | pixels[index - 1]) << 8 | pixels[index - 2];
                 }
             }
-            Os.Dispose();
+            pixels.Dispose();
             // After sorting, equal colours sit together, and each change between neighbours marks
             // one more distinct colour.
             Array.Sort(c);
