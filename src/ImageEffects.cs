@@ -806,7 +806,7 @@ namespace ToBlog
             Bitmap tmp = (Bitmap)b.Clone();
             PixelBuffer tmpptr = new PixelBuffer(tmp);
             PixelBuffer bptr = new PixelBuffer(b);
-            int j, i, tx, ty, S, MB, MG, MR;
+            int i, tx, ty, S, MB, MG, MR;
             int SG, SB, TB, TG, TR;
 
             for (int row = 0; row < h; row++)
